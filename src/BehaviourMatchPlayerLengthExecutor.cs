@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Receives the adjusted length from BehaviourMatchPlayerLength.
+/// </summary>
+public abstract class BehaviourMatchPlayerLengthExecutor : BehaviourBase {
+	public abstract void SetLength(float length);
+}

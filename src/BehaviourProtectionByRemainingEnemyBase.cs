@@ -1,0 +1,70 @@
+using System;
+using UnityEngine;
+
+public abstract class BehaviourProtectionByRemainingEnemyBase : BehaviourBase
+{
+	[SerializeField]
+	protected float protectionCircleRadius = 2f;
+
+	private int enemiesStillNeeded;
+
+	private ProtectionCircle protectionCircle;
+
+	private bool entityCountInitialized;
+
+	/// <summary>
+	/// Number of enemies that must still be caught before protection ends; 0 removes this
+	/// behaviour.
+	/// </summary>
+	protected abstract int CalculateEnemyDelta();
+
+	private void OnDestroy()
+	{
+		entityManager.EventCatchableEntityAdded -= OnCatchableEntityAdded;
+		entityManager.EventCatchableEntityRemoved -= OnCatchableEntityRemoved;
+	}
+
+	private void Update()
+	{
+		// Subscribing and counting wait for the first Update so entities spawned at level start
+		// are already registered.
+		if (!entityCountInitialized)
+		{
+			entityCountInitialized = true;
+			entityManager.EventCatchableEntityAdded += OnCatchableEntityAdded;
+			entityManager.EventCatchableEntityRemoved += OnCatchableEntityRemoved;
+			RefreshStilNeededEnemyCount(null);
+		}
+	}
+
+	private void OnCatchableEntityAdded(ICatchableEntity catchableEntity)
+	{
+		RefreshStilNeededEnemyCount(null);
+	}
+
+	private void OnCatchableEntityRemoved(ICatchableEntity catchableEntity)
+	{
+		// The removed entity is passed so the circle can drop that entity's marker.
+		RefreshStilNeededEnemyCount(catchableEntity);
+	}
+
+	private void RefreshStilNeededEnemyCount(ICatchableEntity removedEntity)
+	{
+		int num = CalculateEnemyDelta();
+		ProtectedFromCatchCounter = num;
+		if (protectionCircle == null)
+		{
+			protectionCircle = UnityHelper.InstantiateGameObject<ProtectionCircle>(SingletonMonoBehaviour<VisualSettings>.Instance.ProtectionCirclePrefab);
+			protectionCircle.Initialize(base.transform, protectionCircleRadius, num);
+		}
+		else
+		{
+			protectionCircle.SetMarkerCount(num, removedEntity);
+		}
+		// Destroying this component triggers OnDestroy, which unsubscribes both events.
+		if (num == 0)
+		{
+			UnityEngine.Object.Destroy(this);
+		}
+	}
+}

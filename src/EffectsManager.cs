@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
+{
+	[SerializeField]
+	private ScreenShake screenShake;
+
+	[SerializeField]
+	private float screenShakeCaughtEnemiesDuration = 3f;
+
+	[SerializeField]
+	private float screenShakeCaughtEnemiesPower;
+
+	[SerializeField]
+	private float screenShakeCaughtEnemiesExtraPowerPerEnemy;
+
+	[SerializeField]
+	private float screenShakePlayerDamageDuration = 0.5f;
+
+	[SerializeField]
+	private float screenShakePlayerDamageDurationPerDamage;
+
+	[SerializeField]
+	private float screenShakePlayerDamageDurationMax = 1f;
+
+	[SerializeField]
+	private float screenShakePlayerDamagePower = 0.5f;
+
+	[SerializeField]
+	private float screenShakePlayerDamagePowerPerDamage;
+
+	[SerializeField]
+	private float screenShakePlayerDamagePowerMax = float.PositiveInfinity;
+
+	[SerializeField]
+	private float screenShakePlayerDiedDuration;
+
+	[SerializeField]
+	private float screenShakePlayerDiedPower;
+
+	[SerializeField]
+	private bool debugOutput = true;
+
+	private Settings settings;
+
+	private LevelManager levelManager;
+
+	private Transform mainCameraTransform;
+
+	private void Awake()
+	{
+		levelManager = SingletonMonoBehaviour<LevelManager>.Instance;
+		settings = PersistentSingletonMonoBehaviour<Settings>.Instance;
+		levelManager.EventPlayerCaughtEnemies += OnPlayerCaughtEnemies;
+		Player[] array = UnityHelper.FindObjectsOfType<Player>();
+		foreach (Player obj in array)
+		{
+			obj.EventTakesDamage += OnPlayerTakesDamage;
+			obj.EventDied += OnPlayerDied;
+		}
+		mainCameraTransform = Camera.main.transform;
+	}
+
+	private void LateUpdate()
+	{
+		screenShake.Update();
+		float z = mainCameraTransform.position.z;
+		mainCameraTransform.position = new Vector3(screenShake.CurrentOffset.x, screenShake.CurrentOffset.y, z);
+		mainCameraTransform.rotation = screenShake.CurrentRotation;
+	}
+
+	private void OnPlayerCaughtEnemies(Player player, int scoringUniqueEntitiesCount, int comboBefore, List<ICatchableEntity> caughtEntities)
+	{
+		int num = Mathf.Max(0, scoringUniqueEntitiesCount - 1);
+		SetScreenShake(screenShakeCaughtEnemiesDuration, screenShakeCaughtEnemiesPower + (float)num * screenShakeCaughtEnemiesExtraPowerPerEnemy);
+	}
+
+	private void OnPlayerTakesDamage(Player player, float damage)
+	{
+		float num = screenShakePlayerDamageDuration + damage * screenShakePlayerDamageDurationPerDamage / player.DamageMultiplier;
+		float num2 = screenShakePlayerDamagePower + damage * screenShakePlayerDamagePowerPerDamage / player.DamageMultiplier;
+		SetScreenShake(Mathf.Min(num, screenShakePlayerDamageDurationMax), Mathf.Min(num2, screenShakePlayerDamagePowerMax));
+	}
+
+	private void OnPlayerDied(Player player)
+	{
+		SetScreenShake(screenShakePlayerDiedDuration, screenShakePlayerDiedPower);
+	}
+
+	public void SetScreenShake(float duration, float power)
+	{
+		if (duration <= 0f || power <= 0f)
+		{
+			return;
+		}
+		if (settings.ScreenShakeIntensity <= 0f)
+		{
+			return;
+		}
+		power *= settings.ScreenShakeIntensity;
+		if (power > screenShake.CurrentPower)
+		{
+			screenShake.Power = power;
+			screenShake.StartShake(duration);
+		}
+	}
+}

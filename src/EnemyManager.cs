@@ -1,0 +1,198 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
+{
+	[SerializeField]
+	private EnemyCreator[] enemyCreators;
+
+	private ScreenManager screenManager;
+
+	private EntityManager entityManager;
+
+	private PersistentPlayerData persistentPlayerData;
+
+	private Dictionary<string, EnemyCreator> enemyCreatorsByName;
+
+	private const int SpawnWithoutCollisionTries = 200;
+
+	private int runningGroupId;
+
+	public IEnumerable<EnemyCreator> AllEnemyCreators => enemyCreators;
+
+	public Transform CurrentEnemyParent { get; set; }
+
+	public Transform DefaultEnemyGroup { get; private set; }
+
+	private void Awake()
+	{
+		screenManager = SingletonMonoBehaviour<ScreenManager>.Instance;
+		screenManager.EventAspectRatioChanged += OnAspectRatioChanged;
+		entityManager = SingletonMonoBehaviour<EntityManager>.Instance;
+		persistentPlayerData = PersistentSingletonMonoBehaviour<PersistentPlayerData>.Instance;
+		DefaultEnemyGroup = new GameObject("Enemies").transform;
+		CurrentEnemyParent = DefaultEnemyGroup;
+		enemyCreatorsByName = new Dictionary<string, EnemyCreator>();
+		EnemyCreator[] array = enemyCreators;
+		foreach (EnemyCreator enemyCreator in array)
+		{
+			enemyCreatorsByName[enemyCreator.name] = enemyCreator;
+		}
+		runningGroupId = 0;
+	}
+
+	private void Start()
+	{
+	}
+
+	public EnemyCreator GetEnemyCreatorByName(string enemyName)
+	{
+		if (enemyCreatorsByName.ContainsKey(enemyName))
+		{
+			return enemyCreatorsByName[enemyName];
+		}
+		return null;
+	}
+
+	public bool DoesEnemyCreatorExist(string enemyName)
+	{
+		return enemyCreatorsByName.ContainsKey(enemyName);
+	}
+
+	public List<GameObject> SpawnEnemyNormally(EnemyCreator prefab, float timeShiftOffset, Enemy.EnemyMode mode, IEnumerable<EnemyPostCreationAction> postCreationActions)
+	{
+		persistentPlayerData.EnemyInstantiated(prefab.name);
+		List<GameObject> result = prefab.SpawnEnemy(this, entityManager.ScreenArea, entityManager.Border, timeShiftOffset, mode, entityManager.SpawnPositionOkay, postCreationActions);
+		return result;
+	}
+
+	public GameObject InstantiateEnemy(GameObject prefab, Enemy.InitializationData initializationData, bool appear)
+	{
+		GameObject newEnemyObject = UnityEngine.Object.Instantiate(prefab);
+		Initialize(newEnemyObject, initializationData, appear);
+		return newEnemyObject;
+	}
+
+	public T InstantiateEnemy<T>(T prefab, Enemy.InitializationData initializationData, bool appear) where T : Component
+	{
+		GameObject newEnemyObject = UnityEngine.Object.Instantiate(prefab.gameObject);
+		Initialize(newEnemyObject, initializationData, appear);
+		return newEnemyObject.GetComponent<T>();
+	}
+
+	public T InstantiateEnemy<T>(T prefab, Enemy.InitializationData initializationData, bool appear, Vector3 position, Quaternion rotation = default(Quaternion)) where T : Component
+	{
+		GameObject newEnemyObject = UnityEngine.Object.Instantiate(prefab.gameObject, position, rotation);
+		Initialize(newEnemyObject, initializationData, appear);
+		return newEnemyObject.GetComponent<T>();
+	}
+
+	private void Initialize(GameObject newEnemyObject, Enemy.InitializationData initializationData, bool appear)
+	{
+		newEnemyObject.transform.parent = CurrentEnemyParent;
+		UnityHelper.StripCloneFromName(newEnemyObject);
+		Enemy component = newEnemyObject.GetComponent<Enemy>();
+		component.Initialize(initializationData);
+		Vector3 localPosition = newEnemyObject.transform.localPosition;
+		localPosition.z = 0f;
+		newEnemyObject.transform.localPosition = localPosition;
+		if (appear && initializationData.Mode == Enemy.EnemyMode.Normal)
+		{
+			entityManager.WrapInEntitySpawnerAppearing(newEnemyObject);
+		}
+	}
+
+	public void DestroyAllEnemies()
+	{
+		Enemy[] array = UnityEngine.Object.FindObjectsOfType<Enemy>();
+		foreach (Enemy enemy in array)
+		{
+			UnityEngine.Object.DestroyImmediate(enemy.gameObject);
+		}
+	}
+
+	public EnemyCreator RandomEnemyCreator => GeneralHelper.RandomElement(enemyCreators);
+
+	private void OnAspectRatioChanged()
+	{
+		entityManager.UpdateAreaForEntities(DefaultEnemyGroup, entityManager.ScreenArea);
+	}
+
+	public int GetNextGroupId()
+	{
+		runningGroupId++;
+		return runningGroupId - 1;
+	}
+
+	public Vector3 FindPosition(Enemy enemy, int numberOfPositions, SpawnPositionOkay spawnPositionOkay)
+	{
+		numberOfPositions = Mathf.Max(numberOfPositions, 1);
+		int num = 200;
+		IMovingEntity componentByInterface = UnityHelper.GetComponentByInterface<IMovingEntity>(enemy);
+		float boundingRadius = componentByInterface.BoundingRadius;
+		List<Vector2> list = null;
+		if (numberOfPositions > 1)
+		{
+			list = new List<Vector2>();
+		}
+		do
+		{
+			Vector2 vector = GeneralHelper.RandomPosition(componentByInterface.UseableArea, 0f);
+			if (spawnPositionOkay(vector, boundingRadius))
+			{
+				if (list == null)
+				{
+					return vector;
+				}
+				list.Add(vector);
+			}
+			num--;
+			if (num < 0)
+			{
+				break;
+			}
+		}
+		while (list == null || list.Count < numberOfPositions);
+		if (list == null || list.Count == 0)
+		{
+			return GeneralHelper.RandomPosition(componentByInterface.UseableArea, 0f);
+		}
+		return ChooseBestPosition(list, enemy);
+	}
+
+	public Vector2 ChooseBestPosition(List<Vector2> positions, Enemy placingEnemy)
+	{
+		if (positions.Count == 0)
+		{
+			return Vector2.zero;
+		}
+		if (positions.Count == 1)
+		{
+			return positions[0];
+		}
+		Enemy[] array = UnityEngine.Object.FindObjectsOfType<Enemy>().Where((Enemy enemy) => enemy != placingEnemy).ToArray();
+		Vector2 result = Vector2.zero;
+		float num = float.NegativeInfinity;
+		foreach (Vector2 position in positions)
+		{
+			float num2 = 0.01f;
+			Enemy[] array2 = array;
+			foreach (Enemy enemy2 in array2)
+			{
+				if (enemy2.name == placingEnemy.name)
+				{
+					num2 *= Vector2.Distance(position, enemy2.transform.position);
+				}
+			}
+			if (num2 > num)
+			{
+				result = position;
+				num = num2;
+			}
+		}
+		return result;
+	}
+}
