@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: TextAsset (a text resource; set-ups make one from a string)
+namespace UnityEngine
+{
+	public class TextAsset : Object
+	{
+		public TextAsset() : this("") { }
+
+		public TextAsset(string text) { this.text = text; }
+
+		public string text { get; private set; }
+
+		public override string ToString() { return text; }
+	}
+}

@@ -1,0 +1,39 @@
+// Stand-in for the Unity engine: TextMesh (3-D text, listed on the screen at its camera position) and Font (a placeholder)
+namespace UnityEngine
+{
+	public sealed class Font : Object
+	{
+		public Font() { }
+
+		public Font(string name) { this.name = name; }
+	}
+
+	[RequireComponent(typeof(MeshRenderer))]
+	public sealed class TextMesh : Component
+	{
+		public string text { get; set; } = "";
+		public Color color { get; set; } = Color.white;
+		public Font font { get; set; }
+		public int fontSize { get; set; }
+		public float characterSize { get; set; } = 1f;
+		public TextAnchor anchor { get; set; }
+		public TextAlignment alignment { get; set; }
+
+		// Each frame: every active TextMesh with an enabled renderer, at its screen position from Camera.main.
+		internal static void DrawAll()
+		{
+			Camera camera = Camera.main;
+			if (camera == null) {
+				return;
+			}
+			foreach (Component component in PlayerLoop.components) {
+				if (component is TextMesh textMesh && !textMesh.destroyed && textMesh.gameObject.activeInHierarchy) {
+					Renderer renderer = textMesh.renderer;
+					if (renderer != null && renderer.enabled) {
+						GUI.DrawAtScreenPoint(textMesh.text, camera.WorldToScreenPoint(textMesh.transform.position));
+					}
+				}
+			}
+		}
+	}
+}
