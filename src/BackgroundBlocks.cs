@@ -276,7 +276,7 @@ public class BackgroundBlocks : Background
 			var i2 = cachedMeshCreator.CreateOrUpdateVertex( b, normal, color );
 			var i3 = cachedMeshCreator.CreateOrUpdateVertex( c, normal, color );
 			var i4 = cachedMeshCreator.CreateOrUpdateVertex( d, normal, color );
-			cachedMeshCreator.AddOrUpdateQuad( i1, i2, i3, i4 );
+			cachedMeshCreator.AddOrUpdateQuad( i1, i2, i3, i4, true );
 		}
 
         public float BiggerSide

@@ -258,7 +258,7 @@ public class BackgroundBoxGrid : Background {
 			if (badChance <= 0) break;
 		} while (Mathf.Abs(currentPercent - boxColorIndex) < minColorChange);
 
-		Color colorStart = colorGenerator.Randomize(useAlpha: false);
+		Color colorStart = colorGenerator.Randomize(useNextColor: false);
 		// The gradient darkens from the random colour toward black by boxColorEndBlackness, e.g.
 		// 0.5 ends at half brightness.
 		Color colorEnd = Color.Lerp(colorStart, Color.black, boxColorEndBlackness);

@@ -184,7 +184,7 @@ public class BackgroundGradientSquares : Background {
 		float scale = support.Scale;
 
 		// generate colors
-		Color c = colorGenerator.Randomize(useAlpha: false);
+		Color c = colorGenerator.Randomize(useNextColor: false);
 
 		// create background
 		for (int i = 0; i < backgroundBoxCount; i++) {

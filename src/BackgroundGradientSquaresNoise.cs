@@ -45,7 +45,7 @@ public class BackgroundGradientSquaresNoise : Background {
 	private static float CircleQuarter = Mathf.PI / 2f, CircleHalf = Mathf.PI, CircleThreeQuarter = 3f / 2f * Mathf.PI, CircleFull = Mathf.PI * 2f;
 	protected override void RefreshInternal() {
 		// generate colors
-		Color colorFrom = colorGenerator.Randomize(useAlpha: false);
+		Color colorFrom = colorGenerator.Randomize(useNextColor: false);
 
 		// distortion texture
 		backgroundPartNoise = GetComponent<BackgroundPartNoise>();

@@ -202,8 +202,8 @@ public class BackgroundIcosahedron : Background
         // UpdateMesh may return a different mesh, so its result is written back to the filter.
         meshFilter.sharedMesh = cachedMeshCreator.UpdateMesh(meshFilter.sharedMesh);
 
-        // Clearing after the upload leaves the creator empty for the next refresh.
-        cachedMeshCreator.Clear();
+        // Rewinding after the upload lets the next refresh overwrite in place.
+        cachedMeshCreator.Clear(false);
 
         //Vectrosity
         if (Application.isPlaying)

@@ -31,9 +31,9 @@ public class BackgroundRenderTargetCamera : MonoBehaviour {
         var width = Screen.width;
         var height = Screen.height;
 
-        // Copy clears only depth, so colour from earlier renders stays. Additive clears each
+        // Overwrite clears only depth, so colour from earlier renders stays. Additive clears each
         // render and accumulates through a blit into a second texture.
-        if (mode == BackgroundRenderTargetCameraMode.Copy) {
+        if (mode == BackgroundRenderTargetCameraMode.Overwrite) {
             backgroundCamera.clearFlags = CameraClearFlags.Depth;
         } else if (mode == BackgroundRenderTargetCameraMode.Additive) {
             backgroundCamera.clearFlags = CameraClearFlags.SolidColor;

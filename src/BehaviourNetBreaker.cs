@@ -194,7 +194,7 @@ public class BehaviourNetBreaker : BehaviourBase
 		}
 		if (!BreakingActive)
 		{
-			IEnumerator<PlayerNet> enumerator = entityManager.PlayerNets.GetEnumerator();
+			IEnumerator<PlayerNet> enumerator = ((IEnumerable<PlayerNet>)entityManager.PlayerNets).GetEnumerator();
 			try
 			{
 				while (enumerator.MoveNext())

@@ -7,8 +7,8 @@ public class CreatorSpawnProtection : Creator
 
 	private void Start()
 	{
-		// No spawn protection in offensive-only mode.
-		if (enemy.Mode != GameMode.OffensiveOnly)
+		// No spawn protection for background enemies.
+		if (enemy.Mode != Enemy.EnemyMode.Background)
 		{
 			SupportShrinkingGrowing supportShrinkingGrowing = UnityHelper.InstantiateGameObject(spawnProtectionPrefab, base.transform.position, default(Quaternion));
 			supportShrinkingGrowing.transform.parent = base.transform.parent;

@@ -67,8 +67,8 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 		var code2 = dataServerManager.GenerateCode(levelId, username, score, code1);
 
 		dataServerManager.SendRequest(
-			scriptName: "createScore",
-			processStatus: (bool success, string result, string error) =>
+			action: "createScore",
+			callback: (bool success, string result, string error) =>
 			{
 				// Transport success alone is not enough; the server must answer exactly "success".
 				if (result != "success") {
@@ -79,7 +79,7 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 					statusCallback(success, levelId);
 				}
 			},
-			data: new string[] {
+			fields: new string[] {
 				"levelId", levelId.ToString(),
 				"username", username,
 				"score", score.ToString(),
@@ -96,8 +96,8 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 	)
 	{
 		dataServerManager.SendRequest(
-			scriptName: "getSortedBestScores",
-			processStatus: (bool success, string result, string error) =>
+			action: "getSortedBestScores",
+			callback: (bool success, string result, string error) =>
 			{
 				// The status callback runs before the scores are delivered, and scores are
 				// delivered only on success.
@@ -109,7 +109,7 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 					scoreCallback(scoreId, scores);
 				}
 			},
-			data: new string[] {
+			fields: new string[] {
 				"levelId", scoreId.ToString()
 			}
 		);

@@ -199,7 +199,7 @@ public class MenuBestiaryCage : MonoBehaviour {
 	void SpawnEnemy(EnemyCreator enemyCreator, Transform container, float timeShiftOffset) {
 		// The spawn parent is set for this call only and put back to the default group after.
 		enemyManager.CurrentEnemyParent = container;
-		List<GameObject> spawned = enemyCreator.SpawnEnemy(enemyManager, Area, 0, timeShiftOffset, Enemy.EnemyMode.Bestiary, SpawnPositionOkay);
+		List<GameObject> spawned = enemyCreator.SpawnEnemy(enemyManager, Area, 0, timeShiftOffset, Enemy.EnemyMode.Bestiary, SpawnPositionOkay, null);
 		foreach (GameObject enemyGO in spawned) {
 			ShapedIngameEntity entity = enemyGO.GetComponent<ShapedIngameEntity>();
 			if (entity != null) {

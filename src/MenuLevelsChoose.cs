@@ -354,7 +354,7 @@ public class MenuLevelsChoose : Menu
 		int starCount = persistentPlayerData.GetStarCount(scoreId);
 		for (int i = 0; i < constants.StarsPerLevel; i++)
 		{
-			ScoreStar.State starState = i < starCount ? ScoreStar.State.Collected : ScoreStar.State.Missing;
+			ScoreStar.State starState = i < starCount ? ScoreStar.State.Active : ScoreStar.State.Empty;
 
 			var star = scoreStarPool.GetStar(starState);
 			stars.Add(star);

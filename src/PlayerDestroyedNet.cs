@@ -108,7 +108,7 @@ public class PlayerDestroyedNet : MonoBehaviour {
 		}
 
 		// A player ship also gets its own spline copied, in addition to its child shapes.
-		if(reason == PlayerNet.DestroyedNetReason.ETouchedPlayer) {
+		if(reason == PlayerNet.DestroyedNetReason.Overlap) {
 			PlayerShip ps = entity as PlayerShip;
 			if(ps != null) {
 				this.CreateVanishingShape(ps.GetComponent<RageSpline>());

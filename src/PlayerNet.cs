@@ -1,10 +1,7 @@
-using AdvancedInspector;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using RageUtil;
-using SerializableClasses;
 using UnityEngine;
 
 /// <summary>

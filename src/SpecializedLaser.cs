@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using System.Linq;
-using Utility;
 
 /// <summary>
 /// Cycles forever through wait, charge, fire and fade; the beam is a separate object parented to

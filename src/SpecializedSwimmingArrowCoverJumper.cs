@@ -205,7 +205,7 @@ public class SpecializedSwimmingArrowCoverJumper : SpecializedSwimmingArrowBase
         else
         {
             cover.SetFullSize();
-            if (enemy.Mode == EnemyMode.OutsideLevel)
+            if (enemy.Mode == Enemy.EnemyMode.Normal)
             {
                 entityManager.WrapInEntitySpawnerAppearing(cover.gameObject);
             }

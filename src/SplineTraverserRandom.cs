@@ -1,4 +1,3 @@
-using CodeBase.Common.Rect;
 using UnityEngine;
 
 public class SplineTraverserRandom : SplineTraverser, IAreaEntity
