@@ -289,9 +289,9 @@ public class MenuBestiary : Menu {
 			int col = i % cols;
 			int row = i / cols;
 			float x = roomCornerStart.x + col * (cageSize.x + roomOffset.x);
-			// Subtracting one cage height makes y the cage's lower edge, since Rect grows upward
-			// in world space.
-			float y = roomCornerStart.y + row * (cageSize.y + roomOffset.y) - cageSize.y;
+			// Rows go down from the top corner; subtracting one cage height makes y the cage's
+			// lower edge, since Rect grows upward in world space.
+			float y = roomCornerStart.y - row * (cageSize.y + roomOffset.y) - cageSize.y;
 			result[i] = new Rect(x, y, cageSize.x, cageSize.y);
 		}
 

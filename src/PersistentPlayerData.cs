@@ -66,9 +66,8 @@ public class PersistentPlayerData : PersistentSingletonMonoBehaviour<PersistentP
     private void MigrateOldProfile()
     {
         Debug.Log("Found old profile... migrating to #" + currentProfile);
-        // Missing unprefixed keys read as 0 or empty, so a fresh install stores max level 0 here
-        // instead of LoadData's default of -1.
-        PlayerPrefs.SetInt(currentPrefix + PrefNormalModeMaxLevel, PlayerPrefs.GetInt(PrefNormalModeMaxLevel));
+        // A missing max level reads as -1 (none finished), as in LoadData.
+        PlayerPrefs.SetInt(currentPrefix + PrefNormalModeMaxLevel, PlayerPrefs.GetInt(PrefNormalModeMaxLevel, -1));
         PlayerPrefs.SetInt(currentPrefix + PrefSelectedSector, PlayerPrefs.GetInt(PrefSelectedSector));
         PlayerPrefs.SetString(currentPrefix + PrefPlayerName, PlayerPrefs.GetString(PrefPlayerName));
         UnityHelper.PlayerPrefsSetBool(currentPrefix + PrefPlayerNameSet, UnityHelper.PlayerPrefsGetBool(PrefPlayerNameSet));

@@ -1,0 +1,164 @@
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>
+/// The parts both scenes hold: the persistent singletons (a copy in every scene; the first survives), the main camera,
+/// the scene-wide settings and managers, the server managers and the gamepad input.
+/// </summary>
+public static class SceneCommon
+{
+	/// <summary>
+	/// Each on its own root object: a dropped copy deactivates its whole object before the next copy wakes.
+	/// </summary>
+	public static void CreatePersistentSingletons()
+	{
+		Build.Add<BuildInfo>(Build.Object("BuildInfo"), "buildInfoDataFile", Build.Data("BuildInfo.xml"));
+		// Every mode plays by limited lives: a normal game has extra lives, a tournament round none.
+		Build.Add<GameSettings>(Build.Object("GameSettings"),
+			"defaultLevelFile", Build.Data("Campaign.xml"),
+			"playerLifeMode", GameSettings.LifeMode.LimitedLives);
+		Build.Add<Settings>(Build.Object("Settings"),
+			"infoFontSize", 0.04f, "infoDisplayTime", 2f, "saveSettings", true, "_music", true, "_sfx", true);
+		Build.Add<PersistentPlayerData>(Build.Object("PersistentPlayerData"));
+		Build.Add<TournamentManager>(Build.Object("TournamentManager"));
+		Build.Add<ScoreStarPool>(Build.Object("ScoreStarPool"), "scoreStar", GuiObjects.CreateScoreStarPrefab());
+		Build.Add<Kongregate>(Build.Object("Kongregate"));
+		Build.Add<MusicPlayer>(Build.Object("MusicPlayer"),
+			"menuSong", Placeholder.Clip("MenuSong", 120f),
+			"sectorOver", Placeholder.Clip("SectorOver", 5f),
+			"gameOver", Placeholder.Clip("GameOver", 5f),
+			"tournamentOver", Placeholder.Clip("TournamentOver", 5f));
+	}
+
+	/// <summary>
+	/// Orthographic, looking at the play area on z = 0; everything in the game sits in front of it.
+	/// </summary>
+	public static Camera CreateCamera()
+	{
+		GameObject cameraObject = Build.Object("Main Camera");
+		cameraObject.tag = "MainCamera";
+		cameraObject.transform.position = new Vector3(0, 0, -34.4f);
+		Camera camera = Build.Add<Camera>(cameraObject);
+		camera.orthographic = true;
+		camera.orthographicSize = 10;
+		camera.clearFlags = CameraClearFlags.SolidColor;
+		camera.backgroundColor = Color.black;
+		return camera;
+	}
+
+	/// <summary>
+	/// The scene-wide settings and services every script looks up: visuals, screen, sound, texts, pointer and gamepad
+	/// input, collisions and pools.
+	/// </summary>
+	public static void CreateSettingsAndServices()
+	{
+		Build.Add<VisualSettings>(Build.Object("VisualSettings"),
+			"fontTitle", Placeholder.Font("Title"),
+			"fontDefault", Placeholder.Font("Default"),
+			"explosionWarningFlashingSwitchDelay", new BetweenFloat(0.4f, 0.05f),
+			"protectionCirclePrefab", Enemies.CreateProtectionCirclePrefab());
+		Build.Add<Constants>(Build.Object("Constants"), "starsPerLevel", 5);
+		Build.Add<ScreenManager>(Build.Object("ScreenManager"));
+		CreateSfxManager();
+		Build.Add<LanguageManager>(Build.Object("LanguageManager"), "languageFile", Build.Data("Language.xml"));
+		Build.Add<PointInputManager>(Build.Object("PointInputManager"));
+		CreateGamepadInput();
+		Build.Add<CollisionManager>(Build.Object("CollisionManager"), "maxStepSize", 0.25f);
+		Build.Add<PoolManager>(Build.Object("PoolManager"));
+	}
+
+	/// <summary>
+	/// One short clip for every kind of sound (an array field of the manager), named after it.
+	/// </summary>
+	static void CreateSfxManager()
+	{
+		SfxManager sfxManager = Build.Add<SfxManager>(Build.Object("SfxManager"));
+		foreach (FieldInfo field in typeof(SfxManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) {
+			if (field.FieldType == typeof(AudioClipWithVolume[])) {
+				AudioClipWithVolume sound = Build.Set(new AudioClipWithVolume(), "clip", Placeholder.Clip(field.Name, 0.5f));
+				field.SetValue(sfxManager, new[] { sound });
+			}
+		}
+	}
+
+	/// <summary>
+	/// Gamepads read from the keyboard and from named input axes ("Pad1 X", "Pad1 Y", "Pad1 Trigger"; the `axis`
+	/// command sets them). Without a gamepad the keys stand for the buttons.
+	/// </summary>
+	static void CreateGamepadInput()
+	{
+		GameObject gamepadObject = Build.Object("ChooseGamepadInput");
+		System.Type assignment = typeof(GamepadInputKeyboard).GetNestedType("KeyboardAssignment", BindingFlags.NonPublic);
+		System.Array gamepads = System.Array.CreateInstance(assignment, 2);
+		for (int pad = 1; pad <= 2; pad++) {
+			gamepads.SetValue(KeyboardAssignment(assignment, "Pad" + pad + " "), pad - 1);
+		}
+		GamepadInputKeyboard gamepadInput = Build.Add<GamepadInputKeyboard>(gamepadObject,
+			"keyboardAssignmentNoSpecificGamepad", KeyboardAssignment(assignment, "Pad1 "),
+			"keyboardAssignmentGamepads", gamepads);
+		Build.Add<ChooseGamepadInput>(gamepadObject, "gamepadInput", gamepadInput);
+	}
+
+	static object KeyboardAssignment(System.Type assignment, string axisPrefix)
+	{
+		object keys = System.Activator.CreateInstance(assignment, true);
+		Build.Set(keys, "buttonA", KeyCode.Return);
+		Build.Set(keys, "buttonB", KeyCode.Backspace);
+		Build.Set(keys, "buttonX", KeyCode.X);
+		Build.Set(keys, "buttonY", KeyCode.Y);
+		Build.Set(keys, "buttonLeftBack", KeyCode.Q);
+		Build.Set(keys, "buttonRightBack", KeyCode.E);
+		Build.Set(keys, "buttonBack", KeyCode.Escape);
+		Build.Set(keys, "buttonStart", KeyCode.Space);
+		Build.Set(keys, "axisPrimaryX", axisPrefix + "X");
+		Build.Set(keys, "axisPrimaryY", axisPrefix + "Y");
+		Build.Set(keys, "axisSecondaryX", axisPrefix + "X2");
+		Build.Set(keys, "axisSecondaryY", axisPrefix + "Y2");
+		Build.Set(keys, "axisTrigger", axisPrefix + "Trigger");
+		return keys;
+	}
+
+	/// <summary>
+	/// The entities' managers: EntityManager caches the players in its Awake, so the player comes first.
+	/// </summary>
+	public static void CreateEntityManagers()
+	{
+		Build.Add<EntityManager>(Build.Object("EntityManager"), "entitySpawnerAppearingPrefab", Enemies.CreateSpawnerAppearingPrefab());
+		Build.Add<EnemyManager>(Build.Object("EnemyManager"), "enemyCreators", Enemies.CreatePrefabs());
+		Build.Add<EnemySpawnerPlannedXML>(Build.Object("EnemySpawnerPlannedXML"));
+	}
+
+	/// <summary>
+	/// Leaderboards and the data server's requests. The DES key must be exactly 8 ASCII characters; the salt splits
+	/// into 5 equal parts.
+	/// </summary>
+	public static void CreateServerManagers()
+	{
+		Build.Add<DataServerManager>(Build.Object("DataServerManager"),
+			"apiKey", "catcher-local-api",
+			"salt", "s4ltAs4ltBs4ltCs4ltDs4ltE",
+			"securityKey", "k3yDES08",
+			"useAdvancedSecurity", false);
+		Build.Add<LeaderboardManager>(Build.Object("LeaderboardManager"));
+	}
+}
+
+/// <summary>
+/// Blank placeholders for the art the scenes would reference: fonts, materials and sounds with no content.
+/// </summary>
+public static class Placeholder
+{
+	public static Font Font(string name)
+	{
+		return new Font(name);
+	}
+
+	/// <summary>
+	/// A silent clip that still has a length, so players see it playing for that long.
+	/// </summary>
+	public static AudioClip Clip(string name, float seconds)
+	{
+		const int Frequency = 44100;
+		return AudioClip.Create(name, (int)(seconds * Frequency), 1, Frequency, false);
+	}
+}

@@ -1,0 +1,97 @@
+using System.Reflection;
+using System.Xml;
+using UnityEngine;
+
+/// <summary>
+/// The Menu scene's own parts: the enemy backdrop with its invisible player, MainMenuManager and every menu it switches
+/// between. Each menu sits inactive on a GameObject named after its class (GameSettings.MenuAfterGame names them) and
+/// wakes when MainMenuManager first shows it.
+/// </summary>
+public static class SceneMenu
+{
+	/// <summary>
+	/// Its Awake spawns the player that GuiManager and EntityManager cache in theirs, so it comes before them.
+	/// </summary>
+	public static EnemyBackdrop CreateBackdrop()
+	{
+		GameObject backdrop = Build.Object("EnemyBackdrop");
+		GameObject overlay = GuiObjects.Child("Overlay", backdrop.transform, new Vector3(0, 0, -8));
+		Build.Polygon(overlay, GuiObjects.Rectangle(-40, -20, 40, 20), Color.clear, new Color(0, 0, 0, 0.6f), PointType.Ignore, true);
+		overlay.GetComponent<Renderer>().enabled = false;
+		return Build.Add<EnemyBackdrop>(backdrop,
+			"playerPrefab", PlayerObjects.CreatePrefab(),
+			"overlay", overlay.GetComponent<Renderer>());
+	}
+
+	public static MainMenuManager CreateMenus()
+	{
+		TextAsset campaign = Build.Data("Campaign.xml");
+		Menu menuMain = Menu<MenuMain>();
+		return Build.Add<MainMenuManager>(Build.Object("MainMenuManager"),
+			"menuMain", menuMain,
+			"menuLevelsChoose", Menu<MenuLevelsChoose>("levelFile", campaign, "titleColor", Color.white),
+			"menuShowcase", Menu<MenuShowcase>("entriesData", ShowcaseEntries(campaign), "titleColor", Color.white),
+			"menuTournamentSelection", Menu<MenuTournamentSelection>("levelFile", campaign, "levelName", "Campaign"),
+			"menuTournamentRoundStart", Menu<MenuTournamentRoundStart>(
+				"introductionLevelFile", campaign, "introductionUseEndIndex", true, "introductionEndIndex", 0),
+			"menuTournamentResults", Menu<MenuTournamentResults>(),
+			"menuBestiary", Menu<MenuBestiary>(
+				"cagePrefab", CreateCagePrefab(),
+				"bestiaryDataFile", Build.Data("Bestiary.xml"),
+				"ignoreEnemies", new EnemyCreator[0],
+				"cageAreaScreenCenterY", 0.5f,
+				"cageAreaScreenHeight", 0.66f,
+				"cageAreaWidthOffset", 0.05f,
+				"cageAreaOffset", new Vector2(0.04f, 0.08f)),
+			"menuCalibrateMouseSpeed", Menu<MenuCalibrateMouseSpeed>(),
+			"menuBoothModeConfig", Menu<MenuBoothModeConfig>(),
+			"menuBoothMode", Menu<MenuBoothMode>(),
+			"startingMenu", menuMain);
+	}
+
+	static T Menu<T>(params object[] fields) where T : Menu
+	{
+		GameObject menu = Build.Object(typeof(T).Name);
+		menu.SetActive(false);
+		return Build.Add<T>(menu, fields);
+	}
+
+	/// <summary>
+	/// Two entries over the campaign: its first sector with the introduction help, and the rest from the second sector.
+	/// </summary>
+	static System.Array ShowcaseEntries(TextAsset campaign)
+	{
+		XmlDocument document = new XmlDocument();
+		document.LoadXml(campaign.text);
+		int firstSectorLevels = document.DocumentElement.SelectNodes("sector")[0].SelectNodes("level").Count;
+		System.Type entry = typeof(MenuShowcase).GetNestedType("Entry", BindingFlags.NonPublic);
+		System.Array entries = System.Array.CreateInstance(entry, 2);
+		entries.SetValue(ShowcaseEntry(entry, "MenuShowcase.FirstSector", campaign, 0, firstSectorLevels - 1, true), 0);
+		entries.SetValue(ShowcaseEntry(entry, "MenuShowcase.SecondSector", campaign, firstSectorLevels, null, false), 1);
+		return entries;
+	}
+
+	static object ShowcaseEntry(System.Type entryType, string labelKey, TextAsset levelFile, int startIndex, int? endIndex, bool showIntroductionHelp)
+	{
+		object entry = System.Activator.CreateInstance(entryType, true);
+		Build.Set(entry, "visibility", System.Enum.Parse(entryType.GetField("visibility").FieldType, "AllBuilds"));
+		Build.Set(entry, "labelKey", labelKey);
+		Build.Set(entry, "levelFile", levelFile);
+		Build.Set(entry, "startIndex", startIndex);
+		Build.Set(entry, "useEndIndex", endIndex.HasValue);
+		Build.Set(entry, "endIndex", endIndex ?? 0);
+		Build.Set(entry, "showIntroductionHelp", showIntroductionHelp);
+		return entry;
+	}
+
+	/// <summary>
+	/// A cage: its frame is reshaped to the area it gets, its enemies live inside.
+	/// </summary>
+	static MenuBestiaryCage CreateCagePrefab()
+	{
+		GameObject cage = Build.Prefab("MenuBestiaryCage");
+		GameObject frame = GuiObjects.Child("Frame", cage.transform);
+		ShapePolygon shape = Build.Polygon(frame, GuiObjects.Rectangle(0, 0, 1, 1), Color.white, new Color(1, 1, 1, 0.05f), PointType.Ignore, true);
+		return Build.Add<MenuBestiaryCage>(cage, "shape", shape, "titleOffset", new Vector2(0, -0.005f));
+	}
+}

@@ -1,0 +1,235 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The Game scene: a level played from the menu's Play with the mouse, then the level loop's rules on a short
+/// campaign of the tests' own (scoring and combos, stars, level and sector end, life modes).
+/// </summary>
+public class LevelTests
+{
+	/// <summary>Two levels in the first sector, one in the second.</summary>
+	const string Campaign =
+		"<campaign>" +
+		"<sector title=\"One\" scoreId=\"100\">" +
+		"<level title=\"Alpha\" scoreId=\"1\" bestRatingScore=\"500\"><enemy id=\"Wanderer\" count=\"3\"/></level>" +
+		"<level title=\"Beta\" scoreId=\"2\" bestRatingScore=\"500\"><enemy id=\"Wanderer\"/></level>" +
+		"</sector>" +
+		"<sector title=\"Two\" scoreId=\"200\">" +
+		"<level title=\"Gamma\" scoreId=\"3\" bestRatingScore=\"500\"><enemy id=\"Wanderer\"/></level>" +
+		"</sector>" +
+		"</campaign>";
+
+	[Fact]
+	public void PlayFromTheMenuWinsTheFirstLevelWithTheNet()
+	{
+		using (GameRun run = new GameRun("Menu")) {
+			// Play; a windowed first start asks for the mouse speed first. Its cursor follows the locked mouse's
+			// movement, so the mouse is moved from a known point down onto [Continue].
+			run.Do("wait 0.5\nmouse 640 627\ndown 0\nup 0\nwait 0.5");
+			Assert.Contains("[Continue]", run.Screen);
+			run.Do("mouse 640 611\nwait 0.2\ndown 0\nup 0\nwait 0.5");
+			Assert.Equal("Game", Application.loadedLevelName);
+			LevelManager levelManager = LevelManager.Instance;
+			Assert.Contains(levelManager.CurrentLevelData.Title, run.Screen);
+
+			MousePlayer player = new MousePlayer(run, 640, 611);
+			run.Do("wait 3");
+			for (int round = 0; round < 40 && EntityManager.Instance.CatchableEntitiesCount > 0; round++) {
+				player.CatchNearestEnemy();
+			}
+			Assert.Equal(0, EntityManager.Instance.CatchableEntitiesCount);
+			run.Do("wait 0.5");
+			Assert.Contains("Level clear", run.Screen);
+			int score = EntityManager.Instance.Players[0].ScoreLevel;
+			Assert.True(score > 0);
+
+			run.Do("wait 3");
+			Assert.Equal(1, levelManager.CurrentLevelData.LevelIndex);
+			Assert.Contains(levelManager.CurrentLevelData.Title, run.Screen);
+			Assert.Contains("Sector Score: " + score, run.Screen);
+			Assert.Equal(levelManager.NewScoreEntriesLevel[0].Stars, PersistentPlayerData.Instance.GetStarCount(1));
+			Assert.Equal(0, PersistentPlayerData.Instance.NormalModeMaxLevel);
+		}
+	}
+
+	[Fact]
+	public void CatchesScoreWithTheComboBonusAndEarnStars()
+	{
+		using (GameRun run = StartGame(0)) {
+			List<ICatchableEntity> enemies = EntityManager.Instance.CatchableEntities.ToList();
+			int points = enemies[0].Points;
+			Catch(enemies[0]);
+			run.Do("frames 2");
+			Assert.Contains("Level Score: " + points, run.Screen);
+			// Within the combo time: a combo of 3 earns (3 - 1) x 15 % on top.
+			Catch(enemies[1], enemies[2]);
+			int comboPoints = Mathf.RoundToInt(2 * points * 1.3f);
+			run.Do("frames 2");
+			Assert.Contains("+" + comboPoints + " x1.3", run.Screen);
+			int expected = points + comboPoints;
+			Assert.Equal(expected, EntityManager.Instance.Players[0].ScoreLevel);
+
+			// No catchable left: the level ends with stars for the score out of bestRatingScore 500.
+			run.Do("wait 0.5");
+			Assert.Contains("Level clear", run.Screen);
+			int stars = expected * 5 / 500;
+			Assert.Equal(stars, LevelManager.Instance.NewScoreEntriesLevel[0].Stars);
+			Assert.Equal(stars, PersistentPlayerData.Instance.GetStarCount(1));
+
+			run.Do("wait 3");
+			Assert.Contains("Beta", run.Screen);
+			Assert.Equal(0, PersistentPlayerData.Instance.NormalModeMaxLevel);
+		}
+	}
+
+	[Fact]
+	public void TheSectorsLastLevelEndsTheGameAndNextSectorGoesOn()
+	{
+		using (GameRun run = StartGame(1)) {
+			Catch(EntityManager.Instance.CatchableEntities.ToArray());
+			run.Do("wait 4");
+			Assert.True(LevelManager.Instance.FinishedSector);
+			Assert.Contains("Sector Clear", run.Screen);
+			Assert.Contains("[Restart Sector]", run.Screen);
+			Assert.Contains("[Back to Menu]", run.Screen);
+			Assert.Equal(1, PersistentPlayerData.Instance.NormalModeMaxLevel);
+
+			run.Do("click \"[Next Sector]\"\nwait 0.5");
+			Assert.Equal(2, LevelManager.Instance.CurrentLevelData.LevelIndex);
+			Assert.Contains("Gamma", run.Screen);
+		}
+	}
+
+	[Fact]
+	public void WithLimitedLivesADeathRestartsTheLevelUntilNoExtraLifeIsLeft()
+	{
+		using (GameRun run = StartGame(0)) {
+			Player player = EntityManager.Instance.Players[0];
+			Catch(EntityManager.Instance.CatchableEntities.First());
+			for (int extraLives = 1; extraLives >= 0; extraLives--) {
+				player.HealthPercent = 0;
+				run.Do("wait 0.5");
+				Assert.Equal(extraLives, player.LifesLeft);
+				Assert.Equal(1, player.HealthPercent);
+				Assert.Equal(0, player.ScoreLevel);
+				Assert.Equal(3, EntityManager.Instance.CatchableEntitiesCount);
+				Assert.Contains("Extra Lives: " + extraLives, run.Screen);
+				run.Do("wait 3");
+			}
+			player.HealthPercent = 0;
+			run.Do("wait 2.5");
+			Assert.True(GameManager.Instance.GameEnded);
+			Assert.Contains("Game Over", run.Screen);
+		}
+	}
+
+	[Fact]
+	public void WithUnlimitedLivesWithMalusADeathCostsPoints()
+	{
+		using (GameRun run = StartGame(0, GameSettings.LifeMode.UnlimitedLivesWithMalus)) {
+			Player player = EntityManager.Instance.Players[0];
+			player.HealthPercent = 0;
+			run.Do("wait 0.5");
+			Assert.Equal(-100, player.ScoreLevel);
+			Assert.Contains("Level Score: -100", run.Screen);
+			Assert.DoesNotContain("Extra Lives", run.Screen);
+		}
+	}
+
+	/// <summary>
+	/// The Game scene on the tests' campaign, as the levels menu starts it, once the level's intro is over.
+	/// </summary>
+	static GameRun StartGame(int levelIndex, GameSettings.LifeMode? lifeMode = null)
+	{
+		GameRun run = new GameRun("Menu");
+		if (lifeMode.HasValue) {
+			Build.Set(GameSettings.Instance, "playerLifeMode", lifeMode.Value);
+		}
+		GameSettings.Instance.InitializeNormalLevel("Test", Campaign, levelIndex);
+		Application.LoadLevel("Game");
+		run.Do("wait 3.5");
+		Assert.True(GameManager.Instance.GameRunning);
+		return run;
+	}
+
+	/// <summary>
+	/// What the player's net reports when it closes around entities.
+	/// </summary>
+	static void Catch(params ICatchableEntity[] entities)
+	{
+		Player player = EntityManager.Instance.Players[0];
+		FieldInfo caught = typeof(PlayerNet).GetField("EventEntitiesCaught", BindingFlags.Instance | BindingFlags.NonPublic);
+		((PlayerNet.EntitiesCaughtDelegate)caught.GetValue(player.Net))(player, entities.ToList());
+	}
+
+	/// <summary>
+	/// Steers the net with the mouse as a player watching the screen would. The cursor is locked in the game: it moves
+	/// by the mouse's movement times the mouse speed setting (the "Mouse X/Y" axes give a tenth of the pixels).
+	/// </summary>
+	sealed class MousePlayer
+	{
+		readonly GameRun run;
+		readonly Player player = EntityManager.Instance.Players[0];
+		float mouseX;
+		float mouseY;
+
+		public MousePlayer(GameRun run, float mouseX, float mouseY)
+		{
+			this.run = run;
+			this.mouseX = mouseX;
+			this.mouseY = mouseY;
+		}
+
+		/// <summary>
+		/// Comes at the nearest enemy from its left with a closed net, opens the net (left button), sweeps it over the
+		/// enemy and closes it (right button).
+		/// </summary>
+		public void CatchNearestEnemy()
+		{
+			ICatchableEntity enemy = EntityManager.Instance.CatchableEntities
+				.OrderBy(e => Vector2.Distance(e.transform.position, player.transform.position)).First();
+			for (int frame = 0; frame < 300 && Vector2.Distance(player.transform.position, Beside(enemy, -6)) > 1; frame++) {
+				Aim(Beside(enemy, -6));
+			}
+			run.Do("hold Mouse0");
+			for (int frame = 0; frame < 120 && player.TargetShipDistance < 9; frame++) {
+				Aim(Beside(enemy, -6));
+			}
+			run.Do("release Mouse0");
+			for (int frame = 0; frame < 200 && IsAlive(enemy) && player.transform.position.x < enemy.transform.position.x + 3; frame++) {
+				Aim(Beside(enemy, 5));
+			}
+			run.Do("hold Mouse1");
+			for (int frame = 0; frame < 120 && player.TargetShipDistance > player.MinShipDistance + 0.01f; frame++) {
+				run.Do("frames 1");
+			}
+			run.Do("release Mouse1\nframes 5");
+		}
+
+		static Vector2 Beside(ICatchableEntity enemy, float x)
+		{
+			return (Vector2)enemy.transform.position + new Vector2(x, 0);
+		}
+
+		static bool IsAlive(ICatchableEntity enemy)
+		{
+			return (enemy as Object) != null;
+		}
+
+		/// <summary>
+		/// Moves the mouse so that the cursor lands on the target, for one frame.
+		/// </summary>
+		void Aim(Vector2 target)
+		{
+			Vector2 cursor = GuiManager.Instance.MousePositionIngameWorld ?? (Vector2)player.transform.position;
+			float worldPerPixel = 0.1f * Settings.Instance.MouseSensitivityWhenLocked;
+			mouseX += (target.x - cursor.x) / worldPerPixel;
+			mouseY += (target.y - cursor.y) / worldPerPixel;
+			run.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", mouseX, mouseY));
+		}
+	}
+}
