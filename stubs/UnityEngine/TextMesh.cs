@@ -19,7 +19,8 @@ namespace UnityEngine
 		public TextAnchor anchor { get; set; }
 		public TextAlignment alignment { get; set; }
 
-		// Each frame: every active TextMesh with an enabled renderer, at its screen position from Camera.main.
+		// Each frame: every active TextMesh with an enabled renderer that is not faded out (text or material colour alpha
+		// above 0), at its screen position from Camera.main.
 		internal static void DrawAll()
 		{
 			Camera camera = Camera.main;
@@ -29,7 +30,7 @@ namespace UnityEngine
 			foreach (Component component in PlayerLoop.components) {
 				if (component is TextMesh textMesh && !textMesh.destroyed && textMesh.gameObject.activeInHierarchy) {
 					Renderer renderer = textMesh.renderer;
-					if (renderer != null && renderer.enabled) {
+					if (renderer != null && renderer.enabled && textMesh.color.a > 0 && (renderer.sharedMaterial == null || renderer.sharedMaterial.color.a > 0)) {
 						GUI.DrawAtScreenPoint(textMesh.text, camera.WorldToScreenPoint(textMesh.transform.position));
 					}
 				}
