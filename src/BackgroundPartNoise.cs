@@ -97,9 +97,9 @@ public class BackgroundPartNoise : MonoBehaviour
 
         if (noiseGradientColorMode == ColorMode.OverwriteColorValues)
         {
-            // In play mode the gradient is baked with the next base colour, to match the swapped
+            // With swapping the gradient is baked with the next base colour, to match the swapped
             // texture that will be shown later.
-            Color currentBaseColor = Application.isPlaying ? nextBaseColor : baseColor;
+            Color currentBaseColor = NeedsNextBaseColor ? nextBaseColor : baseColor;
             currentBaseColor = Color.Lerp(currentBaseColor, Color.black, overwriteBlackness);
 
             for (int i = 0; i < noiseColorKeys.Length; ++i)
