@@ -65,8 +65,8 @@ using UnityEngine;
       ShowTextLocalized("MenuGameOverTournament.Title", new Vector2(Screen.width / 2f, titlePositionY * screenManager.UIScaling),
         UnityHelper.AnchorUpperCenter, textColor, TextAlignment.Left);
 
-      // LevelIndex is zero-based, so index 2 counts as 3 completed levels.
-      var completedLevelCount = levelManager.CurrentLevelData.LevelIndex + 1;
+      // LevelIndex is zero-based; the current level counts as completed only when the game was finished.
+      var completedLevelCount = levelManager.CurrentLevelData.LevelIndex + (EndingReason == GameOverReason.Finished ? 1 : 0);
       var levelCount = levelManager.LevelCount;
 
       UnityHelper.SetFont(visualSettings.FontDefault, fontSizeMessage);

@@ -320,9 +320,8 @@ public class MenuLevelsChoose : Menu
 			// titles exist only up to the last reachable sector.
 			if ((levelCounter > maxLevelIndex) || showOnlyDemoVersionReached)
 			{
-				// scoreTargetIndex holds a score id, not a sector index, so this compares the
-				// score id with the sector index as they stand.
-				if (scoreTargetIndex > sectorIndex)
+				// A selected sector past the last reachable one falls back to that one.
+				if (currentSectorIndex > sectorIndex)
 				{
 					SwitchSector(sectorIndex);
 				}

@@ -149,6 +149,8 @@ public class MenuTournamentResults : Menu
         // Rounds up so a partial last page still counts: 23 entries at 10 per page give 3 pages;
         // zero entries give 0 pages.
         pageCount = Mathf.CeilToInt(count/(float) entriesPerPage);
+        // Each opening starts on the first page, whichever tournament was shown before.
+        pageIndex = 0;
         // Runs after pageCount is set, so the next button reflects this tournament's size.
         RefreshButtonVisibility();
 

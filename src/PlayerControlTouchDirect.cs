@@ -113,7 +113,8 @@ public class PlayerControlTouchDirect : PlayerControlBase {
 		for (int i = 0; i < player.PlayerShips.Length; i++) {
 			Transform tr = player.PlayerShips[i].transform;
 			Vector2 targetPosition = targetPositions[i];
-			tr.position = Vector3.MoveTowards(tr.position, targetPosition, shipMaxDistanceDelta);
+			// The target keeps the player's z offset, as PlayerShip.MoveTo does.
+			tr.position = Vector3.MoveTowards(tr.position, (Vector3)targetPosition + player.Offset, shipMaxDistanceDelta);
 		}
 
 		// This object stays at the ships' midpoint.

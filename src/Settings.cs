@@ -90,8 +90,8 @@ public class Settings : PersistentSingletonMonoBehaviour<Settings>
 			if (Input.GetKeyDown(KeyCode.S))
 			{
 				// This flips between 1 and 0 only when the value is 0 or 1. For example, 0.3
-				// becomes 0.7 and then shows as "Off".
-				_screenShakeIntensity = 1.0f - _screenShakeIntensity;
+				// becomes 0.7 and then shows as "Off". The setter saves it, as the other hotkeys do.
+				ScreenShakeIntensity = 1.0f - ScreenShakeIntensity;
 				SetInfoMessage("Screen Shake: " + (_screenShakeIntensity == 1.0f ? "On" : "Off"));
 			}
 			if (Input.GetKeyDown(KeyCode.F))
@@ -135,12 +135,13 @@ public class Settings : PersistentSingletonMonoBehaviour<Settings>
 			if (Input.GetKeyDown(KeyCode.Plus) || Input.GetKeyDown(KeyCode.KeypadPlus))
 			{
 				MouseSensitivityWhenLocked++;
-				SetInfoMessage("Mouse Speed: " + MouseSensitivityWhenLocked + "\n(Only when not in Fullscreen)");
+				// The mouse speed menu shows the speed itself and turns the message off.
+				if (ShowMouseSpeedChangedInfoMessage) { SetInfoMessage("Mouse Speed: " + MouseSensitivityWhenLocked + "\n(Only when not in Fullscreen)"); }
 			}
 			if (Input.GetKeyDown(KeyCode.KeypadMinus) || Input.GetKeyDown(KeyCode.Minus))
 			{
 				MouseSensitivityWhenLocked--;
-				SetInfoMessage("Mouse Speed: " + MouseSensitivityWhenLocked + "\n(Only when not in Fullscreen)");
+				if (ShowMouseSpeedChangedInfoMessage) { SetInfoMessage("Mouse Speed: " + MouseSensitivityWhenLocked + "\n(Only when not in Fullscreen)"); }
 			}
 		}
 

@@ -9,19 +9,12 @@ public abstract class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBe
 	private static T instance;
 
 	/// <summary>
-	/// Logs an error and gives null when the scene has no instance.
+	/// Null when the scene has none: callers such as TournamentManager and WidgetSwitchBackToBoothMode
+	/// check for a manager that only one of the scenes holds.
 	/// </summary>
 	public static T Instance
 	{
-		get
-		{
-			T result = InstanceOptional;
-			if (result == null)
-			{
-				Debug.LogError("No " + typeof(T).Name + " in the scene.");
-			}
-			return result;
-		}
+		get { return InstanceOptional; }
 	}
 
 	/// <summary>

@@ -40,20 +40,27 @@ public static class PlayerObjects
 			"helpingTurnDistanceCirclePrefab", turnDistanceCircle,
 			"helpingLinesPrefab", helpingLines,
 			"helpingPlayerShipTargetShadowPrefab", targetShadow);
-		Build.Add<PlayerControlController>(playerObject);
-		// Each pair activates on the same input (a gamepad's stick, any touch), so one of each is not useable: else
-		// they would take over from each other every frame.
+		// Each pair activates on the same input (pad 1's stick or trigger, any touch), so only one of each is useable:
+		// else they would take over from each other every frame. The setting GAME_CONTROLS names the ones offered in
+		// place of the first of their pair: "ControllerMouse" (the stick moves a cursor the ships follow) and
+		// "TouchDirect" (a finger on each ship), e.g. GAME_CONTROLS=ControllerMouse,TouchDirect.
+		string controls = System.Environment.GetEnvironmentVariable("GAME_CONTROLS") ?? "";
+		bool controllerMouse = controls.Contains("ControllerMouse");
+		bool touchDirect = controls.Contains("TouchDirect");
+		Build.Add<PlayerControlController>(playerObject, "useable", !controllerMouse);
 		Build.Add<PlayerControlControllerMouse>(playerObject,
-			"useable", false,
+			"useable", controllerMouse,
+			"gamepadSpeed", 20f,
 			"helpingTurnDistanceCirclePrefab", turnDistanceCircle,
 			"helpingLinesPrefab", helpingLines,
 			"helpingPlayerShipTargetShadowPrefab", targetShadow);
 		Build.Add<PlayerControlTouchMouse>(playerObject,
+			"useable", !touchDirect,
 			"helpingTurnDistanceCirclePrefab", turnDistanceCircle,
 			"helpingLinesPrefab", helpingLines,
 			"helpingPlayerShipTargetShadowPrefab", targetShadow,
 			"shipDistanceChangeRegionPrefab", HelperLines("ShipDistanceChangeRegion", 4));
-		Build.Add<PlayerControlTouchDirect>(playerObject, "useable", false, "helpingLinesPrefab", HelperLines("HelpingLinesTouchDirect", 4));
+		Build.Add<PlayerControlTouchDirect>(playerObject, "useable", touchDirect, "helpingLinesPrefab", HelperLines("HelpingLinesTouchDirect", 4));
 		Build.Add<PlayerControlBackdropMouse>(playerObject);
 		Build.Add<PlayerControlBackdropTouch>(playerObject);
 		Build.Set(player, "defaultController", mouse);

@@ -65,6 +65,8 @@ public static class SceneCommon
 		CreateGamepadInput();
 		Build.Add<CollisionManager>(Build.Object("CollisionManager"), "maxStepSize", 0.25f);
 		Build.Add<PoolManager>(Build.Object("PoolManager"));
+		// The frame rate overlay (Shift+F5), bottom left, clear of the HUD and the menus' buttons.
+		Build.Add<DebugManager>(Build.Object("DebugManager"), "infoDisplayPosition", new Vector2(0.01f, 0.86f), "infoFontSize", 0.03f);
 	}
 
 	/// <summary>
@@ -82,8 +84,10 @@ public static class SceneCommon
 	}
 
 	/// <summary>
-	/// Gamepads read from the keyboard and from named input axes ("Pad1 X", "Pad1 Y", "Pad1 Trigger"; the `axis`
-	/// command sets them). Without a gamepad the keys stand for the buttons.
+	/// Gamepads read from two sources at once, mixed: the keyboard with named input axes ("Pad1 X", "Pad1 Y",
+	/// "Pad1 Trigger"; the `axis` command sets them; without a gamepad the keys stand for the buttons), and Unity's
+	/// joysticks ("joystick 1 button 0" A, 1 B, 2 X, 3 Y, 4 and 5 the shoulders, 6 Back, 7 Start; axes "axis1_0" x,
+	/// "axis1_1" y (down is positive), "axis1_2" trigger, "axis1_3"/"axis1_4" the second stick).
 	/// </summary>
 	static void CreateGamepadInput()
 	{
@@ -93,9 +97,14 @@ public static class SceneCommon
 		for (int pad = 1; pad <= 2; pad++) {
 			gamepads.SetValue(KeyboardAssignment(assignment, "Pad" + pad + " "), pad - 1);
 		}
-		GamepadInputKeyboard gamepadInput = Build.Add<GamepadInputKeyboard>(gamepadObject,
+		GamepadInputKeyboard keyboard = Build.Add<GamepadInputKeyboard>(gamepadObject,
 			"keyboardAssignmentNoSpecificGamepad", KeyboardAssignment(assignment, "Pad1 "),
 			"keyboardAssignmentGamepads", gamepads);
+		GamepadInputUnityDefault joysticks = Build.Add<GamepadInputUnityDefault>(gamepadObject,
+			"buttonA", 0, "buttonB", 1, "buttonX", 2, "buttonY", 3, "buttonLeftBack", 4, "buttonRightBack", 5, "buttonBack", 6, "buttonStart", 7,
+			"axisPrimaryX", 0, "axisPrimaryY", 1, "axisTrigger", 2, "axisSecondaryX", 3, "axisSecondaryY", 4);
+		GamepadInputMixer gamepadInput = Build.Add<GamepadInputMixer>(gamepadObject);
+		gamepadInput.Initialize(keyboard, joysticks);
 		Build.Add<ChooseGamepadInput>(gamepadObject, "gamepadInput", gamepadInput);
 	}
 

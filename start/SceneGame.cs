@@ -42,15 +42,22 @@ public static class SceneGame
 			"menuPause", Menu<MenuPause>(),
 			"menuQuitConfirmation", Menu<MenuQuitConfirmation>(),
 			"menuShowcaseOver", Menu<MenuShowcaseOver>(),
-			"menuSectorOver", Menu<MenuSectorOver>(),
-			"menuGameOverTournament", Menu<MenuGameOverTournament>());
+			// Top down: title, sector title, message, the level rows (up to 5), then on the right the name field, the
+			// submit button, the status line and the cancel button, clear of the bottom buttons.
+			"menuSectorOver", Menu<MenuSectorOver>(
+				"fontSizeSectorTitle", 0.05f, "sectorTitlePositionY", 0.16f, "fontSizeMessage", 0.04f, "messagePositionY", 0.27f,
+				"levelScoresPositionY", 0.34f, "levelScoresPositionOffsetX", -0.05f, "nameTextFieldPositionOffsetX", 0.07f, "nameTextFieldPositionY", 0.64f,
+				"submissionSubmitButtonY", 0.705f, "fontSizeSubmissionStatus", 0.025f, "submissionStatusY", 0.765f,
+				"submissionCancelButtonY", 0.84f, "fontSizeNextSectorButton", 0.06f),
+			// Its message's longest line fits the screen's width.
+			"menuGameOverTournament", Menu<MenuGameOverTournament>("fontSizeMessage", 0.04f));
 	}
 
-	static T Menu<T>() where T : Menu
+	static T Menu<T>(params object[] fields) where T : Menu
 	{
 		GameObject menu = Build.Object(typeof(T).Name);
 		menu.SetActive(false);
-		return Build.Add<T>(menu);
+		return Build.Add<T>(menu, fields);
 	}
 
 	/// <summary>

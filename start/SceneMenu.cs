@@ -16,8 +16,9 @@ public static class SceneMenu
 	{
 		GameObject backdrop = Build.Object("EnemyBackdrop");
 		GameObject overlay = GuiObjects.Child("Overlay", backdrop.transform, new Vector3(0, 0, -8));
+		// Dims the backdrop behind the menus' buttons: booth mode hides it in its attract loop and shows it again with
+		// its buttons and when it leaves for the main menu.
 		Build.Polygon(overlay, GuiObjects.Rectangle(-40, -20, 40, 20), Color.clear, new Color(0, 0, 0, 0.6f), PointType.Ignore, true);
-		overlay.GetComponent<Renderer>().enabled = false;
 		return Build.Add<EnemyBackdrop>(backdrop,
 			"playerPrefab", PlayerObjects.CreatePrefab(),
 			"overlay", overlay.GetComponent<Renderer>());
@@ -26,15 +27,25 @@ public static class SceneMenu
 	public static MainMenuManager CreateMenus()
 	{
 		TextAsset campaign = Build.Data("Campaign.xml");
-		Menu menuMain = Menu<MenuMain>();
+		// The update button sits between the menu's buttons and the mouse speed button (centred as they are), and the
+		// feedback status above the feedback buttons, clear of them.
+		Menu menuMain = Menu<MenuMain>("updateButtonOffsetYFromBottom", 0.28f, "feedbackStatusY", 0.755f);
 		return Build.Add<MainMenuManager>(Build.Object("MainMenuManager"),
 			"menuMain", menuMain,
-			"menuLevelsChoose", Menu<MenuLevelsChoose>("levelFile", campaign, "titleColor", Color.white),
+			// The leaderboard goes under the sector list (room for all 7 sectors), the name field top right.
+			"menuLevelsChoose", Menu<MenuLevelsChoose>("levelFile", campaign, "titleColor", Color.white,
+				"scoresTitleY", 0.58f, "scoresSubtitleOffsetY", 0.05f, "scoreEntriesStartOffsetY", 0.025f,
+				"scoresPlayerPlacementOffsetY", 0.21f,
+				"nameTextFieldPositionOffsetX", 0.2f, "nameTextFieldWidth", 0.4f, "nameTextFieldPositionY", 0.08f),
 			"menuShowcase", Menu<MenuShowcase>("entriesData", ShowcaseEntries(campaign), "titleColor", Color.white),
 			"menuTournamentSelection", Menu<MenuTournamentSelection>("levelFile", campaign, "levelName", "Campaign"),
+			// A one-line name field, the rules between it and [Start]; a page of ten results between the tournament's
+			// title and the page buttons.
 			"menuTournamentRoundStart", Menu<MenuTournamentRoundStart>(
-				"introductionLevelFile", campaign, "introductionUseEndIndex", true, "introductionEndIndex", 0),
-			"menuTournamentResults", Menu<MenuTournamentResults>(),
+				"introductionLevelFile", campaign, "introductionUseEndIndex", true, "introductionEndIndex", 0,
+				"textFieldHeight", 0.07f, "rulesPositionY", 0.49f),
+			"menuTournamentResults", Menu<MenuTournamentResults>(
+				"namePosition", 0.16f, "fontSizeTextPart", 0.045f, "scoreStartY", 0.25f, "scoreOffsetY", 0.055f),
 			"menuBestiary", Menu<MenuBestiary>(
 				"cagePrefab", CreateCagePrefab(),
 				"bestiaryDataFile", Build.Data("Bestiary.xml"),

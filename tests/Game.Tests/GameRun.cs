@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -41,5 +43,58 @@ public sealed class GameRun : IDisposable
 	{
 		Engine.Reset();
 		File.Delete(prefsFile);
+	}
+
+	/// <summary>
+	/// The program started again on the same PlayerPrefs file: a fresh engine, the scene loaded anew.
+	/// </summary>
+	public GameRun Restart(string scene = "Menu")
+	{
+		Environment.SetEnvironmentVariable("GAME_PREFS", prefsFile);
+		Engine.Reset();
+		UnityEngine.Random.seed = 1;
+		Scenes.Register();
+		Engine.LoadScene(scene);
+		return this;
+	}
+
+	/// <summary>
+	/// What the player's net reports when it closes around entities.
+	/// </summary>
+	public static void Catch(params ICatchableEntity[] entities)
+	{
+		Player player = EntityManager.Instance.Players[0];
+		FieldInfo caught = typeof(PlayerNet).GetField("EventEntitiesCaught", BindingFlags.Instance | BindingFlags.NonPublic);
+		((PlayerNet.EntitiesCaughtDelegate)caught.GetValue(player.Net))(player, entities.ToList());
+	}
+
+	/// <summary>
+	/// The Game scene on a campaign (level XML) from a level, as the levels menu starts it, once the level's intro is over.
+	/// </summary>
+	public GameRun StartGame(string campaign, int levelIndex)
+	{
+		GameSettings.Instance.InitializeNormalLevel("Test", campaign, levelIndex);
+		Application.LoadLevel("Game");
+		Do("wait 3.5");
+		Assert.True(GameManager.Instance.GameRunning);
+		return this;
+	}
+
+	/// <summary>
+	/// The GUI rect (origin top-left, as the screen prints it) of the first text drawn in the last frame that contains TEXT.
+	/// </summary>
+	public Rect TextRect(string text)
+	{
+		string line = Screen.Split('\n').First(l => l.StartsWith("[") && l.Contains(text));
+		int[] rect = line.Substring(1, line.IndexOf(']') - 1).Split(' ').Select(int.Parse).ToArray();
+		return new Rect(rect[0], rect[1], rect[2], rect[3]);
+	}
+
+	/// <summary>
+	/// Moves the mouse to a point in GUI coordinates (origin top-left; the mouse's origin is bottom-left).
+	/// </summary>
+	public GameRun MouseAt(Vector2 gui)
+	{
+		return Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", gui.x, UnityEngine.Screen.height - gui.y));
 	}
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -62,11 +61,11 @@ public class LevelTests
 		using (GameRun run = StartGame(0)) {
 			List<ICatchableEntity> enemies = EntityManager.Instance.CatchableEntities.ToList();
 			int points = enemies[0].Points;
-			Catch(enemies[0]);
+			GameRun.Catch(enemies[0]);
 			run.Do("frames 2");
 			Assert.Contains("Level Score: " + points, run.Screen);
 			// Within the combo time: a combo of 3 earns (3 - 1) x 15 % on top.
-			Catch(enemies[1], enemies[2]);
+			GameRun.Catch(enemies[1], enemies[2]);
 			int comboPoints = Mathf.RoundToInt(2 * points * 1.3f);
 			run.Do("frames 2");
 			Assert.Contains("+" + comboPoints + " x1.3", run.Screen);
@@ -90,7 +89,7 @@ public class LevelTests
 	public void TheSectorsLastLevelEndsTheGameAndNextSectorGoesOn()
 	{
 		using (GameRun run = StartGame(1)) {
-			Catch(EntityManager.Instance.CatchableEntities.ToArray());
+			GameRun.Catch(EntityManager.Instance.CatchableEntities.ToArray());
 			run.Do("wait 4");
 			Assert.True(LevelManager.Instance.FinishedSector);
 			Assert.Contains("Sector Clear", run.Screen);
@@ -109,7 +108,7 @@ public class LevelTests
 	{
 		using (GameRun run = StartGame(0)) {
 			Player player = EntityManager.Instance.Players[0];
-			Catch(EntityManager.Instance.CatchableEntities.First());
+			GameRun.Catch(EntityManager.Instance.CatchableEntities.First());
 			for (int extraLives = 1; extraLives >= 0; extraLives--) {
 				player.HealthPercent = 0;
 				run.Do("wait 0.5");
@@ -154,16 +153,6 @@ public class LevelTests
 		run.Do("wait 3.5");
 		Assert.True(GameManager.Instance.GameRunning);
 		return run;
-	}
-
-	/// <summary>
-	/// What the player's net reports when it closes around entities.
-	/// </summary>
-	static void Catch(params ICatchableEntity[] entities)
-	{
-		Player player = EntityManager.Instance.Players[0];
-		FieldInfo caught = typeof(PlayerNet).GetField("EventEntitiesCaught", BindingFlags.Instance | BindingFlags.NonPublic);
-		((PlayerNet.EntitiesCaughtDelegate)caught.GetValue(player.Net))(player, entities.ToList());
 	}
 
 	/// <summary>
