@@ -52,12 +52,13 @@ public abstract class BehaviourProtectionByRemainingEnemyBase : BehaviourBase
 	{
 		int num = CalculateEnemyDelta();
 		ProtectedFromCatchCounter = num;
-		if (protectionCircle == null)
+		// No ring for a count that is already 0: without a marker to remove it would never vanish.
+		if (protectionCircle == null && num > 0)
 		{
 			protectionCircle = UnityHelper.InstantiateGameObject<ProtectionCircle>(SingletonMonoBehaviour<VisualSettings>.Instance.ProtectionCirclePrefab);
 			protectionCircle.Initialize(base.transform, protectionCircleRadius, num);
 		}
-		else
+		else if (protectionCircle != null)
 		{
 			protectionCircle.SetMarkerCount(num, removedEntity);
 		}

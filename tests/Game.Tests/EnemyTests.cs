@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The enemy kinds in the Game scene: a level of several kinds played to its end with the net, every kind in the
+/// campaign, the bestiary and a level, then the rules that break quietly (protection, splitting, replication).
+/// </summary>
+public class EnemyTests
+{
+	[Fact]
+	public void ALevelOfSeveralKindsPlaysToItsEndWithTheNet()
+	{
+		using (GameRun run = StartLevel("<enemy id=\"Wanderer\"/><enemy id=\"Drifter\"/><enemy id=\"Spinner\"/><enemy id=\"ZigZagger\"/><enemy id=\"Replicator\"/>")) {
+			for (int round = 0; round < 80 && EntityManager.Instance.CatchableEntitiesCount > 0; round++) {
+				TryToCatch(run, EntityManager.Instance.CatchableEntities.OfType<Enemy>().OrderBy(e => Vector2.Distance(e.transform.position, EntityManager.Instance.Players[0].transform.position)).First());
+			}
+			run.Do("wait 4");
+			Assert.Contains("Sector Clear", run.Screen);
+			Assert.True(LevelManager.Instance.NewScoreEntrySector.Score > 0);
+		}
+	}
+
+	[Fact]
+	public void EveryKindIsInTheCampaignAndTheBestiaryAndRunsInALevel()
+	{
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			using (GameRun run = StartLevel(null)) {
+				string[] kinds = EnemyManager.Instance.AllEnemyCreators.Select(kind => kind.name).ToArray();
+				foreach (string file in new[] { "Campaign.xml", "Bestiary.xml" }) {
+					XDocument data = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "Data", file));
+					Assert.Empty(kinds.Except(data.Descendants("enemy").Select(enemy => (string)enemy.Attribute("id"))));
+				}
+				Assert.True(EntityManager.Instance.CatchableEntitiesCount >= kinds.Length);
+				run.Do("wait 15");
+			}
+		} finally {
+			Console.SetOut(console);
+		}
+		Assert.DoesNotContain("Exception", log.ToString());
+	}
+
+	[Fact]
+	public void AProtectedEnemyIsCaughtOnlyOnceTheOthersAreGone()
+	{
+		using (GameRun run = StartLevel("<enemy id=\"Drifter\" count=\"2\"/>" +
+			"<enemy id=\"Wanderer\"><protectionByCount remainingEnemiesAllowed=\"2\"/></enemy>" +
+			"<enemy id=\"ZigZagger\"><protectionById remainingEnemiesAllowed=\"ZigZagger, Wanderer\"/></enemy>")) {
+			Enemy wanderer = Find("Wanderer")[0];
+			Enemy zigZagger = Find("ZigZagger")[0];
+			Assert.True(wanderer.ProtectedFromCatch && zigZagger.ProtectedFromCatch);
+			Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<ProtectionCircleMarker>().Length);
+			Assert.False(wanderer.CanCurrentlyBeCaught || zigZagger.CanCurrentlyBeCaught);
+			Find("Drifter")[0].Caught();
+			run.Do("frames 2");
+			Assert.True(wanderer.ProtectedFromCatch && zigZagger.ProtectedFromCatch);
+			Find("Drifter")[0].Caught();
+			run.Do("frames 2");
+			Assert.False(wanderer.ProtectedFromCatch || zigZagger.ProtectedFromCatch);
+			run.Do("wait 2");
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<ProtectionCircle>());
+		}
+	}
+
+	[Fact]
+	public void AnAsteroidHitByAShipSplitsIntoGrowingPiecesThatShareItsPoints()
+	{
+		using (GameRun run = StartLevel("<enemy id=\"Asteroid\"/>")) {
+			Find("Asteroid")[0].transform.position = EntityManager.Instance.PlayerShips[0].transform.position;
+			run.Do("frames 3");
+			Enemy[] pieces = Find("Asteroid");
+			Assert.Equal(3, pieces.Length);
+			Assert.Equal(300, pieces.Sum(piece => piece.Points));
+			Assert.All(pieces, piece => Assert.False(piece.GetComponent<SpecializedAsteroid>().FullyGrown));
+			// Each grows to full size within its growth time (once grown, a ship may split it again).
+			bool[] grown = new bool[pieces.Length];
+			for (int frame = 0; frame < 220; frame++) {
+				run.Do("frames 1");
+				for (int i = 0; i < pieces.Length; i++) {
+					grown[i] |= pieces[i].GetComponent<SpecializedAsteroid>().FullyGrown;
+				}
+			}
+			Assert.All(grown, Assert.True);
+		}
+	}
+
+	[Fact]
+	public void ReplicationStopsAtItsLimits()
+	{
+		using (GameRun run = StartLevel("<enemy id=\"Multiplier\"/><enemy id=\"Replicator\"/>")) {
+			List<string> added = new List<string>();
+			EntityManager.Instance.EventCatchableEntityAdded += entity => added.Add(entity.transform.name);
+			run.Do("wait 25");
+			// At most three replicas, which fade once the replicator is gone.
+			Assert.Equal(3, added.Count(name => name.StartsWith("Replica(")));
+			Assert.NotEmpty(Find("Replica"));
+			Find("Replicator")[0].Caught();
+			run.Do("wait 2");
+			Assert.Empty(Find("Replica"));
+			run.Do("wait 10");
+			// Three generations of two copies each; the copies share the first one's points.
+			Assert.Equal(7, Find("Multiplier").Length);
+			Assert.Equal(400, Find("Multiplier").Sum(copy => copy.Points));
+		}
+	}
+
+	/// <summary>
+	/// The Game scene on a one-level sector of the given enemies (null: one of every kind), once the level's intro is
+	/// over. The screen is full so the cursor is not locked: the mouse points where it is.
+	/// </summary>
+	static GameRun StartLevel(string enemies)
+	{
+		GameRun run = new GameRun("Menu");
+		Engine.SetScreen(1280, 720, true);
+		enemies = enemies ?? string.Concat(EnemyManager.Instance.AllEnemyCreators.Select(kind => "<enemy id=\"" + kind.name + "\"/>"));
+		GameSettings.Instance.InitializeNormalLevel("Test", "<campaign><sector title=\"S\" scoreId=\"100\"><level title=\"L\" scoreId=\"1\" bestRatingScore=\"500\">" + enemies + "</level></sector></campaign>", 0);
+		Application.LoadLevel("Game");
+		run.Do("mouse 640 360\nwait 4");
+		Assert.True(GameManager.Instance.GameRunning);
+		return run;
+	}
+
+	static Enemy[] Find(string name)
+	{
+		return UnityEngine.Object.FindObjectsOfType<Enemy>().Where(enemy => enemy.name == name).ToArray();
+	}
+
+	/// <summary>
+	/// As a player would: opens the net on the screen's inner side of the enemy, sweeps it over the enemy and closes it.
+	/// </summary>
+	static void TryToCatch(GameRun run, Enemy enemy)
+	{
+		Player player = EntityManager.Instance.Players[0];
+		Vector2 from = Vector2.zero;
+		for (int frame = 0; frame < 300 && enemy != null; frame++) {
+			Vector2 position = enemy.transform.position;
+			Vector2 away = (Vector2)player.transform.position - position;
+			from = position + (away.sqrMagnitude < 1 ? Vector2.right : away.normalized) * 6;
+			if (Mathf.Abs(from.x) > 13 || Mathf.Abs(from.y) > 6.5f) {
+				from = position - position.normalized * 6;
+			}
+			Aim(run, from);
+			// The net is held open at about 6 (it closes by itself after it broke).
+			if (player.ActualShipDistance > 6.5f) {
+				run.Do("up 0");
+			} else if (player.ActualShipDistance < 5 && !Input.GetMouseButton(0)) {
+				run.Do("down 0");
+			}
+			if (Vector2.Distance(player.transform.position, from) < 2 && player.ActualShipDistance > 5) {
+				break;
+			}
+		}
+		run.Do("up 0");
+		// Sweeps on until the player is 2 past the enemy, so the net wraps around it.
+		for (int frame = 0; frame < 240 && enemy != null; frame++) {
+			Vector2 position = enemy.transform.position;
+			Vector2 direction = (position - from).normalized;
+			if (Vector2.Dot((Vector2)player.transform.position - position, direction) > 2) {
+				break;
+			}
+			Aim(run, position + direction * 4);
+		}
+		run.Do("down 1");
+		for (int frame = 0; frame < 120 && enemy != null && !player.ShipsClosed; frame++) {
+			run.Do("frames 1");
+		}
+		run.Do("up 1\nframes 2");
+	}
+
+	static void Aim(GameRun run, Vector2 world)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(world);
+		run.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0:0} {1:0}", Mathf.Clamp(screen.x, 0, 1279), Mathf.Clamp(screen.y, 0, 719)));
+	}
+}
