@@ -17,10 +17,15 @@ public static class Enemies
 	/// <summary>The explosion prefab the kinds being built share.</summary>
 	static Explosion explosion;
 
+	/// <summary>The tutorial's own kind (SpecialLevelTutorial.enemyPrefab), built with the others but not registered: no level,
+	/// cage or backdrop lists it.</summary>
+	public static Enemy Tutorial { get; private set; }
+
 	/// <summary>Every enemy kind as a prefab (for EnemyManager.enemyCreators), named by its id in the level and bestiary XML.</summary>
 	public static EnemyCreator[] CreatePrefabs()
 	{
 		explosion = ExplosionPrefab();
+		Tutorial = TutorialEnemy();
 		return new EnemyCreator[] {
 			Wanderer(), Drifter(), Spinner(), ZigZagger(),
 			Chaser(), Seeker(), Orbiter(), Satellite(),
@@ -452,6 +457,15 @@ public static class Enemies
 		Build.Circle(go, 0.6f, White);
 		Build.Add<CreatorSpawnProtection>(go, "spawnProtectionPrefab", bubble.GetComponent<SupportShrinkingGrowing>());
 		Wander(go, 1.5f);
+		return Done(go);
+	}
+
+	/// <summary>Stays where the tutorial puts it, for the player to go round with the net; touching it does no harm.</summary>
+	static Enemy TutorialEnemy()
+	{
+		GameObject go = Root("TutorialEnemy", 100);
+		Build.Set(go.GetComponent<ShapedIngameEntity>(), "damageToPlayerPerSecond", 0f);
+		Build.Circle(go, 0.8f, Green);
 		return Done(go);
 	}
 

@@ -63,7 +63,7 @@ public static class SceneGame
 	/// <summary>
 	/// The tutorial level's guide: its object is active so its Awake finds its parts, the component disabled until
 	/// LevelManager enables it for a special="Tutorial" level. Go to the left target, open the net, go round the enemy
-	/// in the middle to the right target, close the net. Its enemy (enemyPrefab) is left to the tutorial's own issue.
+	/// in the middle to the right target, close the net. Its enemy is a kind of its own that scores nothing.
 	/// </summary>
 	static SpecialLevelTutorial CreateTutorial()
 	{
@@ -72,13 +72,20 @@ public static class SceneGame
 		Transform targetLeft = GuiObjects.Child("TargetLeft", tutorial.transform, new Vector3(-10, 0, 0)).transform;
 		Transform targetRight = GuiObjects.Child("TargetRight", tutorial.transform, new Vector3(10, 0, 0)).transform;
 
-		TextMesh moveMouseHereText = GuiObjects.WorldText("MoveMouseHereText", targetLeft, new Vector3(0, 2.5f, 0), "Move the mouse here");
+		// On the target itself: a cursor put on the text brings the ships there.
+		TextMesh moveMouseHereText = GuiObjects.WorldText("MoveMouseHereText", targetLeft, Vector3.zero, "Move the mouse here");
 
 		SpecialLevelTutorial component = Build.Add<SpecialLevelTutorial>(tutorial,
-			"playerStartPosition", new Vector2(0, -6),
-			"enemyStartPosition", Vector2.zero,
-			"minDistanceFromTarget", 1.5f,
-			"minNetDistance", 6f,
+			"enemyPrefab", Enemies.Tutorial,
+			"setZeroPoints", true,
+			// Up where the cursor is after the menu's Play; the enemy is low enough that the way from there to the left
+			// target passes it by.
+			"playerStartPosition", new Vector2(0, 6),
+			"enemyStartPosition", new Vector2(0, -2),
+			// The ships stop 2 short of the cursor (PlayerControlMouse.noMovementRadius): a cursor on the target reaches it.
+			"minDistanceFromTarget", 3f,
+			// Wider than the ships' start distance (7): the net has to be opened.
+			"minNetDistance", 10f,
 			"moveMouseHereText", moveMouseHereText,
 			"targetLeft", targetLeft,
 			"targetRight", targetRight,

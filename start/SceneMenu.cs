@@ -38,7 +38,8 @@ public static class SceneMenu
 				"scoresPlayerPlacementOffsetY", 0.21f,
 				"nameTextFieldPositionOffsetX", 0.2f, "nameTextFieldWidth", 0.4f, "nameTextFieldPositionY", 0.08f),
 			"menuShowcase", Menu<MenuShowcase>("entriesData", ShowcaseEntries(campaign), "titleColor", Color.white),
-			"menuTournamentSelection", Menu<MenuTournamentSelection>("levelFile", campaign, "levelName", "Campaign"),
+			// A round is timed: it leaves the tutorial out, which the round start's [Introduction] plays (its level 0).
+			"menuTournamentSelection", Menu<MenuTournamentSelection>("levelFile", WithoutTutorial(campaign), "levelName", "Campaign"),
 			// A one-line name field, the rules between it and [Start]; a page of ten results between the tournament's
 			// title and the page buttons.
 			"menuTournamentRoundStart", Menu<MenuTournamentRoundStart>(
@@ -65,6 +66,22 @@ public static class SceneMenu
 		GameObject menu = Build.Object(typeof(T).Name);
 		menu.SetActive(false);
 		return Build.Add<T>(menu, fields);
+	}
+
+	/// <summary>
+	/// The campaign without its special (tutorial) levels, under the campaign's name.
+	/// </summary>
+	static TextAsset WithoutTutorial(TextAsset campaign)
+	{
+		XmlDocument document = new XmlDocument();
+		document.LoadXml(campaign.text);
+		XmlNode level;
+		while ((level = document.SelectSingleNode("//level[@special]")) != null) {
+			level.ParentNode.RemoveChild(level);
+		}
+		TextAsset levels = new TextAsset(document.OuterXml);
+		levels.name = campaign.name;
+		return levels;
 	}
 
 	/// <summary>

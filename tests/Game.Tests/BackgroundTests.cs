@@ -80,7 +80,8 @@ public class BackgroundTests
 	[Fact]
 	public void TheGameBackgroundBuildsItsMeshAndBuildsAnewWhenALevelEnds()
 	{
-		using (var run = new GameRun("Game")) {
+		// The campaign's first level of enemies: it opens with the tutorial (TutorialTests plays it).
+		using (var run = new GameRun("Menu").StartGame(Build.Data("Campaign.xml").text, 1)) {
 			Engine.SetScreen(1280, 720, true);
 			Mesh mesh = BackgroundMesh();
 			Assert.True(mesh.triangles.Length / 3 >= 1000, "triangles: " + mesh.triangles.Length / 3);

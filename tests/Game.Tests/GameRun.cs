@@ -97,4 +97,26 @@ public sealed class GameRun : IDisposable
 	{
 		return Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", gui.x, UnityEngine.Screen.height - gui.y));
 	}
+
+	/// <summary>
+	/// Moves the mouse so that the in-game cursor lands on a point in the world. The cursor is locked in the game: it
+	/// moves by the mouse's movement times the mouse speed setting (the "Mouse X/Y" axes give a tenth of the pixels).
+	/// </summary>
+	public GameRun CursorTo(Vector2 world)
+	{
+		Vector2 cursor = GuiManager.Instance.MousePositionIngameWorld ?? (Vector2)EntityManager.Instance.Players[0].transform.position;
+		Vector2 mouse = (Vector2)Input.mousePosition + (world - cursor) / (0.1f * Settings.Instance.MouseSensitivityWhenLocked);
+		return Do(string.Format(System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}", mouse.x, mouse.y));
+	}
+
+	/// <summary>
+	/// Where the first text drawn in the world in the last frame that contains TEXT stands (the screen prints its screen
+	/// position, origin bottom-left).
+	/// </summary>
+	public Vector2 WorldTextPosition(string text)
+	{
+		string line = Screen.Split('\n').First(l => l.StartsWith("(") && l.Contains(text));
+		int[] position = line.Substring(1, line.IndexOf(')') - 1).Split(' ').Select(int.Parse).ToArray();
+		return Camera.main.ScreenToWorldPoint(new Vector3(position[0], position[1], 0));
+	}
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -33,9 +32,13 @@ public class LevelTests
 			run.Do("mouse 640 611\nwait 0.2\ndown 0\nup 0\nwait 0.5");
 			Assert.Equal("Game", Application.loadedLevelName);
 			LevelManager levelManager = LevelManager.Instance;
+			// The campaign opens with the tutorial (TutorialTests plays it): its enemy caught, the first level follows.
+			run.Do("wait 3");
+			GameRun.Catch(EntityManager.Instance.CatchableEntities.ToArray());
+			run.Do("wait 3.5");
 			Assert.Contains(levelManager.CurrentLevelData.Title, run.Screen);
 
-			MousePlayer player = new MousePlayer(run, 640, 611);
+			MousePlayer player = new MousePlayer(run);
 			run.Do("wait 3");
 			for (int round = 0; round < 40 && EntityManager.Instance.CatchableEntitiesCount > 0; round++) {
 				player.CatchNearestEnemy();
@@ -47,11 +50,11 @@ public class LevelTests
 			Assert.True(score > 0);
 
 			run.Do("wait 3");
-			Assert.Equal(1, levelManager.CurrentLevelData.LevelIndex);
+			Assert.Equal(2, levelManager.CurrentLevelData.LevelIndex);
 			Assert.Contains(levelManager.CurrentLevelData.Title, run.Screen);
 			Assert.Contains("Sector Score: " + score, run.Screen);
-			Assert.Equal(levelManager.NewScoreEntriesLevel[0].Stars, PersistentPlayerData.Instance.GetStarCount(1));
-			Assert.Equal(0, PersistentPlayerData.Instance.NormalModeMaxLevel);
+			Assert.Equal(levelManager.NewScoreEntriesLevel[1].Stars, PersistentPlayerData.Instance.GetStarCount(1));
+			Assert.Equal(1, PersistentPlayerData.Instance.NormalModeMaxLevel);
 		}
 	}
 
@@ -156,21 +159,16 @@ public class LevelTests
 	}
 
 	/// <summary>
-	/// Steers the net with the mouse as a player watching the screen would. The cursor is locked in the game: it moves
-	/// by the mouse's movement times the mouse speed setting (the "Mouse X/Y" axes give a tenth of the pixels).
+	/// Steers the net with the mouse as a player watching the screen would.
 	/// </summary>
 	sealed class MousePlayer
 	{
 		readonly GameRun run;
 		readonly Player player = EntityManager.Instance.Players[0];
-		float mouseX;
-		float mouseY;
 
-		public MousePlayer(GameRun run, float mouseX, float mouseY)
+		public MousePlayer(GameRun run)
 		{
 			this.run = run;
-			this.mouseX = mouseX;
-			this.mouseY = mouseY;
 		}
 
 		/// <summary>
@@ -214,11 +212,7 @@ public class LevelTests
 		/// </summary>
 		void Aim(Vector2 target)
 		{
-			Vector2 cursor = GuiManager.Instance.MousePositionIngameWorld ?? (Vector2)player.transform.position;
-			float worldPerPixel = 0.1f * Settings.Instance.MouseSensitivityWhenLocked;
-			mouseX += (target.x - cursor.x) / worldPerPixel;
-			mouseY += (target.y - cursor.y) / worldPerPixel;
-			run.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", mouseX, mouseY));
+			run.CursorTo(target);
 		}
 	}
 }

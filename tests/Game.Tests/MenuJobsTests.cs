@@ -19,9 +19,12 @@ public class MenuJobsTests
 			// A fresh profile starts the first level at once.
 			run.Do("wait 0.5\nclick \"[Play]\"\nwait 3.5");
 			Assert.Equal(0, LevelManager.Instance.CurrentLevelData.LevelIndex);
+			// The tutorial first (TutorialTests plays it), then the first level of enemies.
+			GameRun.Catch(EntityManager.Instance.CatchableEntities.ToArray());
+			run.Do("wait 6.5");
 			GameRun.Catch(EntityManager.Instance.CatchableEntities.ToArray());
 			run.Do("wait 4");
-			int stars = LevelManager.Instance.NewScoreEntriesLevel[0].Stars.Value;
+			int stars = LevelManager.Instance.NewScoreEntriesLevel[1].Stars.Value;
 			Assert.True(stars > 0);
 
 			run.Do("key Escape\nwait 0.3\nclick \"[Yes]\"\nwait 3\nclick \"[Back to Menu]\"\nwait 0.5\nclick \"[Play]\"\nwait 1");
@@ -38,7 +41,7 @@ public class MenuJobsTests
 
 			run.Do("click \"[Changing Course]\"\nwait 0.5");
 			Assert.Equal("Game", Application.loadedLevelName);
-			Assert.Equal(1, LevelManager.Instance.CurrentLevelData.LevelIndex);
+			Assert.Equal(2, LevelManager.Instance.CurrentLevelData.LevelIndex);
 			Assert.True(GameSettings.Instance.IsNormalMode);
 		}
 	}
@@ -183,8 +186,8 @@ public class MenuJobsTests
 		using (GameRun run = new GameRun("Menu")) {
 			Settings.Instance.MouseSensitivityWhenLockedSet = true;
 			// Chasers, the second sector's first level, is done; progress only rises.
-			PersistentPlayerData.Instance.FinishedNormalLevel(4);
-			PersistentPlayerData.Instance.FinishedNormalLevel(2);
+			PersistentPlayerData.Instance.FinishedNormalLevel(5);
+			PersistentPlayerData.Instance.FinishedNormalLevel(3);
 			run.Do("wait 0.5\nclick \"[Play]\"\nwait 1.5");
 			Assert.Contains("[Seekers]", run.Screen);
 			Assert.DoesNotContain("[Orbits]", run.Screen);
@@ -197,7 +200,7 @@ public class MenuJobsTests
 			run.Restart();
 			run.Do("wait 0.5\nclick \"[Play]\"\nwait 1.5");
 			Assert.Contains("] Levels\n", run.Screen);
-			Assert.Equal(4, PersistentPlayerData.Instance.NormalModeMaxLevel);
+			Assert.Equal(5, PersistentPlayerData.Instance.NormalModeMaxLevel);
 			Assert.True(Button("Seekers").Highlighted);
 			Assert.True(Button("Pursuit").Marked);
 			Assert.False(Button("First Contact").Marked);

@@ -54,14 +54,14 @@ public class ServerTests
 		XmlDocument campaign = new XmlDocument();
 		campaign.LoadXml(Build.Data("Campaign.xml").text);
 		XmlElement sector = (XmlElement)campaign.DocumentElement.SelectSingleNode("sector");
-		XmlElement level = (XmlElement)sector.SelectSingleNode("level");
+		XmlElement level = (XmlElement)sector.SelectSingleNode("level[@scoreId]");
 		using (DataServer server = StartServer())
 		using (GameRun run = new GameRun("Menu", Hosts(server))) {
 			// Other players' scores, then carol, who has finished the first level, opens the levels menu.
 			Submit(int.Parse(sector.GetAttribute("scoreId")), "dave", 1200);
 			Submit(int.Parse(level.GetAttribute("scoreId")), "alice", 300, "bob", 250, "carol", 250);
 			run.Do("frames 2");
-			PersistentPlayerData.Instance.FinishedNormalLevel(0);
+			PersistentPlayerData.Instance.FinishedNormalLevel(1);
 			PersistentPlayerData.Instance.PlayerName = "carol";
 			// Fullscreen: Play asks for no mouse speed calibration first.
 			Engine.SetScreen(1280, 720, true);
