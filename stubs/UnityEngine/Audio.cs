@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AudioSource and AudioClip (what plays is recorded; no sound)
+// Stand-in for the Unity engine: AudioSource and AudioClip (playing state only; no sound)
 using System;
 
 namespace UnityEngine
@@ -19,7 +19,7 @@ namespace UnityEngine
 		[NonSerialized] float startedAt;
 
 		public AudioClip clip { get; set; }
-		public float volume { get; set; } = 1f;
+		public float volume { get; set; }
 		public float pan { get; set; }
 		public bool loop { get; set; }
 		public bool mute { get; set; }
@@ -40,9 +40,6 @@ namespace UnityEngine
 		{
 			playing = clip != null;
 			startedAt = Time.realtimeSinceStartup;
-			if (playing) {
-				Engine.soundsPlayed.Add(clip.name);
-			}
 		}
 
 		public void Stop() { playing = false; }

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public enum CameraClearFlags
 	{
-		Skybox = 1,
 		SolidColor = 2,
 		Depth = 3
 	}
@@ -17,8 +16,8 @@ namespace UnityEngine
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = Color.black;
+		public CameraClearFlags clearFlags { get; set; }
+		public Color backgroundColor { get; set; }
 		public RenderTexture targetTexture { get; set; }
 
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }

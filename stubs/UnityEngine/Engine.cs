@@ -3,13 +3,11 @@
 // Engine.RegisterScene(name, setUp)  registers a scene set-up; Application.LoadLevel(name) loads it at the end of a frame,
 // Engine.LoadScene(name)             loads it at once: roots not kept by DontDestroyOnLoad are destroyed, the set-up runs
 //                                    with Awake/OnEnable held back, then they run in creation order.
-// Engine.IsSceneRegistered(name)     whether a set-up of that name exists.
 // Engine.Frame()                     one frame of the player loop (1/60 s).
-// Engine.Execute(commandLine)        one input command (see Commands below); false once the program should end.
+// Engine.Execute(commandLine)        one input command (listed in EngineCommands.cs); false once the program should end.
 // Engine.Run(input, output)          every command of a stream, then OnApplicationQuit; output gets `screen`, `objects`, errors.
 // Engine.ScreenText()                the texts drawn in the last frame, one a line: "[x y w h] text" (GUI) or "(x y) text" (TextMesh).
 // Engine.ObjectsText()               each active, enabled Renderer: name, world position, mesh or texture size.
-// Engine.SoundsPlayed                names of the audio clips played so far.
 // Engine.QuitRequested               set by Application.Quit.
 // Engine.SetScreen(w, h, fullScreen) screen size (default 1280x720 windowed).
 // Engine.Reset()                     for tests: everything destroyed, input, GUI, time, screen and quit flag back to the start,
@@ -17,7 +15,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Text;
 
 namespace UnityEngine
@@ -25,18 +22,13 @@ namespace UnityEngine
 	public static partial class Engine
 	{
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-		internal static readonly List<string> soundsPlayed = new List<string>();
 		static string prefsPath;
 		static Dictionary<string, string> hosts;
 		static bool? mobile;
 
 		public static bool QuitRequested { get; internal set; }
 
-		public static IReadOnlyList<string> SoundsPlayed { get { return soundsPlayed; } }
-
 		public static void RegisterScene(string name, Action setUp) { scenes[name] = setUp; }
-
-		public static bool IsSceneRegistered(string name) { return scenes.ContainsKey(name); }
 
 		public static void LoadScene(string name)
 		{
@@ -72,10 +64,8 @@ namespace UnityEngine
 			Time.Reset();
 			Screen.Reset();
 			Event.current = null;
-			RenderTexture.active = null;
 			Application.loadedLevelName = "";
 			QuitRequested = false;
-			soundsPlayed.Clear();
 			prefsPath = null;
 			hosts = null;
 			mobile = null;

@@ -123,7 +123,6 @@ namespace UnityEngine
 			GUIUtility.keyboardControl = 0;
 			skin = new GUISkin();
 			color = Color.white;
-			depth = 0;
 		}
 	}
 

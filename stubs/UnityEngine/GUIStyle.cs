@@ -6,12 +6,7 @@ namespace UnityEngine
 		UpperLeft = 0,
 		UpperCenter = 1,
 		UpperRight = 2,
-		MiddleLeft = 3,
-		MiddleCenter = 4,
-		MiddleRight = 5,
-		LowerLeft = 6,
-		LowerCenter = 7,
-		LowerRight = 8
+		MiddleCenter = 4
 	}
 
 	public enum TextAlignment
@@ -25,25 +20,13 @@ namespace UnityEngine
 	{
 		public string text { get; set; }
 
-		public GUIContent() : this("") { }
-
 		public GUIContent(string text) { this.text = text; }
 	}
 
 	public class GUIStyle
 	{
-		public Font font { get; set; }
 		public int fontSize { get; set; }
 		public TextAnchor alignment { get; set; }
-
-		public GUIStyle() { }
-
-		public GUIStyle(GUIStyle other)
-		{
-			font = other.font;
-			fontSize = other.fontSize;
-			alignment = other.alignment;
-		}
 
 		// Each character is 0.5 x the font size wide, each line 1.2 x the font size high (size 0 means 13).
 		public Vector2 CalcSize(GUIContent content)
@@ -64,6 +47,5 @@ namespace UnityEngine
 		public GUIStyle label { get; set; } = new GUIStyle();
 		public GUIStyle textField { get; set; } = new GUIStyle();
 		public GUIStyle textArea { get; set; } = new GUIStyle();
-		public GUIStyle box { get; set; } = new GUIStyle();
 	}
 }

@@ -18,8 +18,6 @@ namespace UnityEngine
 		internal bool activeSelfFlag = true;
 		internal bool dontDestroyOnLoad;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -64,10 +62,8 @@ namespace UnityEngine
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent require in componentType.GetCustomAttributes<RequireComponent>(true)) {
-				foreach (Type required in new[] { require.m_Type0, require.m_Type1, require.m_Type2 }) {
-					if (required != null && GetComponent(required) == null) {
-						AddComponent(required);
-					}
+				if (GetComponent(require.m_Type0) == null) {
+					AddComponent(require.m_Type0);
 				}
 			}
 			Component component = PlayerLoop.CreateComponent(this, componentType);
@@ -114,16 +110,6 @@ namespace UnityEngine
 				}
 			}
 			return found.ToArray();
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transformComponent; t != null; t = t.parent) {
-				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(typeof(T)) is T found) {
-					return found;
-				}
-			}
-			return default(T);
 		}
 
 		void CollectComponents<T>(List<T> found)

@@ -5,7 +5,7 @@ namespace UnityEngine
 	{
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
 		public static void DrawTexture(Rect screenRect, Texture texture, Material mat) { }
-		public static void SetRenderTarget(RenderTexture rt) { RenderTexture.active = rt; }
+		public static void SetRenderTarget(RenderTexture rt) { }
 	}
 
 	public static class GL
@@ -18,7 +18,7 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color { get; set; } = Color.white;
+		public static Color color { get; set; }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
 	}

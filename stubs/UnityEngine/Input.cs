@@ -17,7 +17,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -43,7 +42,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static string inputString { get; private set; } = "";
-		public static bool anyKey { get { return held.Count > 0; } }
 		public static bool anyKeyDown { get { return pressed.Count > 0; } }
 		public static Touch[] touches { get { return touchList.ToArray(); } }
 
@@ -163,8 +161,7 @@ namespace UnityEngine
 			if (index < 0) {
 				touchList.Add(new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Began });
 			} else {
-				Touch touch = touchList[index];
-				touchList[index] = new Touch { fingerId = fingerId, position = position, deltaPosition = position - touch.position, phase = TouchPhase.Moved };
+				touchList[index] = new Touch { fingerId = fingerId, position = position, phase = TouchPhase.Moved };
 			}
 		}
 
@@ -176,7 +173,6 @@ namespace UnityEngine
 			}
 			Touch touch = touchList[index];
 			touch.phase = TouchPhase.Ended;
-			touch.deltaPosition = Vector2.zero;
 			touchList[index] = touch;
 			return true;
 		}
@@ -187,15 +183,15 @@ namespace UnityEngine
 			mouseLastFrame = mouse;
 		}
 
-		// This frame's GUI event: the first key pressed, else a repaint.
+		// This frame's GUI event: the first key pressed (None if no key was).
 		internal static Event FrameEvent()
 		{
 			foreach (KeyCode key in pressed) {
 				if (key < KeyCode.Mouse0) {
-					return new Event { type = EventType.KeyDown, keyCode = key };
+					return new Event { keyCode = key };
 				}
 			}
-			return new Event { type = EventType.Repaint };
+			return new Event();
 		}
 
 		internal static void EndFrame()
@@ -204,11 +200,10 @@ namespace UnityEngine
 			released.Clear();
 			inputString = "";
 			scroll = 0f;
-			touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
+			touchList.RemoveAll(t => t.phase == TouchPhase.Ended);
 			for (int i = 0; i < touchList.Count; i++) {
 				Touch touch = touchList[i];
 				touch.phase = TouchPhase.Stationary;
-				touch.deltaPosition = Vector2.zero;
 				touchList[i] = touch;
 			}
 		}

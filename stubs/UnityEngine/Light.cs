@@ -3,8 +3,8 @@ namespace UnityEngine
 {
 	public sealed class Light : Behaviour
 	{
-		public Color color { get; set; } = Color.white;
+		public Color color { get; set; }
 		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
+		public float range { get; set; }
 	}
 }

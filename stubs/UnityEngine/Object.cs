@@ -6,9 +6,6 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		static int lastInstanceId;
-
-		[NonSerialized] int instanceId = ++lastInstanceId;
 		[NonSerialized] string objectName = "";
 		// Set once the object is destroyed: from then on it compares equal to null, as in Unity.
 		[NonSerialized] internal bool destroyed;
@@ -19,13 +16,9 @@ namespace UnityEngine
 			set { objectName = value ?? ""; }
 		}
 
-		public int GetInstanceID() { return instanceId; }
-
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
-
 		public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
 
-		public override int GetHashCode() { return instanceId; }
+		public override int GetHashCode() { return base.GetHashCode(); }
 
 		internal static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
@@ -46,7 +39,6 @@ namespace UnityEngine
 		internal virtual Object CloneAsset()
 		{
 			Object copy = (Object)MemberwiseClone();
-			copy.instanceId = ++lastInstanceId;
 			copy.destroyed = false;
 			return copy;
 		}

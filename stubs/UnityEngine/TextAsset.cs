@@ -3,12 +3,8 @@ namespace UnityEngine
 {
 	public class TextAsset : Object
 	{
-		public TextAsset() : this("") { }
-
 		public TextAsset(string text) { this.text = text; }
 
 		public string text { get; private set; }
-
-		public override string ToString() { return text; }
 	}
 }

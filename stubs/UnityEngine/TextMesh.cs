@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public sealed class Font : Object
 	{
-		public Font() { }
-
 		public Font(string name) { this.name = name; }
 	}
 
@@ -13,9 +11,6 @@ namespace UnityEngine
 	{
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
-		public Font font { get; set; }
-		public int fontSize { get; set; }
-		public float characterSize { get; set; } = 1f;
 		public TextAnchor anchor { get; set; }
 		public TextAlignment alignment { get; set; }
 

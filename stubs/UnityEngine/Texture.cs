@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Texture, Texture2D (real pixels), RenderTexture (size only) and their formats
-using System;
-
 namespace UnityEngine
 {
 	public enum TextureFormat
@@ -30,15 +28,7 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			this.format = format;
 			pixels = new Color[width * height];
-		}
-
-		public TextureFormat format { get; private set; }
-
-		public Color GetPixel(int x, int y)
-		{
-			return pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
 		}
 
 		public void SetPixel(int x, int y, Color color)

@@ -22,12 +22,9 @@ namespace UnityEngine
 		string failure;
 		bool timedOut;
 
-		public WWW(string url) : this(url, null) { }
-
-		// GET, or a form POST (application/x-www-form-urlencoded). An unmapped host fails at once, as offline.
+		// A form POST (application/x-www-form-urlencoded). An unmapped host fails at once, as offline.
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			Uri uri;
 			if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) {
 				failure = "Malformed URL: " + url;
@@ -44,9 +41,7 @@ namespace UnityEngine
 		async Task Send(Uri uri, WWWForm form)
 		{
 			try {
-				HttpResponseMessage response = form == null
-					? await client.GetAsync(uri).ConfigureAwait(false)
-					: await client.PostAsync(uri, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
+				HttpResponseMessage response = await client.PostAsync(uri, new FormUrlEncodedContent(form.fields)).ConfigureAwait(false);
 				responseText = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
 				if (!response.IsSuccessStatusCode) {
 					failure = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -56,7 +51,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string url { get; private set; }
 		public bool isDone { get { return request == null || request.IsCompleted || timedOut; } }
 		public string text { get { return isDone ? responseText : ""; } }
 		public string error { get { return isDone ? failure : null; } }

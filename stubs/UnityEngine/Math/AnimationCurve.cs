@@ -43,8 +43,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length { get { return m_Keys.Length; } }
-
 		// Clamped to the first and last key outside their range; 0 for an empty curve.
 		public float Evaluate(float time)
 		{

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		private static int currentSeed;
 		private static uint s0, s1, s2, s3;
 
 		static Random()
@@ -16,10 +15,8 @@ namespace UnityEngine
 		// Setting the seed restarts the sequence; the same seed always gives the same numbers.
 		public static int seed
 		{
-			get { return currentSeed; }
 			set
 			{
-				currentSeed = value;
 				// Spread the seed over the four state words (a small LCG, as is usual for xorshift seeding).
 				s0 = (uint)value;
 				s1 = s0 * 1812433253u + 1u;
