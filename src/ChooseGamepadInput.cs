@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Hands out the gamepad input the scene chose: the referenced one, or else one on the same
-/// GameObject.
+/// Hands out the gamepad input the scene chose.
 /// </summary>
 public class ChooseGamepadInput : SingletonMonoBehaviour<ChooseGamepadInput>
 {
@@ -11,13 +10,6 @@ public class ChooseGamepadInput : SingletonMonoBehaviour<ChooseGamepadInput>
 
 	public GamepadInput GamepadInput
 	{
-		get
-		{
-			if (gamepadInput == null)
-			{
-				gamepadInput = GetComponent<GamepadInput>();
-			}
-			return gamepadInput;
-		}
+		get { return gamepadInput; }
 	}
 }

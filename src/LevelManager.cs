@@ -233,9 +233,9 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager> {
 	}
 
 	/// <summary>
-	/// Ends the running level: shows the result, moves the level score into the total, then loads
-	/// the next level or ends the game. levelCleared true (the only value passed so far) records
-	/// the level as done: stars, score entry, saved progress and EventLevelFinished.
+	/// Ends the running level: shows the result, records the level as done (stars, score entry,
+	/// saved progress and EventLevelFinished), moves the level score into the total, then loads the
+	/// next level or ends the game. Every caller passes levelCleared true.
 	/// </summary>
 	public void TransferScoreAndSwitchLevel(bool levelCleared)
 	{
@@ -243,10 +243,10 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager> {
 			return;
 		}
 		levelRunning = false;
-		StartCoroutine(FinishLevel(levelCleared));
+		StartCoroutine(FinishLevel());
 	}
 
-	private IEnumerator FinishLevel(bool levelCleared)
+	private IEnumerator FinishLevel()
 	{
 		LevelData levelData = CurrentLevelData;
 		Player[] players = entityManager.Players;
@@ -258,24 +258,21 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager> {
 		guiManager.LevelIsEnding = true;
 		guiManager.LevelOver();
 
-		SavedScoreEntry entry = null;
-		if (levelCleared) {
-			int? stars = null;
-			int? previousStars = null;
-			if (levelData.BestRatingScore.HasValue && levelData.BestRatingScore.Value > 0) {
-				int starsPerLevel = SingletonMonoBehaviour<Constants>.Instance.StarsPerLevel;
-				// bestRatingScore earns every star; e.g. 5 stars for 5000 means one star per 1000.
-				stars = Math.Max(0, Math.Min(starsPerLevel, score * starsPerLevel / levelData.BestRatingScore.Value));
-				if (levelData.ScoreId.HasValue) {
-					previousStars = persistentPlayerData.UpdateStarCount(levelData.ScoreId.Value, stars.Value);
-				}
+		int? stars = null;
+		int? previousStars = null;
+		if (levelData.BestRatingScore.HasValue && levelData.BestRatingScore.Value > 0) {
+			int starsPerLevel = SingletonMonoBehaviour<Constants>.Instance.StarsPerLevel;
+			// bestRatingScore earns every star; e.g. 5 stars for 5000 means one star per 1000.
+			stars = Math.Max(0, Math.Min(starsPerLevel, score * starsPerLevel / levelData.BestRatingScore.Value));
+			if (levelData.ScoreId.HasValue) {
+				previousStars = persistentPlayerData.UpdateStarCount(levelData.ScoreId.Value, stars.Value);
 			}
-			guiManager.ShowLevelDone(previousStars, stars);
-			entry = new SavedScoreEntry(LeaderboardManager.ScoreType.Level, levelData.ScoreId, score, levelData, stars, previousStars);
-			NewScoreEntriesLevel.Add(entry);
-			if (entry.ShouldLoadPlacing) {
-				entry.LoadPlacing();
-			}
+		}
+		guiManager.ShowLevelDone(previousStars, stars);
+		SavedScoreEntry entry = new SavedScoreEntry(LeaderboardManager.ScoreType.Level, levelData.ScoreId, score, levelData, stars, previousStars);
+		NewScoreEntriesLevel.Add(entry);
+		if (entry.ShouldLoadPlacing) {
+			entry.LoadPlacing();
 		}
 
 		// The HUD moves the level score into the total over the whole end phase.
@@ -283,7 +280,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager> {
 		bool placingShown = false;
 		while (!countdown.Update()) {
 			guiManager.ScoreLevelToTotalTransfer = countdown.Percent;
-			if (!placingShown && entry != null && entry.PlacingTotal.HasValue) {
+			if (!placingShown && entry.PlacingTotal.HasValue) {
 				placingShown = true;
 				guiManager.ShowLevelPlacement(entry.PlacingTotal.Value);
 			}
@@ -296,14 +293,12 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager> {
 		guiManager.ScoreLevelToTotalTransfer = 0;
 		guiManager.LevelIsEnding = false;
 
-		if (levelCleared) {
-			if (gameSettings.IsNormalMode) {
-				persistentPlayerData.FinishedNormalLevel(levelData.LevelIndex);
-			}
-			persistentPlayerData.ApproveSeenEnemies();
-			if (EventLevelFinished != null) {
-				EventLevelFinished(levelData.LevelIndex, score);
-			}
+		if (gameSettings.IsNormalMode) {
+			persistentPlayerData.FinishedNormalLevel(levelData.LevelIndex);
+		}
+		persistentPlayerData.ApproveSeenEnemies();
+		if (EventLevelFinished != null) {
+			EventLevelFinished(levelData.LevelIndex, score);
 		}
 
 		bool lastLevel = levelData.LevelIndex >= LevelCount - 1;

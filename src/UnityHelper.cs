@@ -176,15 +176,7 @@ public static class UnityHelper
 	/// </summary>
 	public static T GetComponentParentHierachy<T>(this Component component) where T : Component
 	{
-		for (Transform current = component.transform; current != null; current = current.parent)
-		{
-			T found = current.GetComponent<T>();
-			if (found != null)
-			{
-				return found;
-			}
-		}
-		return null;
+		return component.GetComponentParentHierachyByInterface<T>();
 	}
 
 	/// <summary>

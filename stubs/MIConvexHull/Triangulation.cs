@@ -19,7 +19,6 @@ namespace MIConvexHull
             where TVertex : IVertex
             where TCell : TriangulationCell<TVertex, TCell>, new()
         {
-            if (data == null) throw new ArgumentNullException("data");
             double tolerance = (config ?? new TriangulationComputationConfig()).ZeroCellVolumeTolerance;
 
             List<int[]> triangles = Delaunay2D.Triangulate(data, tolerance);

@@ -9,9 +9,6 @@ namespace ParticlePlayground
 	public class ManipulatorObjectC
 	{
 		public bool enabled = true;
-		public MANIPULATORTYPEC type;
-		public LayerMask affects;
-		public float size;
 		public float strength;
 		public ManipulatorPropertyC property = new ManipulatorPropertyC();
 		public PlaygroundTransformC transform = new PlaygroundTransformC();
@@ -22,12 +19,10 @@ namespace ParticlePlayground
 	public class ManipulatorPropertyC
 	{
 		public MANIPULATORPROPERTYTYPEC type;
-		public GameObject meshTarget;
 
-		///<summary>Makes the particles seek the surface of the object's mesh.</summary>
+		///<summary>Makes the particles seek the surface of the object's mesh; nothing moves particles here, so it is not kept.</summary>
 		public void SetMeshTarget(GameObject gameObject)
 		{
-			meshTarget = gameObject;
 		}
 	}
 

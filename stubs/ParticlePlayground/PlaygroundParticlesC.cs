@@ -60,14 +60,11 @@ namespace ParticlePlayground
 			shurikenParticleSystem.startColor = lifetimeColor.Evaluate(0);
 		}
 
-		///<summary>Makes a manipulator of the type at the transform and adds it to the particles.</summary>
+		///<summary>Makes a manipulator at the transform and adds it to the particles; its type, layers and size are not kept, since nothing moves particles by them.</summary>
 		public static ManipulatorObjectC NewManipulatorObject(MANIPULATORTYPEC type, LayerMask affects, Transform manipulatorTransform, float size, float strength, PlaygroundParticlesC playgroundParticles)
 		{
 			ManipulatorObjectC manipulator = new ManipulatorObjectC();
-			manipulator.type = type;
-			manipulator.affects = affects;
 			manipulator.transform.SetFromTransform(manipulatorTransform);
-			manipulator.size = size;
 			manipulator.strength = strength;
 			playgroundParticles.manipulators.Add(manipulator);
 			return manipulator;

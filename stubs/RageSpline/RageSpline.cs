@@ -11,11 +11,12 @@ using UnityEngine;
 [RequireComponent(typeof(MeshRenderer))]
 public class RageSpline : MonoBehaviour
 {
+	/// <summary>
+	/// Only the closed outline is used.
+	/// </summary>
 	public enum Outline
 	{
-		None,
-		Loop,
-		Free
+		Loop
 	}
 
 	public enum Fill
@@ -47,9 +48,6 @@ public class RageSpline : MonoBehaviour
 	private int vertexDensity = 3;
 
 	[SerializeField]
-	private Physics physics = Physics.None;
-
-	[SerializeField]
 	private Color outlineColor1 = Color.black;
 
 	[SerializeField]
@@ -57,9 +55,6 @@ public class RageSpline : MonoBehaviour
 
 	[SerializeField]
 	private float outlineWidth = 0.05f;
-
-	[SerializeField]
-	private float antiAliasingWidth = 0.05f;
 
 	/// <summary>
 	/// This component's own mesh; not serialized, so a clone builds its own instead of writing into
@@ -95,8 +90,7 @@ public class RageSpline : MonoBehaviour
 				return false;
 			}
 			bool fillShows = this.fill != Fill.None && this.fillColor1.a > 0f;
-			bool outlineShows = this.outline != Outline.None && this.outlineColor1.a > 0f;
-			return fillShows || outlineShows;
+			return fillShows || this.outlineColor1.a > 0f;
 		}
 	}
 
@@ -109,11 +103,9 @@ public class RageSpline : MonoBehaviour
 	{
 		to.outline = from.outline;
 		to.fill = from.fill;
-		to.physics = from.physics;
 		to.outlineColor1 = from.outlineColor1;
 		to.fillColor1 = from.fillColor1;
 		to.outlineWidth = from.outlineWidth;
-		to.antiAliasingWidth = from.antiAliasingWidth;
 		to.vertexDensity = from.vertexDensity;
 	}
 
@@ -259,14 +251,18 @@ public class RageSpline : MonoBehaviour
 		this.outlineWidth = width;
 	}
 
+	/// <summary>
+	/// Nothing is rendered, so the width is not kept.
+	/// </summary>
 	public void SetAntialiasingWidth(float width)
 	{
-		this.antiAliasingWidth = width;
 	}
 
+	/// <summary>
+	/// No physics is built, so the setting is not kept.
+	/// </summary>
 	public void SetPhysics(Physics physics)
 	{
-		this.physics = physics;
 	}
 
 	public void RefreshMesh()
@@ -298,14 +294,13 @@ public class RageSpline : MonoBehaviour
 			triangles.AddRange(triangulator.Triangulate(polygon));
 		}
 
-		if (this.outline != Outline.None && samples.Count >= 2)
+		if (samples.Count >= 2)
 		{
-			bool closed = this.outline == Outline.Loop;
 			int first = vertices.Count;
 			for (int i = 0; i < samples.Count; i++)
 			{
-				Vector3 previous = (i > 0) ? samples[i - 1] : (closed ? samples[samples.Count - 1] : samples[i]);
-				Vector3 next = (i < samples.Count - 1) ? samples[i + 1] : (closed ? samples[0] : samples[i]);
+				Vector3 previous = samples[(i + samples.Count - 1) % samples.Count];
+				Vector3 next = samples[(i + 1) % samples.Count];
 				Vector3 tangent = (next - previous).normalized;
 				Vector3 normal = new Vector3(-tangent.y, tangent.x, 0f) * (this.outlineWidth * widths[i] * 0.5f);
 				vertices.Add(samples[i] + normal);
@@ -313,8 +308,7 @@ public class RageSpline : MonoBehaviour
 				colors.Add(this.outlineColor1);
 				colors.Add(this.outlineColor1);
 			}
-			int quads = closed ? samples.Count : samples.Count - 1;
-			for (int i = 0; i < quads; i++)
+			for (int i = 0; i < samples.Count; i++)
 			{
 				int a = first + i * 2;
 				int b = first + ((i + 1) % samples.Count) * 2;
@@ -350,9 +344,8 @@ public class RageSpline : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Positions along the drawn curve, evenly in t, with the width multiplier at each: the whole
-	/// loop for Loop (and for a fill without outline), the open run from the first to the last point
-	/// for Free. The count is VertexDensity per segment, or vertexCount if that is more.
+	/// Positions along the whole loop, evenly in t, with the width multiplier at each. The count is
+	/// VertexDensity per segment, or vertexCount if that is more.
 	/// </summary>
 	private List<Vector3> SampleCurve(out List<float> widths)
 	{
@@ -363,14 +356,10 @@ public class RageSpline : MonoBehaviour
 		{
 			return samples;
 		}
-		bool open = this.outline == Outline.Free;
-		int segments = open ? pointCount - 1 : pointCount;
-		int sampleCount = Mathf.Max(this.vertexCount, Mathf.Max(this.vertexDensity, 1) * segments);
-		float tEnd = (float)segments / pointCount;
-		int last = open ? sampleCount : sampleCount - 1;
-		for (int i = 0; i <= last; i++)
+		int sampleCount = Mathf.Max(this.vertexCount, Mathf.Max(this.vertexDensity, 1) * pointCount);
+		for (int i = 0; i < sampleCount; i++)
 		{
-			float t = tEnd * i / sampleCount;
+			float t = (float)i / sampleCount;
 			samples.Add(this.spline.GetPoint(t));
 			widths.Add(this.spline.GetWidthMultiplier(t));
 		}

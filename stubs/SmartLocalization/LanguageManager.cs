@@ -56,11 +56,6 @@ public class LanguageManager : MonoBehaviour
 	private void LoadTexts()
 	{
 		texts = new Dictionary<string, string>();
-		if (languageFile == null)
-		{
-			return;
-		}
-
 		XmlDocument document = new XmlDocument();
 		document.LoadXml(languageFile.text);
 		foreach (XmlNode data in document.SelectNodes("/root/data"))

@@ -3,86 +3,81 @@ using System;
 
 namespace LibNoise.Modifiers
 {
-    public class InvertInput : IModule
+    /// <summary>
+    /// Samples the source at the input position times a 3x3 matrix (row by row), then moved.
+    /// </summary>
+    public abstract class AffineInput : IModule
     {
         private readonly IModule source;
-
-        public InvertInput(IModule source)
-        {
-            this.source = source;
-        }
-
-        public double GetValue(double x, double y, double z)
-        {
-            return source.GetValue(-x, -y, -z);
-        }
-    }
-
-    public class ScaleInput : IModule
-    {
-        private readonly IModule source;
-        private readonly double scaleX, scaleY, scaleZ;
-
-        public ScaleInput(IModule source, double x, double y, double z)
-        {
-            this.source = source;
-            scaleX = x;
-            scaleY = y;
-            scaleZ = z;
-        }
-
-        public double GetValue(double x, double y, double z)
-        {
-            return source.GetValue(x * scaleX, y * scaleY, z * scaleZ);
-        }
-    }
-
-    public class TranslateInput : IModule
-    {
-        private readonly IModule source;
+        private readonly double[] m;
         private readonly double moveX, moveY, moveZ;
 
-        public TranslateInput(IModule source, double x, double y, double z)
+        protected AffineInput(IModule source, double[] m, double moveX = 0, double moveY = 0, double moveZ = 0)
         {
             this.source = source;
-            moveX = x;
-            moveY = y;
-            moveZ = z;
+            this.m = m;
+            this.moveX = moveX;
+            this.moveY = moveY;
+            this.moveZ = moveZ;
+        }
+
+        protected static double[] Diagonal(double x, double y, double z)
+        {
+            return new[] { x, 0, 0, 0, y, 0, 0, 0, z };
         }
 
         public double GetValue(double x, double y, double z)
         {
-            return source.GetValue(x + moveX, y + moveY, z + moveZ);
+            return source.GetValue(
+                m[0] * x + m[1] * y + m[2] * z + moveX,
+                m[3] * x + m[4] * y + m[5] * z + moveY,
+                m[6] * x + m[7] * y + m[8] * z + moveZ);
+        }
+    }
+
+    public class InvertInput : AffineInput
+    {
+        public InvertInput(IModule source) : base(source, Diagonal(-1, -1, -1))
+        {
+        }
+    }
+
+    public class ScaleInput : AffineInput
+    {
+        public ScaleInput(IModule source, double x, double y, double z) : base(source, Diagonal(x, y, z))
+        {
+        }
+    }
+
+    public class TranslateInput : AffineInput
+    {
+        public TranslateInput(IModule source, double x, double y, double z) : base(source, Diagonal(1, 1, 1), x, y, z)
+        {
         }
     }
 
     /// <summary>
     /// Rotates the input position by the angles in degrees: about x first, then y, then z.
     /// </summary>
-    public class RotateInput : IModule
+    public class RotateInput : AffineInput
     {
-        private readonly IModule source;
-        private readonly double[] m = new double[9];
-
-        public RotateInput(IModule source, double x, double y, double z)
+        public RotateInput(IModule source, double x, double y, double z) : base(source, Rotation(x, y, z))
         {
-            this.source = source;
+        }
+
+        private static double[] Rotation(double x, double y, double z)
+        {
             double toRad = Math.PI / 180;
             double cx = Math.Cos(x * toRad), sx = Math.Sin(x * toRad);
             double cy = Math.Cos(y * toRad), sy = Math.Sin(y * toRad);
             double cz = Math.Cos(z * toRad), sz = Math.Sin(z * toRad);
             // Rz * Ry * Rx, row by row.
-            m[0] = cz * cy; m[1] = cz * sy * sx - sz * cx; m[2] = cz * sy * cx + sz * sx;
-            m[3] = sz * cy; m[4] = sz * sy * sx + cz * cx; m[5] = sz * sy * cx - cz * sx;
-            m[6] = -sy;     m[7] = cy * sx;                m[8] = cy * cx;
-        }
-
-        public double GetValue(double x, double y, double z)
-        {
-            return source.GetValue(
-                m[0] * x + m[1] * y + m[2] * z,
-                m[3] * x + m[4] * y + m[5] * z,
-                m[6] * x + m[7] * y + m[8] * z);
+            return new[]
+            {
+                cz * cy, cz * sy * sx - sz * cx, cz * sy * cx + sz * sx,
+                sz * cy, sz * sy * sx + cz * cx, sz * sy * cx - cz * sx,
+                -sy,     cy * sx,                cy * cx
+            };
         }
     }
 

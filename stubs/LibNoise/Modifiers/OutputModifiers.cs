@@ -4,80 +4,87 @@ using System.Collections.Generic;
 
 namespace LibNoise.Modifiers
 {
-    public class AbsoluteOutput : IModule
+    /// <summary>
+    /// Maps each value of the source.
+    /// </summary>
+    public abstract class OutputModifier : IModule
     {
         private readonly IModule source;
 
-        public AbsoluteOutput(IModule source)
+        protected OutputModifier(IModule source)
         {
             this.source = source;
         }
 
         public double GetValue(double x, double y, double z)
         {
-            return Math.Abs(source.GetValue(x, y, z));
+            return Map(source.GetValue(x, y, z));
+        }
+
+        protected abstract double Map(double value);
+    }
+
+    public class AbsoluteOutput : OutputModifier
+    {
+        public AbsoluteOutput(IModule source) : base(source)
+        {
+        }
+
+        protected override double Map(double value)
+        {
+            return Math.Abs(value);
         }
     }
 
-    public class InvertOutput : IModule
+    public class InvertOutput : OutputModifier
     {
-        private readonly IModule source;
-
-        public InvertOutput(IModule source)
+        public InvertOutput(IModule source) : base(source)
         {
-            this.source = source;
         }
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
-            return -source.GetValue(x, y, z);
+            return -value;
         }
     }
 
-    public class ScaleOutput : IModule
+    public class ScaleOutput : OutputModifier
     {
-        private readonly IModule source;
         private readonly double scale;
 
-        public ScaleOutput(IModule source, double scale)
+        public ScaleOutput(IModule source, double scale) : base(source)
         {
-            this.source = source;
             this.scale = scale;
         }
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
-            return source.GetValue(x, y, z) * scale;
+            return value * scale;
         }
     }
 
-    public class ScaleBiasOutput : IModule
+    public class ScaleBiasOutput : OutputModifier
     {
-        private readonly IModule source;
-
-        public ScaleBiasOutput(IModule source)
+        public ScaleBiasOutput(IModule source) : base(source)
         {
-            this.source = source;
         }
 
         public double Scale { get; set; } = 1;
         public double Bias { get; set; }
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
-            return source.GetValue(x, y, z) * Scale + Bias;
+            return value * Scale + Bias;
         }
     }
 
-    public class ClampOutput : IModule
+    public class ClampOutput : OutputModifier
     {
-        private readonly IModule source;
         private double lower = -1;
         private double upper = 1;
 
-        public ClampOutput(IModule source)
+        public ClampOutput(IModule source) : base(source)
         {
-            this.source = source;
         }
 
         public void SetBounds(double lower, double upper)
@@ -86,29 +93,26 @@ namespace LibNoise.Modifiers
             this.upper = upper;
         }
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
-            return Math.Clamp(source.GetValue(x, y, z), lower, upper);
+            return Math.Clamp(value, lower, upper);
         }
     }
 
     /// <summary>
     /// Maps the source from [-1, 1] onto [0, 1], raises it to the exponent and maps it back.
     /// </summary>
-    public class ExponentialOutput : IModule
+    public class ExponentialOutput : OutputModifier
     {
-        private readonly IModule source;
         private readonly double exponent;
 
-        public ExponentialOutput(IModule source, double exponent)
+        public ExponentialOutput(IModule source, double exponent) : base(source)
         {
-            this.source = source;
             this.exponent = exponent;
         }
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
-            double value = source.GetValue(x, y, z);
             return Math.Pow(Math.Abs((value + 1) / 2), exponent) * 2 - 1;
         }
     }
@@ -117,20 +121,16 @@ namespace LibNoise.Modifiers
     /// A cubic (Catmull-Rom) curve through the control points, which must be added in increasing
     /// Input order. Beyond the first or last point the curve stays at that point's Output.
     /// </summary>
-    public class CurveOutput : IModule
+    public class CurveOutput : OutputModifier
     {
-        private readonly IModule source;
-
-        public CurveOutput(IModule source)
+        public CurveOutput(IModule source) : base(source)
         {
-            this.source = source;
         }
 
         public List<CurveControlPoint> ControlPoints { get; } = new List<CurveControlPoint>();
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
-            double value = source.GetValue(x, y, z);
             int last = ControlPoints.Count - 1;
             int next = 0;
             while (next <= last && ControlPoints[next].Input <= value)
@@ -158,20 +158,18 @@ namespace LibNoise.Modifiers
     /// (flat part at the lower point), or the other way round with InvertTerraces. Control points
     /// may be added in any order; outside their range the output is the nearest point.
     /// </summary>
-    public class Terrace : IModule
+    public class Terrace : OutputModifier
     {
-        private readonly IModule source;
         private double[] sortedPoints;
 
-        public Terrace(IModule source)
+        public Terrace(IModule source) : base(source)
         {
-            this.source = source;
         }
 
         public List<double> ControlPoints { get; } = new List<double>();
         public bool InvertTerraces { get; set; }
 
-        public double GetValue(double x, double y, double z)
+        protected override double Map(double value)
         {
             if (sortedPoints == null || sortedPoints.Length != ControlPoints.Count)
             {
@@ -179,7 +177,6 @@ namespace LibNoise.Modifiers
                 Array.Sort(sortedPoints);
             }
 
-            double value = source.GetValue(x, y, z);
             int last = sortedPoints.Length - 1;
             int next = 0;
             while (next <= last && sortedPoints[next] <= value)
