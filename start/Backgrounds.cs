@@ -55,6 +55,10 @@ public static class Backgrounds
 			case "ShardStreams": ShardStreams(background); break;
 			case "VoronoiNoise": VoronoiNoise(background); break;
 		}
+		// A level's end builds the background anew, but BoxGrid follows the levels itself and point lights fade instead.
+		if (kind != "BoxGrid" && background.GetComponent<BackgroundPartPointLightGroup>() == null) {
+			Build.Add<BackgroundPartRefreshOnLevelChange>(background);
+		}
 	}
 
 	// --- BackgroundSupport ---
@@ -63,11 +67,7 @@ public static class Backgrounds
 	{
 		GameObject supportObject = Build.Object("BackgroundSupport");
 		GameObject cameraObject = Build.Object("BackgroundCamera", supportObject.transform);
-		Camera camera = cameraObject.AddComponent<Camera>();
-		camera.orthographic = true;
-		camera.orthographicSize = 10;
-		camera.clearFlags = CameraClearFlags.SolidColor;
-		camera.backgroundColor = Color.black;
+		Camera camera = SceneCommon.OrthographicCamera(cameraObject);
 
 		MeshRenderer display = Display("BackgroundDisplay", cameraObject.transform, 50);
 		MeshRenderer overlay = Display("BackgroundBlackOverlay", cameraObject.transform, 1);
@@ -107,20 +107,21 @@ public static class Backgrounds
 				"preFillGenerator", Module<LNGeneratorVoronoi>(background, "frequency", 3.0),
 				"preFillThreshold", new BetweenFloat(0.8f, 1f), "offsetXY", 0.05f, "offsetZ", 0.3f)
 				: Build.Add<BackgroundBlocksInitialCreationScreenSized>(background, "overflow", 2f),
-			"blockHeight", 1f, "spacing", 0.05f, "blacknessPercent", new BetweenFloat(0.1f, 0.7f), "iterations", 60);
+			"spacing", 0.05f, "blacknessPercent", new BetweenFloat(0.1f, 0.7f), "iterations", 60);
 		Build.Add<BackgroundBlocksModuleDivide>(background, "weight", 2f, "oneSideSizePercent", Curve(0, 0.3f, 1, 0.7f));
-		Build.Add<BackgroundBlocksModuleSubdivide>(background, "weight", 1f);
-		Build.Add<BackgroundBlocksModuleExtractFace>(background, "weight", 1f, "border", 0.3f, "addHeight", 0.5f, "minResultSize", 1f);
+		Build.Add<BackgroundBlocksModuleSubdivide>(background);
+		Build.Add<BackgroundBlocksModuleExtractFace>(background, "border", 0.3f, "addHeight", 0.5f);
 		PartNoise(background, Display("NoiseDisplay", background.transform, -2), Module<LNModifierAbs>(background, "sourceModule", Ridged(background, 4.0)));
-		LightsOrRefresh(background, inGame);
+		if (inGame) {
+			PointLights(background);
+		}
 	}
 
 	static void BoxGrid(GameObject background)
 	{
 		MeshBackground<BackgroundBoxGrid>(background, true,
-			"boxSize", 2f, "boxHeight", new BetweenFloat(1, 3), "minColorChange", 0.2f, "boxColorEndBlackness", 0.6f,
-			"heightChangeOnLevelChangeDelay", 1f, "heightChangeZeroTime", 0.5f, "heightChangeZeroEase", EaseType.EaseInQuad,
-			"heightChangeTime", 1f, "heightChangeEase", EaseType.EaseOutBack, "delayPerDistanceFromCenter", 0.05f,
+			"boxSize", 2f, "boxHeight", new BetweenFloat(1, 3), "boxColorEndBlackness", 0.6f, "heightChangeZeroTime", 0.5f,
+			"heightChangeZeroEase", EaseType.EaseInQuad, "heightChangeEase", EaseType.EaseOutBack, "delayPerDistanceFromCenter", 0.05f,
 			"zeroSizePercent", 0.8f, "useZeroColor", true, "zeroColor", new Color(0.2f, 0.2f, 0.2f));
 	}
 
@@ -129,7 +130,6 @@ public static class Backgrounds
 		MeshBackground<BackgroundGradientSquares>(background, false,
 			"explosionMaxRadius", 4f, "explosionStrengthCurve", Curve(0, 1, 1, 0), "explosionStrengthRandomMultiplier", new BetweenFloat(0.5f, 1.5f),
 			"explosionReadjustTime", new BetweenFloat(1, 2), "explosionReadjustCurve", Curve(0, 1, 1, 0));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void GradientSquaresNoise(GameObject background)
@@ -139,7 +139,6 @@ public static class Backgrounds
 			"alphaDelta", 0.2f, "drawChance", Curve(0, 0.3f, 1, 1),
 			"noiseModule", Module<LNModifierScaleBias>(background, "sourceModule", Ridged(background, 2.0, 3), "scale", 1.2, "bias", -0.1),
 			"pointSizeMultiplier", new BetweenFloat(0.8f, 1.2f), "pointAngleOffsetPercent", new BetweenFloat(-0.2f, 0.2f));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void Hills(GameObject background)
@@ -161,7 +160,6 @@ public static class Backgrounds
 			"shatterDelayByDistancePercent", Curve(0, 0, 1, 0.3f), "shatterProgress", Curve(0, 0, 1, 1), "reformProgress", Curve(0, 1, 1, 0),
 			"shatterTime", new BetweenFloat(0.2f, 0.4f), "reformDelayTime", new BetweenFloat(0.5f, 1), "reformTime", new BetweenFloat(1, 2),
 			"shatterDeltaZOffset", -1f, "explosionTargetPosition", 3f, "explosionPullBackVelocityMultiplier", 3f);
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void Icosahedron(GameObject background, bool inGame)
@@ -169,7 +167,9 @@ public static class Backgrounds
 		MeshBackground<BackgroundIcosahedron>(background, true,
 			"radius", 20f, "recursionLevel", 3, "randomOffset", 0.4f, "lineColor", (Color32)new Color(1, 1, 1, 0.3f), "lineWidth", 1.5f,
 			"rotationSpeed", 2f, "cellColor", Colors(Color.black, new Color(0.3f, 0.3f, 0.3f)));
-		LightsOrRefresh(background, inGame);
+		if (inGame) {
+			PointLights(background);
+		}
 	}
 
 	static void Noise(GameObject background)
@@ -177,7 +177,7 @@ public static class Backgrounds
 		Background<BackgroundNoise>(background, false);
 		GameObject layer = Build.Object("NoiseLayer", background.transform);
 		PartNoise(layer, Display("NoiseDisplay", layer.transform, 0),
-			Module<LNModifierExponent>(layer, "sourceModule", Module<LNTransformerScalePoint>(layer, "sourceModule", Ridged(layer, 3.0), "x", 2.0, "y", 2.0), "exponent", 2.0));
+			Module<LNModifierExponent>(layer, "sourceModule", Module<LNTransformerScalePoint>(layer, "sourceModule", Ridged(layer, 3.0), "x", 2.0, "y", 2.0)));
 		layer = Build.Object("NoiseLayerSwirl", background.transform);
 		PartNoise(layer, Display("NoiseDisplay", layer.transform, -1),
 			Module<LNTransformerDisplace>(layer,
@@ -185,7 +185,6 @@ public static class Backgrounds
 				"xDisplaceModule", Module<LNModifierScale>(layer, "sourceModule", Module<LNGeneratorVoronoi>(layer, "frequency", 4.0), "scale", 0.1),
 				"yDisplaceModule", Module<LNModifierInvertInput>(layer, "sourceModule", Ridged(layer, 2.0, 2)),
 				"zDisplaceModule", Module<LNTransformerTranslatePoint>(layer, "sourceModule", Ridged(layer, 2.0, 2))));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void NoiseExperiments(GameObject background)
@@ -194,7 +193,6 @@ public static class Backgrounds
 			"resolutionDivisorPower", 3, "frequency", 4.0, "octaves", 3, "gradient", Colors(Color.black, new Color(0.2f, 0.4f, 0.8f), Color.white),
 			"useCurve", true, "curve", Curve(-1, -1, -0.3f, -0.6f, 0.3f, 0.6f, 1, 1), "frequency2", 8.0, "octaves2", 2, "frequency3", 2.0,
 			"octaves3", 2, "turbulenceFrequency", 4.0, "turbulencePower", 0.05, "turbulenceRoughness", 2, "blackness", 0.2f);
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void NoiseExperimentsV2(GameObject background)
@@ -205,8 +203,7 @@ public static class Backgrounds
 				"sourceModule", Ridged(background, 3.0, 4),
 				"sourceModule2", Module<LNTransformerFastTurbulence>(background, "sourceModule", Module<LNGeneratorSpheres>(background, "frequency", 4.0), "frequency", 4.0, "power", 0.1, "roughness", 2),
 				"controlModule", Module<LNGeneratorVoronoi>(background, "frequency", 3.0),
-				"edgeFalloff", 0.1, "lowerBound", 0.0, "upperBound", 1.0)));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
+				"edgeFalloff", 0.1, "lowerBound", 0.0)));
 	}
 
 	/// <summary>Baked: simulated ahead on each refresh, accumulated additively, copied into a texture.</summary>
@@ -216,7 +213,6 @@ public static class Backgrounds
 			"simulate", true, "simulateSeconds", 2f, "simulationFPS", 30f,
 			"backgroundRenderTargetCamera", RenderTargetCamera(background), "backgroundRenderTargetCameraConfiguration", RenderTargetConfiguration(BackgroundRenderTargetCameraMode.Additive),
 			"particleSystem", Particles(background));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	/// <summary>Live: the Particle Playground system simulated at a set rate every frame into the render texture shown.</summary>
@@ -225,10 +221,8 @@ public static class Backgrounds
 		PlaygroundParticlesC playground = Build.Add<PlaygroundParticlesC>(Particles(background).gameObject, "lifetimeColor", Colors(new Color(0.4f, 0.7f, 1f), Color.white));
 		Background<BackgroundPersistentParticleSystemPP>(background, false,
 			"simulate", true, "simulateSeconds", 1f, "simulationFPS", 30f, "live", true,
-			"liveTimeStep", BackgroundPersistentParticleSystemPP.LiveTimeStep.SimulateSetFPS,
 			"backgroundRenderTargetCamera", RenderTargetCamera(background), "backgroundRenderTargetCameraConfiguration", RenderTargetConfiguration(BackgroundRenderTargetCameraMode.Overwrite),
 			"particleSystemPP", playground);
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void Shards(GameObject background)
@@ -240,7 +234,6 @@ public static class Backgrounds
 			"noiseModule", Module<LNModifierClamp>(background, "sourceModule", Module<LNModifierScale>(background,
 				"sourceModule", Module<LNTransformerTurbulence>(background, "sourceModule", Ridged(background, 2.0, 3), "frequency", 3.0, "power", 0.1, "roughness", 2),
 				"scale", 1.3)));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	/// <summary>The heading is steered by a zero-centred blend of a ridged noise and an inverted one.</summary>
@@ -251,7 +244,6 @@ public static class Backgrounds
 			"noiseModule", Module<LNSelectorBlend>(background, "sourceModule", Ridged(background, 1.0, 3),
 				"sourceModule2", Module<LNModifierInvertOutput>(background, "sourceModule", Ridged(background, 1.0, 3)),
 				"weightModule", Module<LNGeneratorSpheres>(background, "frequency", 0.5)));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	static void VoronoiNoise(GameObject background)
@@ -260,15 +252,13 @@ public static class Backgrounds
 			"extraRasterSize", 1f, "rasterDistance", 2f, "pointOffsetPercent", new BetweenFloat(0, 0.35f), "colorBlackness", new BetweenFloat(0.2f, 0.9f));
 		PartNoise(background, Display("NoiseDisplay", background.transform, -1),
 			Module<LNModifierTerrace>(background, "sourceModule", Ridged(background, 3.0), "controlPoints", new double[] { -1, -0.3, 0.4, 1 }));
-		Build.Add<BackgroundPartRefreshOnLevelChange>(background);
 	}
 
 	// --- parts ---
 
 	static T Background<T>(GameObject background, bool perspective, params object[] fields) where T : Background
 	{
-		var cameraConfiguration = new CameraConfiguration();
-		Build.Set(cameraConfiguration, "orthographic", !perspective);
+		var cameraConfiguration = Build.Set(new CameraConfiguration(), "orthographic", !perspective);
 		return Build.Add<T>(background, new object[] { "cameraConfiguration", cameraConfiguration, "colorGenerator", new BackgroundColorGeneratorRange() }.Concat(fields).ToArray());
 	}
 
@@ -292,14 +282,10 @@ public static class Backgrounds
 	}
 
 	/// <summary>
-	/// Point lights that fade and move when a level ends (they need the LevelManager); without one, a black fade does.
+	/// Point lights that fade and move when a level ends (they need the LevelManager).
 	/// </summary>
-	static void LightsOrRefresh(GameObject background, bool inGame)
+	static void PointLights(GameObject background)
 	{
-		if (!inGame) {
-			Build.Add<BackgroundPartRefreshOnLevelChange>(background);
-			return;
-		}
 		GameObject light = Build.Object("PointLight", background.transform);
 		Build.Add<BackgroundPartPointLightGroup>(background, "pointLightCount", 3, "fullPointLightIntensity", 2f, "pointLights", new[] { light.AddComponent<Light>() },
 			"pointLightHeight", -5f, "pointLightRange", 30f, "pointLightDistribution", Curve(0, 0.3f, 1, 1),
@@ -320,9 +306,8 @@ public static class Backgrounds
 
 	static ParticleSystem Particles(GameObject background)
 	{
-		ParticleSystem particles = Build.Add<ParticleSystem>(Build.Object("Particles", background.transform));
+		ParticleSystem particles = Build.Particles(Build.Object("Particles", background.transform));
 		particles.transform.localPosition = new Vector3(0, -8, 0);
-		particles.playOnAwake = false;
 		particles.emissionRate = 40;
 		particles.startLifetime = 1.5f;
 		return particles;
@@ -332,11 +317,7 @@ public static class Backgrounds
 
 	static T Module<T>(GameObject gameObject, params object[] fields) where T : LNModule
 	{
-		T module = gameObject.AddComponent<T>();
-		for (int i = 0; i < fields.Length; i += 2) {
-			Build.Set(module, (string)fields[i], fields[i + 1]);
-		}
-		return module;
+		return Build.SetFields(gameObject.AddComponent<T>(), fields);
 	}
 
 	static LNGeneratorRidgedMulti Ridged(GameObject gameObject, double frequency, int octaveCount = 6)

@@ -52,8 +52,7 @@ public static class Enemies
 	/// <summary>EntityManager.entitySpawnerAppearingPrefab: enemies fade in, frozen, and turn solid.</summary>
 	public static EntitySpawnerAppearing CreateSpawnerAppearingPrefab()
 	{
-		return Build.Add<EntitySpawnerAppearing>(Build.Prefab("EntitySpawnerAppearing"),
-			"appearingDelay", 1f, "appearingTime", 0.5f, "solidifyDelay", 0.25f);
+		return Build.Add<EntitySpawnerAppearing>(Build.Prefab("EntitySpawnerAppearing"), "appearingDelay", 1f);
 	}
 
 	// ---- wanderers ----
@@ -88,7 +87,7 @@ public static class Enemies
 		GameObject go = Root("ZigZagger", 150);
 		Regular(go, Cyan, 2, P(1, 1f), P(1, 0.5f));
 		Build.Add<MovementZigZag>(go, "extraStartWaitingTime", new BetweenFloat(0, 1), "directDistanceToTravel", 5f,
-			"orthogonalDistance", 1f, "curveControlHandleDistancePercent", 0.3f, "delayBetweenJumps", 1.5f);
+			"curveControlHandleDistancePercent", 0.3f, "delayBetweenJumps", 1.5f);
 		return Done(go);
 	}
 
@@ -109,10 +108,9 @@ public static class Enemies
 		Build.Polygon(go, Ngon(3, 0.9f, 0f), Orange);
 		SupportTarget target = Build.Add<SupportTargetBetweenPlayerShips>(go);
 		Build.Add<MovementHomingAngle>(go, "target", target, "randomSpeed", Speed(2f, 3f), "fullTurnTime", 3f);
-		GameObject line = Build.Object("TargetLine", go.transform);
-		Build.Shape<ShapePolygon>(line, Orange, null, "point", new Vector3[2], "pointAngles", new ShapePolygon.ControlPoint[0],
-			"pointType", PointType.Ignore, "ignoreShape", true, "pointsAreWorldPositions", true);
-		Build.Add<VisualDrawLineToTarget>(go, "line", line.GetComponent<ShapePolygon>(), "target", target, "extraDistanceEnemy", 1.2f);
+		ShapePolygon line = Build.Polygon(Build.Object("TargetLine", go.transform), new Vector3[2], Orange, null, PointType.Ignore, true)
+			.Set("pointsAreWorldPositions", true);
+		Build.Add<VisualDrawLineToTarget>(go, "line", line, "target", target, "extraDistanceEnemy", 1.2f);
 		return Done(go);
 	}
 
@@ -229,7 +227,7 @@ public static class Enemies
 		Build.Add<MovementHomingAngle>(flare, "target", Build.Add<SupportTargetNearestPlayerShip>(flare), "randomSpeed", Speed(5f, 7f),
 			"immediateTurn", true, "move", false, "turn", false, "fullTurnTime", 2f);
 		Type stage = typeof(MovementProjectileSun).GetNestedType("MovementData", BindingFlags.NonPublic);
-		Build.Add<MovementProjectileSun>(flare, "data", Items(stage, Nested(stage, "distance", 2.5f, "time", 1f), Nested(stage, "distance", 3.5f, "time", 0.5f)),
+		Build.Add<MovementProjectileSun>(flare, "data", Build.Items(stage, Build.New(stage, "distance", 2.5f, "time", 1f), Build.New(stage, "distance", 3.5f, "time", 0.5f)),
 			"shakeRadius", 0.1f, "rotationSpeedRad", 1f);
 		Explodes(flare, 1.5f);
 		Build.Add<ReactionTriggerCollision>(flare, "reactions", new Reaction[] { flare.GetComponent<ReactionExplosion>() });
@@ -381,7 +379,7 @@ public static class Enemies
 	{
 		GameObject go = Root("NetBreaker", 250);
 		Regular(go, Red, 2, P(1, 1.1f, PointType.Damaging), P(1, 0.5f, PointType.Damaging));
-		Build.Add<ReactionExplosion>(go, "explosionPrefab", explosion, "explosionRadius", 1.2f, "destroyThis", false);
+		Explodes(go, 1.2f).Set("destroyThis", false);
 		Build.Add<BehaviourNetBreaker>(go, "startSpeed", 2f, "acceleration", 40f, "enableBehavioursWhileBreaking", new BehaviourBase[0],
 			"disableBehavioursWhileBreaking", new BehaviourBase[] { Wander(go, 1.5f) }, "reactionsHitWall", new Reaction[] { go.GetComponent<ReactionExplosion>() },
 			"trailRendererCount", 0);
@@ -492,7 +490,7 @@ public static class Enemies
 
 	static MovementRandom Wander(GameObject go, float speed)
 	{
-		return Build.Add<MovementRandom>(go, "speed", speed, "changeDelay", new BetweenFloat(2, 5));
+		return Build.Add<MovementRandom>(go, "speed", speed);
 	}
 
 	static RandomValueSwitcher Speed(float from, float to)
@@ -546,9 +544,7 @@ public static class Enemies
 
 	static ParticleSystem Particles(GameObject parent)
 	{
-		ParticleSystem particles = Build.Add<ParticleSystem>(Build.Object("Particles", parent.transform));
-		particles.playOnAwake = false;
-		return particles;
+		return Build.Particles(Build.Object("Particles", parent.transform));
 	}
 
 	/// <summary>A damaging circle that grows to the given radius, stays and fades.</summary>
@@ -590,27 +586,11 @@ public static class Enemies
 			.Set("angleTreatmentType", ShapeRegularPolygon.AngleTreatmentType.AbsoluteAngles);
 		Type data = typeof(SpecializedShooter).GetNestedType("ShapeData", BindingFlags.NonPublic);
 		Build.Add<SpecializedShooter>(go, "projectilePrefab", projectile.GetComponent<SupportTargetProjectile>(), "target", target,
-			"shapes", Items(data, Nested(data, "shape", shape, "muzzleIndizesStart", 0, "muzzleIndizesEnd", 1)), "extraStartWaitingTime", new BetweenFloat(0, 2),
+			"shapes", Build.Items(data, Build.New(data, "shape", shape, "muzzleIndizesStart", 0, "muzzleIndizesEnd", 1)), "extraStartWaitingTime", new BetweenFloat(0, 2),
 			"projectileStartDistance", 1.8f, "waitTime", 2f, "loadingTime", 1f, "shootingTime", 0.3f, "reloadingTime", 1f, "fullTurnTime", 4f,
 			"particleSystemShoot", Particles(go));
 		Wander(go, 1f);
 		return Done(go);
 	}
 
-	/// <summary>An instance of a (private) nested serializable class with its fields set.</summary>
-	static object Nested(Type type, params object[] fields)
-	{
-		object item = Activator.CreateInstance(type, true);
-		for (int i = 0; i < fields.Length; i += 2) {
-			Build.Set(item, (string)fields[i], fields[i + 1]);
-		}
-		return item;
-	}
-
-	static Array Items(Type type, params object[] items)
-	{
-		Array array = Array.CreateInstance(type, items.Length);
-		Array.Copy(items, array, items.Length);
-		return array;
-	}
 }

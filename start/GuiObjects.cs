@@ -156,6 +156,16 @@ public static class GuiObjects
 		return child;
 	}
 
+	/// <summary>
+	/// A dark see-through rectangle over the whole play area, in front of what it dims.
+	/// </summary>
+	public static GameObject Overlay(Transform parent, float z)
+	{
+		GameObject overlay = Child("Overlay", parent, new Vector3(0, 0, z));
+		Build.Polygon(overlay, Rectangle(-40, -20, 40, 20), Color.clear, new Color(0, 0, 0, 0.6f), PointType.Ignore, true);
+		return overlay;
+	}
+
 	public static Vector3[] Rectangle(float xMin, float yMin, float xMax, float yMax)
 	{
 		return new[] { new Vector3(xMin, yMin), new Vector3(xMax, yMin), new Vector3(xMax, yMax), new Vector3(xMin, yMax) };

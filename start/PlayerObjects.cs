@@ -94,9 +94,9 @@ public static class PlayerObjects
 		return Build.Shape<PlayerNet>(net, NetColor, new Color(NetColor.r, NetColor.g, NetColor.b, 0.15f),
 			"destroyedNetPrefab", CreateDestroyedNetPrefab(vanishingShape),
 			"closingNetPrefab", CreateClosingNetPrefab(vanishingShape),
-			"netDestroyedDamage", Particles(GuiObjects.Child("NetDestroyedDamage", net.transform)),
-			"netDestroyedDamagingPoint", Particles(GuiObjects.Child("NetDestroyedDamagingPoint", net.transform)),
-			"netDestroyedOverlap", Particles(GuiObjects.Child("NetDestroyedOverlap", net.transform)));
+			"netDestroyedDamage", Build.Particles(GuiObjects.Child("NetDestroyedDamage", net.transform), false),
+			"netDestroyedDamagingPoint", Build.Particles(GuiObjects.Child("NetDestroyedDamagingPoint", net.transform), false),
+			"netDestroyedOverlap", Build.Particles(GuiObjects.Child("NetDestroyedOverlap", net.transform), false));
 	}
 
 	/// <summary>
@@ -119,10 +119,10 @@ public static class PlayerObjects
 			"netAnchor", netAnchor.transform,
 			"radius", Radius,
 			"damageBlinkingRenderers", new Renderer[] { ship.GetComponent<Renderer>() },
-			"particleSystemDamage", Particles(GuiObjects.Child("Damage", ship.transform)),
-			"particleSystemDeath", Particles(GuiObjects.Child("Death", ship.transform)),
-			"particleSystemComboActive", Particles(GuiObjects.Child("ComboActive", ship.transform)),
-			"particleSystemComboEnded", Particles(GuiObjects.Child("ComboEnded", ship.transform)),
+			"particleSystemDamage", Build.Particles(GuiObjects.Child("Damage", ship.transform), false),
+			"particleSystemDeath", Build.Particles(GuiObjects.Child("Death", ship.transform), false),
+			"particleSystemComboActive", Build.Particles(GuiObjects.Child("ComboActive", ship.transform), false),
+			"particleSystemComboEnded", Build.Particles(GuiObjects.Child("ComboEnded", ship.transform), false),
 			"comboParticlesRatePerLevel", 10);
 	}
 
@@ -134,7 +134,7 @@ public static class PlayerObjects
 			"vanishingNetShapePrefab", vanishingShape,
 			"fadingTime", 0.5f,
 			"ease", EaseType.EaseInCubic,
-			"closingNetVanishingShapesParticleSystemPrefab", Particles(Build.Prefab("ClosingNetParticles")));
+			"closingNetVanishingShapesParticleSystemPrefab", Build.Particles(Build.Prefab("ClosingNetParticles"), false));
 	}
 
 	static PlayerDestroyedNet CreateDestroyedNetPrefab(PlayerVanishingNetShape vanishingShape)
@@ -168,16 +168,5 @@ public static class PlayerObjects
 		return Build.Add<DestroyedNetInformation>(information,
 			"textPosition", textPosition.transform,
 			"blinker", Build.Set(new Blinker(0.25f, 0.1f, true), "switchTimes", 6));
-	}
-
-	/// <summary>
-	/// An effect that plays when told to.
-	/// </summary>
-	static ParticleSystem Particles(GameObject particlesObject)
-	{
-		ParticleSystem particles = Build.Add<ParticleSystem>(particlesObject);
-		particles.playOnAwake = false;
-		particles.loop = false;
-		return particles;
 	}
 }

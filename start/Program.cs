@@ -37,11 +37,7 @@ public static class Program
 
 		Engine.SetScreen(width, height, fullScreen);
 		Scenes.Register();
-		if (Engine.IsSceneRegistered("Menu")) {
-			Engine.LoadScene("Menu");
-		} else {
-			Console.WriteLine("No scene is registered: there is nothing to load.");
-		}
+		Engine.LoadScene("Menu");
 
 		using (TextReader input = commandsPath == null ? Console.In : new StreamReader(commandsPath)) {
 			Engine.Run(input, Console.Out);

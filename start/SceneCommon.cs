@@ -33,17 +33,35 @@ public static class SceneCommon
 	/// <summary>
 	/// Orthographic, looking at the play area on z = 0; everything in the game sits in front of it.
 	/// </summary>
-	public static Camera CreateCamera()
+	public static void CreateCamera()
 	{
 		GameObject cameraObject = Build.Object("Main Camera");
 		cameraObject.tag = "MainCamera";
 		cameraObject.transform.position = new Vector3(0, 0, -34.4f);
-		Camera camera = Build.Add<Camera>(cameraObject);
+		OrthographicCamera(cameraObject);
+	}
+
+	/// <summary>
+	/// A camera that sees 10 units up and down and clears to black.
+	/// </summary>
+	public static Camera OrthographicCamera(GameObject gameObject)
+	{
+		Camera camera = Build.Add<Camera>(gameObject);
 		camera.orthographic = true;
 		camera.orthographicSize = 10;
 		camera.clearFlags = CameraClearFlags.SolidColor;
 		camera.backgroundColor = Color.black;
 		return camera;
+	}
+
+	/// <summary>
+	/// A menu on an inactive object named after its class; it wakes when first shown.
+	/// </summary>
+	public static T Menu<T>(params object[] fields) where T : Menu
+	{
+		GameObject menu = Build.Object(typeof(T).Name);
+		menu.SetActive(false);
+		return Build.Add<T>(menu, fields);
 	}
 
 	/// <summary>
@@ -57,7 +75,7 @@ public static class SceneCommon
 			"fontDefault", Placeholder.Font("Default"),
 			"explosionWarningFlashingSwitchDelay", new BetweenFloat(0.4f, 0.05f),
 			"protectionCirclePrefab", Enemies.CreateProtectionCirclePrefab());
-		Build.Add<Constants>(Build.Object("Constants"), "starsPerLevel", 5);
+		Build.Add<Constants>(Build.Object("Constants"));
 		Build.Add<ScreenManager>(Build.Object("ScreenManager"));
 		CreateSfxManager();
 		Build.Add<LanguageManager>(Build.Object("LanguageManager"), "languageFile", Build.Data("Language.xml"));
@@ -93,16 +111,12 @@ public static class SceneCommon
 	{
 		GameObject gamepadObject = Build.Object("ChooseGamepadInput");
 		System.Type assignment = typeof(GamepadInputKeyboard).GetNestedType("KeyboardAssignment", BindingFlags.NonPublic);
-		System.Array gamepads = System.Array.CreateInstance(assignment, 2);
-		for (int pad = 1; pad <= 2; pad++) {
-			gamepads.SetValue(KeyboardAssignment(assignment, "Pad" + pad + " "), pad - 1);
-		}
 		GamepadInputKeyboard keyboard = Build.Add<GamepadInputKeyboard>(gamepadObject,
 			"keyboardAssignmentNoSpecificGamepad", KeyboardAssignment(assignment, "Pad1 "),
-			"keyboardAssignmentGamepads", gamepads);
+			"keyboardAssignmentGamepads", Build.Items(assignment, KeyboardAssignment(assignment, "Pad1 "), KeyboardAssignment(assignment, "Pad2 ")));
 		GamepadInputUnityDefault joysticks = Build.Add<GamepadInputUnityDefault>(gamepadObject,
-			"buttonA", 0, "buttonB", 1, "buttonX", 2, "buttonY", 3, "buttonLeftBack", 4, "buttonRightBack", 5, "buttonBack", 6, "buttonStart", 7,
-			"axisPrimaryX", 0, "axisPrimaryY", 1, "axisTrigger", 2, "axisSecondaryX", 3, "axisSecondaryY", 4);
+			"buttonB", 1, "buttonX", 2, "buttonY", 3, "buttonLeftBack", 4, "buttonRightBack", 5, "buttonBack", 6, "buttonStart", 7,
+			"axisPrimaryY", 1, "axisTrigger", 2, "axisSecondaryX", 3, "axisSecondaryY", 4);
 		GamepadInputMixer gamepadInput = Build.Add<GamepadInputMixer>(gamepadObject);
 		gamepadInput.Initialize(keyboard, joysticks);
 		Build.Add<ChooseGamepadInput>(gamepadObject, "gamepadInput", gamepadInput);
@@ -110,21 +124,11 @@ public static class SceneCommon
 
 	static object KeyboardAssignment(System.Type assignment, string axisPrefix)
 	{
-		object keys = System.Activator.CreateInstance(assignment, true);
-		Build.Set(keys, "buttonA", KeyCode.Return);
-		Build.Set(keys, "buttonB", KeyCode.Backspace);
-		Build.Set(keys, "buttonX", KeyCode.X);
-		Build.Set(keys, "buttonY", KeyCode.Y);
-		Build.Set(keys, "buttonLeftBack", KeyCode.Q);
-		Build.Set(keys, "buttonRightBack", KeyCode.E);
-		Build.Set(keys, "buttonBack", KeyCode.Escape);
-		Build.Set(keys, "buttonStart", KeyCode.Space);
-		Build.Set(keys, "axisPrimaryX", axisPrefix + "X");
-		Build.Set(keys, "axisPrimaryY", axisPrefix + "Y");
-		Build.Set(keys, "axisSecondaryX", axisPrefix + "X2");
-		Build.Set(keys, "axisSecondaryY", axisPrefix + "Y2");
-		Build.Set(keys, "axisTrigger", axisPrefix + "Trigger");
-		return keys;
+		return Build.New(assignment,
+			"buttonA", KeyCode.Return, "buttonB", KeyCode.Backspace, "buttonX", KeyCode.X, "buttonY", KeyCode.Y,
+			"buttonLeftBack", KeyCode.Q, "buttonRightBack", KeyCode.E, "buttonBack", KeyCode.Escape, "buttonStart", KeyCode.Space,
+			"axisPrimaryX", axisPrefix + "X", "axisPrimaryY", axisPrefix + "Y", "axisSecondaryX", axisPrefix + "X2",
+			"axisSecondaryY", axisPrefix + "Y2", "axisTrigger", axisPrefix + "Trigger");
 	}
 
 	/// <summary>
@@ -146,8 +150,7 @@ public static class SceneCommon
 		Build.Add<DataServerManager>(Build.Object("DataServerManager"),
 			"apiKey", "catcher-local-api",
 			"salt", "s4ltAs4ltBs4ltCs4ltDs4ltE",
-			"securityKey", "k3yDES08",
-			"useAdvancedSecurity", false);
+			"securityKey", "k3yDES08");
 		Build.Add<LeaderboardManager>(Build.Object("LeaderboardManager"));
 	}
 }

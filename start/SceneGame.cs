@@ -1,4 +1,5 @@
 using UnityEngine;
+using static SceneCommon;
 
 /// <summary>
 /// The Game scene's own parts: the round's managers (GameManager, LevelManager with the special levels, EffectsManager,
@@ -9,14 +10,7 @@ public static class SceneGame
 	public static void CreateRoundManagers()
 	{
 		Build.Add<GameManager>(Build.Object("GameManager"));
-		Build.Add<LevelManager>(Build.Object("LevelManager"),
-			"levelBeginningTime", 3f,
-			"levelEndTime", 3f,
-			"gameOverDelay", 2f,
-			"scoreBonusPerExtraEnemy", 0.15f,
-			"homogeneousGroupMultiplier", 2f,
-			"scoreMalusPerDeath", 100,
-			"specialLevels", new SpecialLevel[] { CreateTutorial() });
+		Build.Add<LevelManager>(Build.Object("LevelManager"), "specialLevels", new SpecialLevel[] { CreateTutorial() });
 		Build.Add<EffectsManager>(Build.Object("EffectsManager"),
 			"screenShake", new ScreenShake(),
 			"screenShakeCaughtEnemiesPower", 0.15f,
@@ -32,9 +26,7 @@ public static class SceneGame
 	/// </summary>
 	public static IngameMenuManager CreateMenus()
 	{
-		GameObject overlay = Build.Object("Overlay");
-		overlay.transform.position = new Vector3(0, 0, -9);
-		Build.Polygon(overlay, GuiObjects.Rectangle(-40, -20, 40, 20), Color.clear, new Color(0, 0, 0, 0.6f), PointType.Ignore, true);
+		GameObject overlay = GuiObjects.Overlay(null, -9);
 		// Shown behind the pause and quit menus.
 		overlay.SetActive(false);
 		return Build.Add<IngameMenuManager>(Build.Object("IngameMenuManager"),
@@ -51,13 +43,6 @@ public static class SceneGame
 				"submissionCancelButtonY", 0.84f, "fontSizeNextSectorButton", 0.06f),
 			// Its message's longest line fits the screen's width.
 			"menuGameOverTournament", Menu<MenuGameOverTournament>("fontSizeMessage", 0.04f));
-	}
-
-	static T Menu<T>(params object[] fields) where T : Menu
-	{
-		GameObject menu = Build.Object(typeof(T).Name);
-		menu.SetActive(false);
-		return Build.Add<T>(menu, fields);
 	}
 
 	/// <summary>

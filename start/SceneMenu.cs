@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Xml;
 using UnityEngine;
+using static SceneCommon;
 
 /// <summary>
 /// The Menu scene's own parts: the enemy backdrop with its invisible player, MainMenuManager and every menu it switches
@@ -15,10 +16,9 @@ public static class SceneMenu
 	public static EnemyBackdrop CreateBackdrop()
 	{
 		GameObject backdrop = Build.Object("EnemyBackdrop");
-		GameObject overlay = GuiObjects.Child("Overlay", backdrop.transform, new Vector3(0, 0, -8));
 		// Dims the backdrop behind the menus' buttons: booth mode hides it in its attract loop and shows it again with
 		// its buttons and when it leaves for the main menu.
-		Build.Polygon(overlay, GuiObjects.Rectangle(-40, -20, 40, 20), Color.clear, new Color(0, 0, 0, 0.6f), PointType.Ignore, true);
+		GameObject overlay = GuiObjects.Overlay(backdrop.transform, -8);
 		return Build.Add<EnemyBackdrop>(backdrop,
 			"playerPrefab", PlayerObjects.CreatePrefab(),
 			"overlay", overlay.GetComponent<Renderer>());
@@ -61,13 +61,6 @@ public static class SceneMenu
 			"startingMenu", menuMain);
 	}
 
-	static T Menu<T>(params object[] fields) where T : Menu
-	{
-		GameObject menu = Build.Object(typeof(T).Name);
-		menu.SetActive(false);
-		return Build.Add<T>(menu, fields);
-	}
-
 	/// <summary>
 	/// The campaign without its special (tutorial) levels, under the campaign's name.
 	/// </summary>
@@ -93,23 +86,21 @@ public static class SceneMenu
 		document.LoadXml(campaign.text);
 		int firstSectorLevels = document.DocumentElement.SelectNodes("sector")[0].SelectNodes("level").Count;
 		System.Type entry = typeof(MenuShowcase).GetNestedType("Entry", BindingFlags.NonPublic);
-		System.Array entries = System.Array.CreateInstance(entry, 2);
-		entries.SetValue(ShowcaseEntry(entry, "MenuShowcase.FirstSector", campaign, 0, firstSectorLevels - 1, true), 0);
-		entries.SetValue(ShowcaseEntry(entry, "MenuShowcase.SecondSector", campaign, firstSectorLevels, null, false), 1);
-		return entries;
+		return Build.Items(entry,
+			ShowcaseEntry(entry, "MenuShowcase.FirstSector", campaign, 0, firstSectorLevels - 1, true),
+			ShowcaseEntry(entry, "MenuShowcase.SecondSector", campaign, firstSectorLevels, null, false));
 	}
 
 	static object ShowcaseEntry(System.Type entryType, string labelKey, TextAsset levelFile, int startIndex, int? endIndex, bool showIntroductionHelp)
 	{
-		object entry = System.Activator.CreateInstance(entryType, true);
-		Build.Set(entry, "visibility", System.Enum.Parse(entryType.GetField("visibility").FieldType, "AllBuilds"));
-		Build.Set(entry, "labelKey", labelKey);
-		Build.Set(entry, "levelFile", levelFile);
-		Build.Set(entry, "startIndex", startIndex);
-		Build.Set(entry, "useEndIndex", endIndex.HasValue);
-		Build.Set(entry, "endIndex", endIndex ?? 0);
-		Build.Set(entry, "showIntroductionHelp", showIntroductionHelp);
-		return entry;
+		return Build.New(entryType,
+			"visibility", System.Enum.Parse(entryType.GetField("visibility").FieldType, "AllBuilds"),
+			"labelKey", labelKey,
+			"levelFile", levelFile,
+			"startIndex", startIndex,
+			"useEndIndex", endIndex.HasValue,
+			"endIndex", endIndex ?? 0,
+			"showIntroductionHelp", showIntroductionHelp);
 	}
 
 	/// <summary>

@@ -51,38 +51,11 @@ public class BackgroundTests
 
 	static float Cross(Vector2 u, Vector2 v) { return u.x * v.y - u.y * v.x; }
 
-	/// <summary>
-	/// Sweeps the open net across the first enemy and closes it behind it (the mouse at world positions: a fullscreen
-	/// screen does not lock the cursor).
-	/// </summary>
-	static void SweepAcrossAnEnemy(GameRun run)
-	{
-		Enemy enemy = UnityEngine.Object.FindObjectsOfType<Enemy>().FirstOrDefault();
-		if (enemy == null) {
-			run.Do("wait 0.5");
-			return;
-		}
-		// From the middle outwards: come in along the sweep's line so that the net stands across it, open it, sweep.
-		Vector2 direction = enemy.transform.position.x > 0 ? Vector2.right : Vector2.left;
-		run.Do("mouse " + Pixels((Vector2)enemy.transform.position - direction * 9) + "\ndown 0\nwait 1");
-		for (int step = -4; step <= 8 && enemy != null; step++) {
-			run.Do("mouse " + Pixels((Vector2)enemy.transform.position - direction * (5 - step)) + "\nframes 6");
-		}
-		run.Do("up 0\ndown 1\nwait 1.2\nup 1");
-	}
-
-	static string Pixels(Vector2 world)
-	{
-		Vector3 pixels = Camera.main.WorldToScreenPoint(world);
-		return (int)pixels.x + " " + (int)pixels.y;
-	}
-
 	[Fact]
 	public void TheGameBackgroundBuildsItsMeshAndBuildsAnewWhenALevelEnds()
 	{
 		// The campaign's first level of enemies: it opens with the tutorial (TutorialTests plays it).
 		using (var run = new GameRun("Menu").StartGame(Build.Data("Campaign.xml").text, 1)) {
-			Engine.SetScreen(1280, 720, true);
 			Mesh mesh = BackgroundMesh();
 			Assert.True(mesh.triangles.Length / 3 >= 1000, "triangles: " + mesh.triangles.Length / 3);
 			Vector3[] built = mesh.vertices;
@@ -90,9 +63,8 @@ public class BackgroundTests
 			LevelManager.Instance.EventLevelFinished += (level, score) => atLevelEnd = mesh.vertices;
 
 			run.Do("wait 4");
-			for (int attempt = 0; attempt < 20 && atLevelEnd == null; attempt++) {
-				SweepAcrossAnEnemy(run);
-			}
+			GameRun.Catch(EntityManager.Instance.CatchableEntities.ToArray());
+			run.Do("wait 3.5");
 			Assert.NotNull(atLevelEnd);
 			Assert.Equal(built, atLevelEnd);
 			run.Do("wait 3");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -7,8 +8,8 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The bestiary, booth mode, gamepads and touch, each reached from the main menu: the bestiary's cages of unlocked
-/// enemies, booth mode's attract loop, its way back from an idle game and its exit sequence, the gamepad control
+/// The bestiary, booth mode, gamepads and touch, each reached from the main menu: the main menu's buttons switching to
+/// the bestiary and back, the bestiary's cages of unlocked enemies, booth mode's attract loop, its way back from an idle game and its exit sequence, the gamepad control
 /// schemes steered by input axes, and the touch controls on a mobile platform.
 /// </summary>
 public class DeviceAndBoothTests
@@ -21,7 +22,15 @@ public class DeviceAndBoothTests
 			PersistentPlayerData.Instance.EnemyInstantiated("Wanderer");
 			PersistentPlayerData.Instance.EnemyInstantiated("Spinner");
 			PersistentPlayerData.Instance.ApproveSeenEnemies();
-			run.Do("wait 0.5\nclick \"[Bestiary]\"\nwait 0.5");
+			run.Do("wait 0.5");
+			Assert.Contains("] Net Catcher", run.Screen);
+			Assert.Contains("[Play]", run.Screen);
+			Assert.Contains("[Bestiary]", run.Screen);
+			Assert.Contains("[Exit]", run.Screen);
+			run.Do("click \"[Bestiary]\"\nwait 0.5");
+			Assert.Contains("] Bestiary\n", run.Screen);
+			Assert.Contains("[Back]", run.Screen);
+			Assert.DoesNotContain("[Play]", run.Screen);
 			Assert.Equal(new[] { "Wanderer", "Wanderer" }, CageInhabitants("Wanderers"));
 			Assert.Equal(new[] { "Spinner", "Spinner" }, CageInhabitants("Spinners"));
 			Assert.Empty(CageInhabitants("Chasers"));
@@ -42,7 +51,10 @@ public class DeviceAndBoothTests
 			Assert.Contains("Swimmers", run.Screen);
 
 			// Back in the main menu and in again: the first room.
-			run.Do("key Escape\nwait 0.5\nclick \"[Bestiary]\"\nwait 0.5");
+			run.Do("key Escape\nwait 0.5");
+			Assert.Contains("[Play]", run.Screen);
+			Assert.DoesNotContain("[Back]", run.Screen);
+			run.Do("click \"[Bestiary]\"\nwait 0.5");
 			Assert.Equal(2, CageInhabitants("Wanderers").Length);
 		}
 	}
@@ -125,20 +137,24 @@ public class DeviceAndBoothTests
 	{
 		using (GameRun run = new GameRun("Menu")) {
 			// Away from where [Play] shows up: the first press would click it.
-			run.Do("wait 0.5\nclick \"[Booth Mode]\"\nwait 0.5\nclick \"[With Internet]\"\nwait 0.5\nmouse 100 650");
+			run.Do("wait 0.5\nclick \"[Booth Mode]\"\nwait 0.5\nclick \"[Without Internet]\"\nwait 0.5\nmouse 100 650");
 			foreach (int clicks in new[] { 4, 6, 5 }) {
 				run.Do("down 0\n" + string.Concat(Enumerable.Repeat("down 1\nup 1\n", clicks)) + "up 0\nwait 0.2");
 				Assert.Equal(clicks != 5, Settings.Instance.BoothMode);
 			}
+			// Leaving brings the internet back.
 			Assert.True(Settings.Instance.InternetActiveMode);
 			Assert.Contains("[Bestiary]", run.Screen);
 
-			run.Do("click \"[Booth Mode]\"\nwait 0.5\nclick \"[Without Internet]\"\nwait 0.5");
+			// [With Internet] shows where [Booth Mode] was pressed: the press may already choose it.
+			run.Do("click \"[Booth Mode]\"\nwait 0.5");
+			if (!Settings.Instance.BoothMode) {
+				run.Do("click \"[With Internet]\"\nwait 0.5");
+			}
 			run.Do("key Escape\nwait 0.2");
 			Assert.True(Settings.Instance.BoothMode);
 			run.Do("hold \"left shift\"\nkey Escape\nrelease \"left shift\"\nwait 0.2");
 			Assert.False(Settings.Instance.BoothMode);
-			Assert.True(Settings.Instance.InternetActiveMode);
 			Assert.Contains("[Bestiary]", run.Screen);
 		}
 	}
@@ -173,17 +189,12 @@ public class DeviceAndBoothTests
 	[Fact]
 	public void WithTheSettingTheStickMovesACursorTheShipsFollow()
 	{
-		Environment.SetEnvironmentVariable("GAME_CONTROLS", "ControllerMouse");
-		try {
-			using (GameRun run = StartGameFromTheMenu(false)) {
-				Player player = EntityManager.Instance.Players[0];
-				float x = player.transform.position.x;
-				run.Do("axis \"Pad1 X\" 1\nwait 0.3\naxis \"Pad1 X\" 0\nwait 0.5");
-				Assert.True(player.GetComponent<PlayerControlControllerMouse>().enabled);
-				Assert.True(player.transform.position.x > x + 3);
-			}
-		} finally {
-			Environment.SetEnvironmentVariable("GAME_CONTROLS", null);
+		using (GameRun run = StartGameFromTheMenu(false, "ControllerMouse")) {
+			Player player = EntityManager.Instance.Players[0];
+			float x = player.transform.position.x;
+			run.Do("axis \"Pad1 X\" 1\nwait 0.3\naxis \"Pad1 X\" 0\nwait 0.5");
+			Assert.True(player.GetComponent<PlayerControlControllerMouse>().enabled);
+			Assert.True(player.transform.position.x > x + 3);
 		}
 	}
 
@@ -224,36 +235,31 @@ public class DeviceAndBoothTests
 	[Fact]
 	public void WithTheSettingEachFingerHoldsAShipAndAThirdIsIgnored()
 	{
-		Environment.SetEnvironmentVariable("GAME_CONTROLS", "TouchDirect");
-		try {
-			using (GameRun run = StartGameFromTheMenu(true)) {
-				Player player = EntityManager.Instance.Players[0];
-				Assert.True(player.GetComponent<PlayerControlTouchDirect>().enabled);
-				// Ship 0 is the lower one: the lower finger takes it.
-				run.Do("touch 1 460 180\ntouch 2 820 540\nwait 1");
-				Vector3 lower = player.PlayerShips[0].transform.position, upper = player.PlayerShips[1].transform.position;
-				Assert.True(lower.x < -2 && lower.y < -2 && upper.x > 2 && upper.y > 2);
-				// The ships stay in the player's plane, in front of the background.
-				Assert.Equal(player.OffsetZ, lower.z);
-				Assert.Equal(player.OffsetZ, upper.z);
-				// A third finger moves nothing; the second one's way is its ship's way.
-				run.Do("touch 3 640 700\ntouch 3 100 100\nwait 0.5");
-				Assert.Equal(upper, player.PlayerShips[1].transform.position);
-				run.Do("touch 2 1000 540\nwait 1");
-				Assert.True(player.PlayerShips[1].transform.position.x > upper.x + 3);
-			}
-		} finally {
-			Environment.SetEnvironmentVariable("GAME_CONTROLS", null);
+		using (GameRun run = StartGameFromTheMenu(true, "TouchDirect")) {
+			Player player = EntityManager.Instance.Players[0];
+			Assert.True(player.GetComponent<PlayerControlTouchDirect>().enabled);
+			// Ship 0 is the lower one: the lower finger takes it.
+			run.Do("touch 1 460 180\ntouch 2 820 540\nwait 1");
+			Vector3 lower = player.PlayerShips[0].transform.position, upper = player.PlayerShips[1].transform.position;
+			Assert.True(lower.x < -2 && lower.y < -2 && upper.x > 2 && upper.y > 2);
+			// The ships stay in the player's plane, in front of the background.
+			Assert.Equal(player.OffsetZ, lower.z);
+			Assert.Equal(player.OffsetZ, upper.z);
+			// A third finger moves nothing; the second one's way is its ship's way.
+			run.Do("touch 3 640 700\ntouch 3 100 100\nwait 0.5");
+			Assert.Equal(upper, player.PlayerShips[1].transform.position);
+			run.Do("touch 2 1000 540\nwait 1");
+			Assert.True(player.PlayerShips[1].transform.position.x > upper.x + 3);
 		}
 	}
 
 	/// <summary>
 	/// The first level, from the main menu's Play on a fresh profile, once its intro is over: in fullscreen on the
-	/// desktop (no mouse speed calibration first), or touched on a mobile platform.
+	/// desktop (no mouse speed calibration first), or touched on a mobile platform; with the control schemes offered.
 	/// </summary>
-	static GameRun StartGameFromTheMenu(bool mobile)
+	static GameRun StartGameFromTheMenu(bool mobile, string controls = null)
 	{
-		GameRun run = new GameRun("Menu", mobile: mobile);
+		GameRun run = new GameRun("Menu", mobile: mobile, controls: controls);
 		run.Do("wait 0.5");
 		if (mobile) {
 			Touch(run, "[Play]");
@@ -271,9 +277,8 @@ public class DeviceAndBoothTests
 	/// </summary>
 	static void Touch(GameRun run, string text)
 	{
-		string line = run.Screen.Split('\n').First(l => l.Contains(text));
-		int[] rect = line.Substring(1, line.IndexOf(']') - 1).Split(' ').Select(int.Parse).ToArray();
-		run.Do(string.Format("touch 9 {0} {1}\nuntouch 9\nwait 0.2", rect[0] + rect[2] / 2, Screen.height - rect[1] - rect[3] / 2));
+		Vector2 centre = run.TextRect(text).center;
+		run.Do(string.Format(CultureInfo.InvariantCulture, "touch 9 {0} {1}\nuntouch 9\nwait 0.2", centre.x, Screen.height - centre.y));
 	}
 
 	static MenuBestiaryCage Cage(string title)

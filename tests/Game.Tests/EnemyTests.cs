@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -18,7 +17,7 @@ public class EnemyTests
 	{
 		using (GameRun run = StartLevel("<enemy id=\"Wanderer\"/><enemy id=\"Drifter\"/><enemy id=\"Spinner\"/><enemy id=\"ZigZagger\"/><enemy id=\"Replicator\"/>")) {
 			for (int round = 0; round < 80 && EntityManager.Instance.CatchableEntitiesCount > 0; round++) {
-				TryToCatch(run, EntityManager.Instance.CatchableEntities.OfType<Enemy>().OrderBy(e => Vector2.Distance(e.transform.position, EntityManager.Instance.Players[0].transform.position)).First());
+				run.CatchNearestEnemy();
 			}
 			run.Do("wait 4");
 			Assert.Contains("Sector Clear", run.Screen);
@@ -29,10 +28,7 @@ public class EnemyTests
 	[Fact]
 	public void EveryKindIsInTheCampaignAndTheBestiaryAndRunsInALevel()
 	{
-		TextWriter console = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try {
+		string log = GameRun.Output(() => {
 			using (GameRun run = StartLevel(null)) {
 				string[] kinds = EnemyManager.Instance.AllEnemyCreators.Select(kind => kind.name).ToArray();
 				foreach (string file in new[] { "Campaign.xml", "Bestiary.xml" }) {
@@ -42,10 +38,8 @@ public class EnemyTests
 				Assert.True(EntityManager.Instance.CatchableEntitiesCount >= kinds.Length);
 				run.Do("wait 15");
 			}
-		} finally {
-			Console.SetOut(console);
-		}
-		Assert.DoesNotContain("Exception", log.ToString());
+		});
+		Assert.DoesNotContain("Exception", log);
 	}
 
 	[Fact]
@@ -121,63 +115,11 @@ public class EnemyTests
 		GameRun run = new GameRun("Menu");
 		Engine.SetScreen(1280, 720, true);
 		enemies = enemies ?? string.Concat(EnemyManager.Instance.AllEnemyCreators.Select(kind => "<enemy id=\"" + kind.name + "\"/>"));
-		GameSettings.Instance.InitializeNormalLevel("Test", "<campaign><sector title=\"S\" scoreId=\"100\"><level title=\"L\" scoreId=\"1\" bestRatingScore=\"500\">" + enemies + "</level></sector></campaign>", 0);
-		Application.LoadLevel("Game");
-		run.Do("mouse 640 360\nwait 4");
-		Assert.True(GameManager.Instance.GameRunning);
-		return run;
+		return run.Do("mouse 640 360").StartGame("<campaign><sector title=\"S\" scoreId=\"100\"><level title=\"L\" scoreId=\"1\" bestRatingScore=\"500\">" + enemies + "</level></sector></campaign>", 0);
 	}
 
 	static Enemy[] Find(string name)
 	{
 		return UnityEngine.Object.FindObjectsOfType<Enemy>().Where(enemy => enemy.name == name).ToArray();
-	}
-
-	/// <summary>
-	/// As a player would: opens the net on the screen's inner side of the enemy, sweeps it over the enemy and closes it.
-	/// </summary>
-	static void TryToCatch(GameRun run, Enemy enemy)
-	{
-		Player player = EntityManager.Instance.Players[0];
-		Vector2 from = Vector2.zero;
-		for (int frame = 0; frame < 300 && enemy != null; frame++) {
-			Vector2 position = enemy.transform.position;
-			Vector2 away = (Vector2)player.transform.position - position;
-			from = position + (away.sqrMagnitude < 1 ? Vector2.right : away.normalized) * 6;
-			if (Mathf.Abs(from.x) > 13 || Mathf.Abs(from.y) > 6.5f) {
-				from = position - position.normalized * 6;
-			}
-			Aim(run, from);
-			// The net is held open at about 6 (it closes by itself after it broke).
-			if (player.ActualShipDistance > 6.5f) {
-				run.Do("up 0");
-			} else if (player.ActualShipDistance < 5 && !Input.GetMouseButton(0)) {
-				run.Do("down 0");
-			}
-			if (Vector2.Distance(player.transform.position, from) < 2 && player.ActualShipDistance > 5) {
-				break;
-			}
-		}
-		run.Do("up 0");
-		// Sweeps on until the player is 2 past the enemy, so the net wraps around it.
-		for (int frame = 0; frame < 240 && enemy != null; frame++) {
-			Vector2 position = enemy.transform.position;
-			Vector2 direction = (position - from).normalized;
-			if (Vector2.Dot((Vector2)player.transform.position - position, direction) > 2) {
-				break;
-			}
-			Aim(run, position + direction * 4);
-		}
-		run.Do("down 1");
-		for (int frame = 0; frame < 120 && enemy != null && !player.ShipsClosed; frame++) {
-			run.Do("frames 1");
-		}
-		run.Do("up 1\nframes 2");
-	}
-
-	static void Aim(GameRun run, Vector2 world)
-	{
-		Vector3 screen = Camera.main.WorldToScreenPoint(world);
-		run.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0:0} {1:0}", Mathf.Clamp(screen.x, 0, 1279), Mathf.Clamp(screen.y, 0, 719)));
 	}
 }

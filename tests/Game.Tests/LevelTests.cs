@@ -38,10 +38,9 @@ public class LevelTests
 			run.Do("wait 3.5");
 			Assert.Contains(levelManager.CurrentLevelData.Title, run.Screen);
 
-			MousePlayer player = new MousePlayer(run);
 			run.Do("wait 3");
 			for (int round = 0; round < 40 && EntityManager.Instance.CatchableEntitiesCount > 0; round++) {
-				player.CatchNearestEnemy();
+				run.CatchNearestEnemy();
 			}
 			Assert.Equal(0, EntityManager.Instance.CatchableEntitiesCount);
 			run.Do("wait 0.5");
@@ -61,7 +60,7 @@ public class LevelTests
 	[Fact]
 	public void CatchesScoreWithTheComboBonusAndEarnStars()
 	{
-		using (GameRun run = StartGame(0)) {
+		using (GameRun run = new GameRun("Menu").StartGame(Campaign, 0)) {
 			List<ICatchableEntity> enemies = EntityManager.Instance.CatchableEntities.ToList();
 			int points = enemies[0].Points;
 			GameRun.Catch(enemies[0]);
@@ -91,7 +90,7 @@ public class LevelTests
 	[Fact]
 	public void TheSectorsLastLevelEndsTheGameAndNextSectorGoesOn()
 	{
-		using (GameRun run = StartGame(1)) {
+		using (GameRun run = new GameRun("Menu").StartGame(Campaign, 1)) {
 			GameRun.Catch(EntityManager.Instance.CatchableEntities.ToArray());
 			run.Do("wait 4");
 			Assert.True(LevelManager.Instance.FinishedSector);
@@ -109,7 +108,7 @@ public class LevelTests
 	[Fact]
 	public void WithLimitedLivesADeathRestartsTheLevelUntilNoExtraLifeIsLeft()
 	{
-		using (GameRun run = StartGame(0)) {
+		using (GameRun run = new GameRun("Menu").StartGame(Campaign, 0)) {
 			Player player = EntityManager.Instance.Players[0];
 			GameRun.Catch(EntityManager.Instance.CatchableEntities.First());
 			for (int extraLives = 1; extraLives >= 0; extraLives--) {
@@ -132,87 +131,15 @@ public class LevelTests
 	[Fact]
 	public void WithUnlimitedLivesWithMalusADeathCostsPoints()
 	{
-		using (GameRun run = StartGame(0, GameSettings.LifeMode.UnlimitedLivesWithMalus)) {
+		using (GameRun run = new GameRun("Menu")) {
+			Build.Set(GameSettings.Instance, "playerLifeMode", GameSettings.LifeMode.UnlimitedLivesWithMalus);
+			run.StartGame(Campaign, 0);
 			Player player = EntityManager.Instance.Players[0];
 			player.HealthPercent = 0;
 			run.Do("wait 0.5");
 			Assert.Equal(-100, player.ScoreLevel);
 			Assert.Contains("Level Score: -100", run.Screen);
 			Assert.DoesNotContain("Extra Lives", run.Screen);
-		}
-	}
-
-	/// <summary>
-	/// The Game scene on the tests' campaign, as the levels menu starts it, once the level's intro is over.
-	/// </summary>
-	static GameRun StartGame(int levelIndex, GameSettings.LifeMode? lifeMode = null)
-	{
-		GameRun run = new GameRun("Menu");
-		if (lifeMode.HasValue) {
-			Build.Set(GameSettings.Instance, "playerLifeMode", lifeMode.Value);
-		}
-		GameSettings.Instance.InitializeNormalLevel("Test", Campaign, levelIndex);
-		Application.LoadLevel("Game");
-		run.Do("wait 3.5");
-		Assert.True(GameManager.Instance.GameRunning);
-		return run;
-	}
-
-	/// <summary>
-	/// Steers the net with the mouse as a player watching the screen would.
-	/// </summary>
-	sealed class MousePlayer
-	{
-		readonly GameRun run;
-		readonly Player player = EntityManager.Instance.Players[0];
-
-		public MousePlayer(GameRun run)
-		{
-			this.run = run;
-		}
-
-		/// <summary>
-		/// Comes at the nearest enemy from its left with a closed net, opens the net (left button), sweeps it over the
-		/// enemy and closes it (right button).
-		/// </summary>
-		public void CatchNearestEnemy()
-		{
-			ICatchableEntity enemy = EntityManager.Instance.CatchableEntities
-				.OrderBy(e => Vector2.Distance(e.transform.position, player.transform.position)).First();
-			for (int frame = 0; frame < 300 && Vector2.Distance(player.transform.position, Beside(enemy, -6)) > 1; frame++) {
-				Aim(Beside(enemy, -6));
-			}
-			run.Do("hold Mouse0");
-			for (int frame = 0; frame < 120 && player.TargetShipDistance < 9; frame++) {
-				Aim(Beside(enemy, -6));
-			}
-			run.Do("release Mouse0");
-			for (int frame = 0; frame < 200 && IsAlive(enemy) && player.transform.position.x < enemy.transform.position.x + 3; frame++) {
-				Aim(Beside(enemy, 5));
-			}
-			run.Do("hold Mouse1");
-			for (int frame = 0; frame < 120 && player.TargetShipDistance > player.MinShipDistance + 0.01f; frame++) {
-				run.Do("frames 1");
-			}
-			run.Do("release Mouse1\nframes 5");
-		}
-
-		static Vector2 Beside(ICatchableEntity enemy, float x)
-		{
-			return (Vector2)enemy.transform.position + new Vector2(x, 0);
-		}
-
-		static bool IsAlive(ICatchableEntity enemy)
-		{
-			return (enemy as Object) != null;
-		}
-
-		/// <summary>
-		/// Moves the mouse so that the cursor lands on the target, for one frame.
-		/// </summary>
-		void Aim(Vector2 target)
-		{
-			run.CursorTo(target);
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -52,8 +51,7 @@ public class MenuJobsTests
 		using (GameRun run = new GameRun("Menu")) {
 			run.Do("wait 0.5");
 			// The build line ends in "[Showcase]" too.
-			Click(run, "[Showcase]");
-			run.Do("wait 0.5");
+			run.MouseAt(run.TextRect("[Showcase]").center).Do("down 0\nup 0\nwait 0.5");
 			Assert.Contains("[First Sector]", run.Screen);
 			run.Do("click \"[Second Sector]\"\nwait 1");
 			Assert.True(GameSettings.Instance.IsShowcaseMode);
@@ -245,8 +243,7 @@ public class MenuJobsTests
 	/// </summary>
 	static void NewTournament(GameRun run, string title)
 	{
-		Vector2 button = Centre(run, "[New Tournament]");
-		run.Do(string.Format(CultureInfo.InvariantCulture, "click 100 {0}\ntype {1}\nclick \"[New Tournament]\"\nwait 0.2", button.y, title));
+		run.MouseAt(new Vector2(100, run.TextRect("[New Tournament]").center.y)).Do("down 0\nup 0\ntype " + title + "\nclick \"[New Tournament]\"\nwait 0.2");
 	}
 
 	/// <summary>
@@ -276,32 +273,11 @@ public class MenuJobsTests
 	}
 
 	/// <summary>
-	/// The centre of the text drawn exactly as given, in mouse coordinates (origin bottom-left).
-	/// </summary>
-	static Vector2 Centre(GameRun run, string text)
-	{
-		Match match = Regex.Match(run.Screen, @"^\[(-?\d+) (-?\d+) (\d+) (\d+)\] " + Regex.Escape(text) + "$", RegexOptions.Multiline);
-		Assert.True(match.Success, "not on the screen: " + text);
-		float[] rect = Enumerable.Range(1, 4).Select(i => float.Parse(match.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
-		return new Vector2(rect[0] + rect[2] / 2, Screen.height - (rect[1] + rect[3] / 2));
-	}
-
-	static void Click(GameRun run, string text)
-	{
-		Vector2 centre = Centre(run, text);
-		run.Do(string.Format(CultureInfo.InvariantCulture, "click {0} {1}", centre.x, centre.y));
-	}
-
-	/// <summary>
-	/// Clicks a button with the locked cursor of the mouse speed menu: its cursor moves by the mouse's movement times
-	/// the mouse speed (the "Mouse X/Y" axes give a tenth of the pixels), so the mouse is moved by what brings it there.
+	/// Clicks a button with the locked cursor of the mouse speed menu, which moves as the game's cursor does.
 	/// </summary>
 	static void ClickLocked(GameRun run, string text)
 	{
-		Camera camera = Camera.main;
-		Vector2 target = camera.ScreenToWorldPoint(Centre(run, text));
-		Vector2 cursor = camera.ScreenToWorldPoint(PointInputManager.Instance.MousePosition);
-		Vector2 mouse = (Vector2)Input.mousePosition + (target - cursor) / (0.1f * Settings.Instance.MouseSensitivityWhenLocked);
-		run.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}\ndown 0\nup 0\nframes 1", mouse.x, mouse.y));
+		Vector2 centre = run.TextRect(text).center;
+		run.CursorTo(Camera.main.ScreenToWorldPoint(new Vector3(centre.x, Screen.height - centre.y))).Do("down 0\nup 0\nframes 1");
 	}
 }

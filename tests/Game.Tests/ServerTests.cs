@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
@@ -87,7 +86,7 @@ public class ServerTests
 		using (GameRun run = new GameRun("Menu", Hosts(server))) {
 			run.Do("wait 0.5");
 			Assert.Contains("[A new version is available: Update]", run.Screen);
-			string output = Output(() => run.Do("click \"[A new version is available: Update]\""));
+			string output = GameRun.Output(() => run.Do("click \"[A new version is available: Update]\""));
 			Assert.Contains("OpenURL: https://studio.example/download/linux", output);
 		}
 	}
@@ -98,11 +97,11 @@ public class ServerTests
 		using (DataServer server = StartServer())
 		using (GameRun run = new GameRun("Menu", Hosts(server))) {
 			run.Do("wait 0.5");
-			string output = Output(() => ClickMessageField(run).Do("type    \nclick \"[Send Feedback]\"\nwait 0.5"));
+			string output = GameRun.Output(() => ClickMessageField(run).Do("type    \nclick \"[Send Feedback]\"\nwait 0.5"));
 			Assert.DoesNotContain("mail.php", output);
 			Assert.DoesNotContain("sent", run.Screen);
 
-			output = Output(() => ClickMessageField(run).Do("type Nice nets\nclick \"[Send Feedback]\"\nwait 0.5"));
+			output = GameRun.Output(() => ClickMessageField(run).Do("type Nice nets\nclick \"[Send Feedback]\"\nwait 0.5"));
 			Assert.Contains("Thank you! Your feedback was sent.", run.Screen);
 			Assert.Contains("message: Nice nets", output);
 		}
@@ -178,20 +177,5 @@ public class ServerTests
 	{
 		Rect label = run.TextRect("Your message:");
 		return run.MouseAt(new Vector2(label.center.x, label.yMax + 10)).Do("down 0\nup 0");
-	}
-
-	/// <summary>What the program and the stand-in print to the console while the action runs.</summary>
-	static string Output(Action action)
-	{
-		TextWriter console = Console.Out;
-		StringWriter output = new StringWriter();
-		Console.SetOut(output);
-		try {
-			action();
-		}
-		finally {
-			Console.SetOut(console);
-		}
-		return output.ToString();
 	}
 }
