@@ -23,7 +23,12 @@ public static class SceneCommon
 		Build.Add<TournamentManager>(Build.Object("TournamentManager"));
 		Build.Add<ScoreStarPool>(Build.Object("ScoreStarPool"), "scoreStar", GuiObjects.CreateScoreStarPrefab());
 		Build.Add<Kongregate>(Build.Object("Kongregate"));
+		// The campaign's levels name the playlists (playlist="calm" / "intense"); a level without one keeps the music.
+		System.Type playlist = typeof(MusicPlayer).GetNestedType("Playlist", BindingFlags.NonPublic);
 		Build.Add<MusicPlayer>(Build.Object("MusicPlayer"),
+			"playlists", Build.Items(playlist,
+				Build.New(playlist, "name", "calm", "clips", new[] { Placeholder.Clip("Calm1", 90f), Placeholder.Clip("Calm2", 90f) }),
+				Build.New(playlist, "name", "intense", "clips", new[] { Placeholder.Clip("Intense1", 90f), Placeholder.Clip("Intense2", 90f) })),
 			"menuSong", Placeholder.Clip("MenuSong", 120f),
 			"sectorOver", Placeholder.Clip("SectorOver", 5f),
 			"gameOver", Placeholder.Clip("GameOver", 5f),
