@@ -29,7 +29,9 @@ public static class SceneMenu
 		TextAsset campaign = Build.Data("Campaign.xml");
 		// The update button sits between the menu's buttons and the mouse speed button (centred as they are), and the
 		// feedback status above the feedback buttons, clear of them.
-		Menu menuMain = Menu<MenuMain>("updateButtonOffsetYFromBottom", 0.28f, "feedbackStatusY", 0.755f);
+		Menu menuMain = Menu<MenuMain>("updateButtonOffsetYFromBottom", 0.28f, "feedbackStatusY", 0.755f,
+			// The feedback title and its info line above the mail field, one over the other (their defaults share a line).
+			"feedbackTitleOffsetY", 0.12f, "feedbackInfoOffsetY", 0.05f);
 		return Build.Add<MainMenuManager>(Build.Object("MainMenuManager"),
 			"menuMain", menuMain,
 			// The leaderboard goes under the sector list (room for all 7 sectors), the name field top right.
