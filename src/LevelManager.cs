@@ -112,6 +112,14 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager> {
 		StartCoroutine(LoadFirstLevel());
 	}
 
+	// The Game scene ends: a pause set here is lifted.
+	void OnDestroy()
+	{
+		if (_paused) {
+			Time.timeScale = 1;
+		}
+	}
+
 	private IEnumerator LoadFirstLevel()
 	{
 		// One frame later, so every manager (e.g. CollisionManager) has run its Start.

@@ -5,7 +5,7 @@
 //                                    with Awake/OnEnable held back, then they run in creation order.
 // Engine.Frame()                     one frame of the player loop (1/60 s).
 // Engine.Execute(commandLine)        one input command (listed in EngineCommands.cs); false once the program should end.
-// Engine.Run(input, output)          every command of a stream, then OnApplicationQuit; output gets `screen`, `objects`, errors.
+// Engine.Run(input, output)          every command of a stream, then the quit (OnApplicationQuit, every object destroyed); output gets `screen`, `objects`, errors.
 // Engine.ScreenText()                the texts drawn in the last frame, one a line: "[x y w h] text" (GUI) or "(x y) text" (TextMesh).
 // Engine.ObjectsText()               each active, enabled Renderer: name, world position, mesh or texture size.
 // Engine.QuitRequested               set by Application.Quit.

@@ -33,7 +33,7 @@ namespace UnityEngine
 					break;
 				}
 			}
-			PlayerLoop.SendApplicationQuit();
+			PlayerLoop.Quit();
 			output.Flush();
 		}
 

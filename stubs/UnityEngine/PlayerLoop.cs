@@ -169,12 +169,12 @@ namespace UnityEngine
 			}
 		}
 
-		// Scene change: every root not kept by DontDestroyOnLoad goes, with its messages.
-		internal static void DestroyScene()
+		// Scene change: every root not kept by DontDestroyOnLoad goes, with its messages; quitting: every root.
+		internal static void DestroyScene(bool quitting = false)
 		{
 			DestroyPending();
 			foreach (GameObject gameObject in gameObjects.ToArray()) {
-				if (!gameObject.destroyed && gameObject.transform.parent == null && !gameObject.dontDestroyOnLoad) {
+				if (!gameObject.destroyed && gameObject.transform.parent == null && (quitting || !gameObject.dontDestroyOnLoad)) {
 					DestroyNow(gameObject);
 				}
 			}
@@ -207,11 +207,12 @@ namespace UnityEngine
 
 		static bool Live(MonoBehaviour behaviour) { return behaviour.enableSent && !behaviour.destroyed; }
 
+		// A pass reaches the behaviours live when it begins: one enabled during it gets the message from the next pass on.
 		static void Broadcast(Func<Messages.Table, Func<object, object>> pick)
 		{
-			foreach (MonoBehaviour behaviour in behaviours.ToArray()) {
+			foreach (MonoBehaviour behaviour in behaviours.FindAll(b => b.started && Live(b))) {
 				Func<object, object> message = pick(behaviour.messages);
-				if (message != null && behaviour.started && Live(behaviour)) {
+				if (message != null && Live(behaviour)) {
 					Messages.Call(behaviour, message);
 				}
 			}
@@ -232,9 +233,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void SendApplicationQuit()
+		// Quitting: OnApplicationQuit, then every object is disabled and destroyed.
+		internal static void Quit()
 		{
 			Broadcast(m => m.OnApplicationQuit);
+			DestroyScene(true);
 		}
 
 		// One frame of Unity's player loop.

@@ -108,14 +108,16 @@ public class DeviceAndBoothTests
 				run.Do("key A\nwait 0.5");
 				Assert.Contains("[Play]", run.Screen);
 
-				// Nobody plays: 30 s after the last move a countdown covers the game, and the pad's Back button (Unity's
-				// joystick button 6) goes back at once.
+				// Nobody plays: 30 s after the last move a countdown covers the game, and Escape goes back at once (the
+				// game's quit dialog, which the same Escape opens, leaves no pause behind).
 				run.Do("click \"[Play]\"\nwait 5\nmouse 500 300\nwait 31.5");
 				Assert.Equal("Game", Application.loadedLevelName);
 				Assert.Contains("Back to the booth menu in 29 s.", run.Screen);
-				run.Do("key \"joystick 1 button 6\"\nwait 0.5");
+				run.Do("key Escape\nwait 0.5");
 				Assert.Equal("Menu", Application.loadedLevelName);
 				Assert.Contains("] Net Catcher", run.Screen);
+				Assert.DoesNotContain("[Play]", run.Screen);
+				run.Do("mouse 600 300\nwait 0.5\nwait 15");
 				Assert.DoesNotContain("[Play]", run.Screen);
 
 				string[] statistics = File.ReadAllLines("booth statistics.txt");
@@ -124,6 +126,12 @@ public class DeviceAndBoothTests
 				// The 5 s played count, not the time nobody played.
 				Assert.Matches(@"^- Level 00: 0 deaths, [56] seconds - UNFINISHED$", statistics[2]);
 				Assert.Matches(@"^- Idle for 3\d seconds\. Switching back to booth mode\.$", statistics[3]);
+
+				// A new game leaves its intro; the program quitting while it runs still logs its session.
+				run.Do("key A\nwait 0.5\nclick \"[Play]\"\nwait 4");
+				Assert.True(GameManager.Instance.GameRunning);
+				Engine.Run(new StringReader("quit"), TextWriter.Null);
+				Assert.Equal(2, File.ReadAllLines("booth statistics.txt").Count(line => line.StartsWith("Session started: ")));
 			}
 		} finally {
 			Backgrounds.Kind = null;
@@ -146,12 +154,11 @@ public class DeviceAndBoothTests
 			Assert.True(Settings.Instance.InternetActiveMode);
 			Assert.Contains("[Bestiary]", run.Screen);
 
-			// [With Internet] shows where [Booth Mode] was pressed: the press may already choose it.
+			// [With Internet] shows where [Booth Mode] was pressed: the press that showed it doesn't choose it.
 			run.Do("click \"[Booth Mode]\"\nwait 0.5");
-			if (!Settings.Instance.BoothMode) {
-				run.Do("click \"[With Internet]\"\nwait 0.5");
-			}
-			run.Do("key Escape\nwait 0.2");
+			Assert.Contains("[With Internet]", run.Screen);
+			Assert.False(Settings.Instance.BoothMode);
+			run.Do("click \"[With Internet]\"\nwait 0.5\nkey Escape\nwait 0.2");
 			Assert.True(Settings.Instance.BoothMode);
 			run.Do("hold \"left shift\"\nkey Escape\nrelease \"left shift\"\nwait 0.2");
 			Assert.False(Settings.Instance.BoothMode);

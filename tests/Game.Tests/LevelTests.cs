@@ -58,6 +58,29 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void F1PausesAndAKeyResumesEachTimeAndEscapeAsksBeforeTheGameEnds()
+	{
+		using (GameRun run = new GameRun("Menu")) {
+			Engine.SetScreen(1280, 720, true);
+			run.Do("wait 0.5\nclick \"[Play]\"\nwait 3.5");
+			for (int visit = 0; visit < 2; visit++) {
+				run.Do("key F1\nwait 0.2");
+				Assert.Contains("] Paused", run.Screen);
+				Assert.Equal(0, Time.timeScale);
+				run.Do("key A\nwait 0.2");
+				Assert.DoesNotContain("] Paused", run.Screen);
+				Assert.True(GameManager.Instance.GameRunning);
+			}
+			run.Do("key Escape\nwait 0.2");
+			Assert.Contains("] Quit?", run.Screen);
+			run.Do("click \"[No]\"\nwait 0.2");
+			Assert.DoesNotContain("] Quit?", run.Screen);
+			run.Do("key Escape\nwait 0.2\nclick \"[Yes]\"\nwait 0.2");
+			Assert.True(GameManager.Instance.GameEnded);
+		}
+	}
+
+	[Fact]
 	public void CatchesScoreWithTheComboBonusAndEarnStars()
 	{
 		using (GameRun run = new GameRun("Menu").StartGame(Campaign, 0)) {
