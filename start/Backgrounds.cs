@@ -168,7 +168,7 @@ public static class Backgrounds
 			"radius", 20f, "recursionLevel", 3, "randomOffset", 0.4f, "lineColor", (Color32)new Color(1, 1, 1, 0.3f), "lineWidth", 1.5f,
 			"rotationSpeed", 2f, "cellColor", Colors(Color.black, new Color(0.3f, 0.3f, 0.3f)));
 		if (inGame) {
-			PointLights(background);
+			PointLights(background, true);
 		}
 	}
 
@@ -282,12 +282,13 @@ public static class Backgrounds
 	}
 
 	/// <summary>
-	/// Point lights that fade and move when a level ends (they need the LevelManager).
+	/// Point lights that fade and move when a level ends (they need the LevelManager); a background with no colour of
+	/// its own has them take the override colour.
 	/// </summary>
-	static void PointLights(GameObject background)
+	static void PointLights(GameObject background, bool overrideColor = false)
 	{
 		GameObject light = Build.Object("PointLight", background.transform);
-		Build.Add<BackgroundPartPointLightGroup>(background, "pointLightCount", 3, "fullPointLightIntensity", 2f, "pointLights", new[] { light.AddComponent<Light>() },
+		Build.Add<BackgroundPartPointLightGroup>(background, "overrideColor", overrideColor, "pointLightCount", 3, "fullPointLightIntensity", 2f, "pointLights", new[] { light.AddComponent<Light>() },
 			"pointLightHeight", -5f, "pointLightRange", 30f, "pointLightDistribution", Curve(0, 0.3f, 1, 1),
 			"pointLightFadeOutCurve", Curve(0, 1, 1, 0), "pointLightFadeInCurve", Curve(0, 0, 1, 1));
 	}

@@ -281,7 +281,7 @@ public static class Enemies
 	static Enemy CoverJumper()
 	{
 		GameObject cover = Build.Prefab("Cover");
-		Build.Add<ShapedIngameEntity>(cover, "damageToPlayerPerSecond", 0f);
+		Build.Add<ShapedIngameEntity>(cover, "damageToPlayerPerSecond", 0f, "ignoreBorder", true, "ignoreBoundingRadius", true);
 		Build.Circle(cover, 1.6f, Green, null, PointType.Damaging);
 		Build.Add<SupportShrinkingGrowing>(cover, "shrinkTime", 0.5f, "growingTime", 0.5f, "destroyWhenShrinkingComplete", true);
 
@@ -447,7 +447,7 @@ public static class Enemies
 	static Enemy Hatchling()
 	{
 		GameObject bubble = Build.Prefab("SpawnProtection");
-		Build.Add<ShapedIngameEntity>(bubble, "damageToPlayerPerSecond", 0f);
+		Build.Add<ShapedIngameEntity>(bubble, "damageToPlayerPerSecond", 0f, "ignoreBorder", true, "ignoreBoundingRadius", true);
 		Build.Circle(bubble, 2.2f, White, null, PointType.Damaging);
 		Build.Add<SupportShrinkingGrowing>(bubble, "shrinkTime", 5f, "destroyWhenShrinkingComplete", true);
 
