@@ -304,7 +304,7 @@ public class MenuMain : Menu {
 			form.AddField("from", persistentPlayerData.FeedbackMailTrimmed);
 		form.AddField("message", persistentPlayerData.FeedbackTextTrimmed);
 
-		string extraData = string.Format("Build: {0}\nNormal Mode Max Level: {1}\nGiven Player Name: {2}",
+		string extraData = string.Format("{0}\nNormal Mode Max Level: {1}\nGiven Player Name: {2}",
 			buildInfo.BuildInfoString,
 			persistentPlayerData.NormalModeMaxLevel,
 			persistentPlayerData.PlayerNameTrimmed);

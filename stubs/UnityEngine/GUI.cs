@@ -51,9 +51,9 @@ namespace UnityEngine
 
 		public static void Label(Rect position, string text) { Draw(text, position); }
 
-		public static string TextField(Rect position, string text) { return EditText(position, text); }
+		public static string TextField(Rect position, string text) { return EditText(position, text, false); }
 
-		public static string TextArea(Rect position, string text) { return EditText(position, text); }
+		public static string TextArea(Rect position, string text) { return EditText(position, text, true); }
 
 		public static void DrawTexture(Rect position, Texture image) { }
 
@@ -68,8 +68,8 @@ namespace UnityEngine
 			}
 		}
 
-		// The focused field takes this frame's typed text and Backspace; a mouse press inside focuses it.
-		static string EditText(Rect position, string text)
+		// The focused field takes this frame's typed text and Backspace, a text area Return too; a mouse press inside focuses it.
+		static string EditText(Rect position, string text, bool multiline)
 		{
 			text = text ?? "";
 			int id = ++controlCount;
@@ -87,6 +87,9 @@ namespace UnityEngine
 			}
 			if (GUIUtility.keyboardControl == id) {
 				text += Input.inputString;
+				if (multiline && Input.GetKeyDown(KeyCode.Return)) {
+					text += "\n";
+				}
 				if (Input.GetKeyDown(KeyCode.Backspace) && text.Length > 0) {
 					text = text.Substring(0, text.Length - 1);
 				}

@@ -101,9 +101,11 @@ public class ServerTests
 			Assert.DoesNotContain("mail.php", output);
 			Assert.DoesNotContain("sent", run.Screen);
 
-			output = GameRun.Output(() => ClickMessageField(run).Do("type Nice nets\nclick \"[Send Feedback]\"\nwait 0.5"));
+			// Return in the message area starts a new line; the build is named once.
+			output = GameRun.Output(() => ClickMessageField(run).Do("type Nice\nkey Return\ntype nets\nclick \"[Send Feedback]\"\nwait 0.5"));
 			Assert.Contains("Thank you! Your feedback was sent.", run.Screen);
-			Assert.Contains("message: Nice nets", output);
+			Assert.Matches(@"message: Nice\r?\n\s+nets", output);
+			Assert.Matches(@"extradata: Build: \d", output);
 		}
 	}
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Random, a seedable deterministic generator (xorshift128)
+// Stand-in for the Unity engine: Random, a seedable generator (xorshift128)
 using System;
 
 namespace UnityEngine
@@ -7,9 +7,10 @@ namespace UnityEngine
 	{
 		private static uint s0, s1, s2, s3;
 
+		// As Unity, another sequence at each launch: seeded from the clock.
 		static Random()
 		{
-			seed = 0;
+			seed = Environment.TickCount;
 		}
 
 		// Setting the seed restarts the sequence; the same seed always gives the same numbers.
