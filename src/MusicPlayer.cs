@@ -36,7 +36,7 @@ public class MusicPlayer : PersistentSingletonMonoBehaviour<MusicPlayer>
 	/// </summary>
 	public void SwitchToPlaylist(string playlist)
 	{
-		if (string.IsNullOrEmpty(playlist) || playlists == null || (currentPlaylist != null && currentPlaylist.Name == playlist))
+		if (string.IsNullOrEmpty(playlist) || (currentPlaylist != null && currentPlaylist.Name == playlist))
 		{
 			return;
 		}
@@ -78,7 +78,7 @@ public class MusicPlayer : PersistentSingletonMonoBehaviour<MusicPlayer>
 		get
 		{
 			AudioClip[] clips = currentPlaylist.Clips;
-			return clips == null || clips.Length == 0 ? null : clips[currentClipIndex % clips.Length];
+			return clips.Length == 0 ? null : clips[currentClipIndex % clips.Length];
 		}
 	}
 

@@ -170,7 +170,7 @@ public class SfxManager : SingletonMonoBehaviour<SfxManager>
 			if (channels == null)
 			{
 				channels = new Dictionary<string, NamedChannel>();
-				foreach (NamedChannel channel in namedChannels ?? new NamedChannel[0])
+				foreach (NamedChannel channel in namedChannels)
 				{
 					channel.Initialize(this);
 					channels[channel.Name] = channel;
@@ -211,7 +211,7 @@ public class SfxManager : SingletonMonoBehaviour<SfxManager>
 	/// </summary>
 	private AudioSource Play(AudioClipWithVolume[] clips, int index, float pan)
 	{
-		if (clips == null || clips.Length == 0 || !Settings.Instance.Sfx)
+		if (clips.Length == 0 || !Settings.Instance.Sfx)
 		{
 			return null;
 		}
@@ -252,6 +252,6 @@ public class SfxManager : SingletonMonoBehaviour<SfxManager>
 
 	private static int PercentIndex(AudioClipWithVolume[] clips, float percent)
 	{
-		return clips == null ? 0 : (int)(Mathf.Clamp01(percent) * (clips.Length - 1) + 0.5f);
+		return (int)(Mathf.Clamp01(percent) * (clips.Length - 1) + 0.5f);
 	}
 }

@@ -97,7 +97,7 @@ public static class SceneCommon
 	/// </summary>
 	static void CreateSfxManager()
 	{
-		SfxManager sfxManager = Build.Add<SfxManager>(Build.Object("SfxManager"));
+		SfxManager sfxManager = Build.Add<SfxManager>(Build.Object("SfxManager"), "namedChannels", new NamedChannel[0]);
 		foreach (FieldInfo field in typeof(SfxManager).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)) {
 			if (field.FieldType == typeof(AudioClipWithVolume[])) {
 				AudioClipWithVolume sound = Build.Set(new AudioClipWithVolume(), "clip", Placeholder.Clip(field.Name, 0.5f));

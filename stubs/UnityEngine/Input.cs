@@ -75,14 +75,8 @@ namespace UnityEngine
 				if (test(key)) {
 					return true;
 				}
-				if (key >= KeyCode.JoystickButton0 && key <= KeyCode.JoystickButton19) {
-					for (int joystick = 1; joystick <= 4; joystick++) {
-						if (test(KeyCode.Joystick1Button0 + 20 * (joystick - 1) + (key - KeyCode.JoystickButton0))) {
-							return true;
-						}
-					}
-				}
-				return false;
+				// The only joystick the stand-in has is joystick 1.
+				return key >= KeyCode.JoystickButton0 && key <= KeyCode.JoystickButton7 && test(KeyCode.Joystick1Button0 + (key - KeyCode.JoystickButton0));
 			}
 			throw new ArgumentException("Input Key named: " + name + " is unknown");
 		}
@@ -90,36 +84,17 @@ namespace UnityEngine
 		internal static string KeyName(KeyCode key)
 		{
 			string n = key.ToString();
-			if (key >= KeyCode.A && key <= KeyCode.Z) return n.ToLowerInvariant();
-			if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9) return n.Substring(5);
-			if (key >= KeyCode.Keypad0 && key <= KeyCode.Keypad9) return "[" + n.Substring(6) + "]";
-			if (key >= KeyCode.F1 && key <= KeyCode.F15) return n.ToLowerInvariant();
-			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6) return "mouse " + n.Substring(5);
-			if (key >= KeyCode.JoystickButton0 && key <= KeyCode.JoystickButton19) return "joystick button " + (key - KeyCode.JoystickButton0);
-			if (key >= KeyCode.Joystick1Button0) return "joystick " + (1 + (key - KeyCode.Joystick1Button0) / 20) + " button " + ((key - KeyCode.Joystick1Button0) % 20);
+			if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha3) return n.Substring(5);
+			if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse2) return "mouse " + n.Substring(5);
+			if (key >= KeyCode.JoystickButton0 && key <= KeyCode.JoystickButton7) return "joystick button " + (key - KeyCode.JoystickButton0);
+			if (key >= KeyCode.Joystick1Button0) return "joystick 1 button " + (key - KeyCode.Joystick1Button0);
 			switch (key) {
 				case KeyCode.Plus: return "+";
 				case KeyCode.Minus: return "-";
-				case KeyCode.Comma: return ",";
-				case KeyCode.Period: return ".";
-				case KeyCode.KeypadPeriod: return "[.]";
-				case KeyCode.KeypadDivide: return "[/]";
-				case KeyCode.KeypadMultiply: return "[*]";
 				case KeyCode.KeypadMinus: return "[-]";
 				case KeyCode.KeypadPlus: return "[+]";
-				case KeyCode.KeypadEnter: return "enter";
-				case KeyCode.UpArrow: return "up";
-				case KeyCode.DownArrow: return "down";
-				case KeyCode.LeftArrow: return "left";
-				case KeyCode.RightArrow: return "right";
-				case KeyCode.PageUp: return "page up";
-				case KeyCode.PageDown: return "page down";
 				case KeyCode.LeftShift: return "left shift";
-				case KeyCode.RightShift: return "right shift";
 				case KeyCode.LeftControl: return "left ctrl";
-				case KeyCode.RightControl: return "right ctrl";
-				case KeyCode.LeftAlt: return "left alt";
-				case KeyCode.RightAlt: return "right alt";
 			}
 			return n.ToLowerInvariant();
 		}

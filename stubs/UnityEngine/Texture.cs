@@ -38,8 +38,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Color[] GetPixels() { return (Color[])pixels.Clone(); }
-
 		public void SetPixels(Color[] colors) { SetPixels(0, 0, width, height, colors); }
 
 		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)

@@ -52,7 +52,8 @@ public class LevelTests
 			Assert.Equal(2, levelManager.CurrentLevelData.LevelIndex);
 			Assert.Contains(levelManager.CurrentLevelData.Title, run.Screen);
 			Assert.Contains("Sector Score: " + score, run.Screen);
-			Assert.Equal(levelManager.NewScoreEntriesLevel[1].Stars, PersistentPlayerData.Instance.GetStarCount(1));
+			// Stars for the score out of the first level's bestRatingScore, 340 in the campaign.
+			Assert.Equal(Mathf.Min(5, score * 5 / 340), PersistentPlayerData.Instance.GetStarCount(1));
 			Assert.Equal(1, PersistentPlayerData.Instance.NormalModeMaxLevel);
 		}
 	}
