@@ -264,7 +264,7 @@ public class DeviceAndBoothTests
 	/// The first level, from the main menu's Play on a fresh profile, once its intro is over: in fullscreen on the
 	/// desktop (no mouse speed calibration first), or touched on a mobile platform; with the control schemes offered.
 	/// </summary>
-	static GameRun StartGameFromTheMenu(bool mobile, string controls = null)
+	internal static GameRun StartGameFromTheMenu(bool mobile, string controls = null)
 	{
 		GameRun run = new GameRun("Menu", mobile: mobile, controls: controls);
 		run.Do("wait 0.5");

@@ -61,9 +61,7 @@ public class LevelTests
 	[Fact]
 	public void F1PausesAndAKeyResumesEachTimeAndEscapeAsksBeforeTheGameEnds()
 	{
-		using (GameRun run = new GameRun("Menu")) {
-			Engine.SetScreen(1280, 720, true);
-			run.Do("wait 0.5\nclick \"[Play]\"\nwait 3.5");
+		using (GameRun run = DeviceAndBoothTests.StartGameFromTheMenu(false)) {
 			for (int visit = 0; visit < 2; visit++) {
 				run.Do("key F1\nwait 0.2");
 				Assert.Contains("] Paused", run.Screen);
