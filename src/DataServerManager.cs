@@ -61,7 +61,7 @@ public class DataServerManager : SingletonMonoBehaviour<DataServerManager>
 			string text = "apiKey=" + apiKey;
 			for (int i = 0; i < fields.Length; i += 2)
 			{
-				text += string.Format("&{0}={1}", fields[i], fields[i + 1]);
+				text += string.Format("&{0}={1}", fields[i], Uri.EscapeDataString(fields[i + 1]));
 			}
 			wWWForm.AddField("s", Encrypt(text));
 		}
@@ -88,7 +88,18 @@ public class DataServerManager : SingletonMonoBehaviour<DataServerManager>
 				{
 					Debug.Log(" ~~~ " + url + "\n'" + text + "'");
 				}
-				text = Decrypt(text);
+				try
+				{
+					text = Decrypt(text);
+				}
+				catch (FormatException ex)
+				{
+					if (callback != null)
+					{
+						callback(false, null, ex.Message);
+					}
+					yield break;
+				}
 			}
 			if (Debug.isDebugBuild && debugOutput)
 			{

@@ -188,7 +188,7 @@ public class DebugManager : SingletonMonoBehaviour<DebugManager> {
 
 	private string ConvertToString(Vector2 point) {
 		// Writes points as C# expressions so a logged case can be pasted into a test.
-		return string.Format("new Vector2({0}f, {1}f)", point.x, point.y);
+		return string.Format(System.Globalization.CultureInfo.InvariantCulture, "new Vector2({0}f, {1}f)", point.x, point.y);
 	}
 
 	private string ConvertToString(Vector2[] points) {

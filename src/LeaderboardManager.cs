@@ -133,7 +133,7 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 				var split = line.Split(';');
 				var username = split[0];
 				var score = int.Parse(split[1]);
-				var date = DateTime.ParseExact(split[2], "yyyy-MM-dd HH:mm:ss", null);
+				var date = DateTime.ParseExact(split[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 				
 				count++;
 				// Equal scores share a placing and the next one skips ahead: scores 50, 50, 40
@@ -151,7 +151,7 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 
 	/// <summary>
 	/// Returns where a new score would rank: a tie takes the existing placing, and below every
-	/// entry it is the last placing plus one.
+	/// entry it is the entry count plus one.
 	/// </summary>
 	public int CalculateNewPlacing(int score, List<ScoreEntry> scoreEntries)
 	{
@@ -163,7 +163,7 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 				return score2.Placing;
 			}
 		}
-		return scoreEntries.Last().Placing + 1;
+		return scoreEntries.Count + 1;
 	}
 	
 	public class ScoreEntry {

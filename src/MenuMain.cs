@@ -281,10 +281,10 @@ public class MenuMain : Menu {
 	}
 
 	private void OnClickedOpenInMailProgram(GuiButton button) {
-		// Line breaks in the mailto body are written as CRLF escapes so the mail program keeps
-		// them.
-		string body = persistentPlayerData.FeedbackTextTrimmed.Replace("\n", "%0D%0A");
-		Application.OpenURL(string.Format("mailto:{0}?subject={1}&body={2}", feedbackTo, feedbackSubject, body));
+		// The subject and body are URL-encoded, and line breaks in the body are written as CRLF
+		// escapes so the mail program keeps them.
+		string body = Uri.EscapeDataString(persistentPlayerData.FeedbackTextTrimmed).Replace("%0A", "%0D%0A");
+		Application.OpenURL(string.Format("mailto:{0}?subject={1}&body={2}", feedbackTo, Uri.EscapeDataString(feedbackSubject), body));
 	}
 
 	private void OnClickedSend(GuiButton button) {

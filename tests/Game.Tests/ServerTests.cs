@@ -101,10 +101,13 @@ public class ServerTests
 			Assert.DoesNotContain("mail.php", output);
 			Assert.DoesNotContain("sent", run.Screen);
 
-			// Return in the message area starts a new line; the build is named once.
-			output = GameRun.Output(() => ClickMessageField(run).Do("type Nice\nkey Return\ntype nets\nclick \"[Send Feedback]\"\nwait 0.5"));
+			// Return in the message area starts a new line; the mail program gets the text URL-encoded; the build is
+			// named once.
+			output = GameRun.Output(() => ClickMessageField(run).Do("type Nice & fast\nkey Return\ntype nets\nclick \"[Open in Mail Program]\""));
+			Assert.Contains("body=Nice%20%26%20fast%0D%0Anets", output);
+			output = GameRun.Output(() => run.Do("click \"[Send Feedback]\"\nwait 0.5"));
 			Assert.Contains("Thank you! Your feedback was sent.", run.Screen);
-			Assert.Matches(@"message: Nice\r?\n\s+nets", output);
+			Assert.Matches(@"message: Nice & fast\r?\n\s+nets", output);
 			Assert.Matches(@"extradata: Build: \d", output);
 		}
 	}
@@ -144,6 +147,8 @@ public class ServerTests
 			Assert.Equal(1, LeaderboardManager.Instance.CalculateNewPlacing(50, scores));
 			Assert.Equal(3, LeaderboardManager.Instance.CalculateNewPlacing(45, scores));
 			Assert.Equal(4, LeaderboardManager.Instance.CalculateNewPlacing(10, scores));
+			// Below two tied entries: third.
+			Assert.Equal(3, LeaderboardManager.Instance.CalculateNewPlacing(40, scores.GetRange(0, 2)));
 		}
 	}
 
