@@ -116,8 +116,8 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 	}
 
 	/// <summary>
-	/// Each line is "username;score;yyyy-MM-dd HH:mm:ss", assumed sorted best first; blank lines
-	/// are skipped and a malformed line throws.
+	/// Each line is "username;score;yyyy-MM-dd HH:mm:ss" (the username may hold ';'), assumed sorted
+	/// best first; blank lines are skipped and a malformed line throws.
 	/// </summary>
 	private List<ScoreEntry> ReadScores(string result)
 	{
@@ -131,9 +131,9 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 			foreach(var line in lines) {
 				if (line.Length == 0) { continue; }
 				var split = line.Split(';');
-				var username = split[0];
-				var score = int.Parse(split[1]);
-				var date = DateTime.ParseExact(split[2], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+				var username = string.Join(";", split, 0, split.Length - 2);
+				var score = int.Parse(split[split.Length - 2]);
+				var date = DateTime.ParseExact(split[split.Length - 1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 				
 				count++;
 				// Equal scores share a placing and the next one skips ahead: scores 50, 50, 40

@@ -138,12 +138,13 @@ public class ServerTests
 	{
 		using (DataServer server = StartServer())
 		using (GameRun run = new GameRun("Menu", Hosts(server))) {
-			Submit(7, "a", 50, "b", 50, "c", 40);
+			Submit(7, "a", 50, "b;c", 50, "c", 40);
 			run.Do("frames 2");
 			List<LeaderboardManager.ScoreEntry> scores = null;
 			LeaderboardManager.Instance.GetScores(7, (id, entries) => scores = entries);
 			run.Do("frames 2");
 			Assert.Equal(new[] { 1, 1, 3 }, scores.Select(entry => entry.Placing));
+			Assert.Equal("b;c", scores[1].Username);
 			Assert.Equal(1, LeaderboardManager.Instance.CalculateNewPlacing(50, scores));
 			Assert.Equal(3, LeaderboardManager.Instance.CalculateNewPlacing(45, scores));
 			Assert.Equal(4, LeaderboardManager.Instance.CalculateNewPlacing(10, scores));
