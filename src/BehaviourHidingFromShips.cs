@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Fades the enemy as ships approach: fully hidden within hidingDistance.To and fully visible
-/// beyond From.
+/// Fades the enemy as ships approach: fully hidden within hidingDistance.From and fully visible
+/// beyond To.
 /// </summary>
 public class BehaviourHidingFromShips : BehaviourBase {
 
@@ -27,9 +27,8 @@ public class BehaviourHidingFromShips : BehaviourBase {
 	private void UpdateAlpha() {
 		// Min throws if there are no player ships.
 		float distance = this.entityManager.PlayerShips.Min(ship => Vector2.Distance(ship.transform.position, this.transform.position));
-		// Assumes From is greater than To; with the defaults, a distance of 6 gives (6-10)/-8 =
-		// 0.5.
-		float alphaPercent = Mathf.Clamp01((distance - this.hidingDistance.To) / this.hidingDistance.Range);
+		// Assumes To is greater than From; with the defaults, a distance of 6 gives (6-2)/8 = 0.5.
+		float alphaPercent = Mathf.Clamp01((distance - this.hidingDistance.From) / this.hidingDistance.Range);
 		float targetAlpha = Ease.ChangeFloat(this.hidingEase, alphaPercent, 0.0f, 1.0f);
 		this.SetAlphaTo(targetAlpha);
 	}

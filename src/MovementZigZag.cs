@@ -61,7 +61,7 @@ public class MovementZigZag : BehaviourBase
     {
         // The first jump is delayed by an extra wait picked from the time shift offset, staggering
         // enemies.
-        zoomCountdown.Reset(timeZoom + extraStartWaitingTime.Lerp(TimeShiftOffset));
+        waitCountdown.TimeLeft = delayBetweenJumps + extraStartWaitingTime.Lerp(TimeShiftOffset);
     }
 
     protected virtual void OnDisable()

@@ -72,6 +72,7 @@ public class SpecializedAsteroid : BehaviourBase
         growthCountdown = new Countdown(fullGrowthTime);
         exploding = false;
         realizedPercent = 0;
+        movement.enabled = false;
         RefreshForm();
         shapedIngameEntity.RefreshCollisionPoints();
         explosionSpeed = explosionSpeedStart;

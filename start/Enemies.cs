@@ -337,13 +337,12 @@ public static class Enemies
 		return Done(go);
 	}
 
-	/// <summary>Fades out as a ship comes near: hidden within 3 units, fully seen from 10 (BehaviourHidingFromShips reads
-	/// alpha = (distance - To) / (To - From)).</summary>
+	/// <summary>Fades out as a ship comes near: hidden within 3 units, fully seen from 10.</summary>
 	static Enemy Shy()
 	{
 		GameObject go = Root("Shy", 150);
 		Regular(go, Violet, 3, P(1, 0.8f), P(1, 0.5f));
-		Build.Add<BehaviourHidingFromShips>(go, "hidingDistance", new BetweenFloat(-4, 3));
+		Build.Add<BehaviourHidingFromShips>(go, "hidingDistance", new BetweenFloat(3, 10));
 		Wander(go, 2f);
 		return Done(go);
 	}

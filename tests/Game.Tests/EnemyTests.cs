@@ -74,6 +74,8 @@ public class EnemyTests
 			Assert.Equal(3, pieces.Length);
 			Assert.Equal(300, pieces.Sum(piece => piece.Points));
 			Assert.All(pieces, piece => Assert.False(piece.GetComponent<SpecializedAsteroid>().FullyGrown));
+			// While pushed apart they do not wander.
+			Assert.All(pieces, piece => Assert.False(piece.GetComponent<MovementRandom>().enabled));
 			// Each grows to full size within its growth time (once grown, a ship may split it again).
 			bool[] grown = new bool[pieces.Length];
 			for (int frame = 0; frame < 220; frame++) {
@@ -121,5 +123,45 @@ public class EnemyTests
 	static Enemy[] Find(string name)
 	{
 		return UnityEngine.Object.FindObjectsOfType<Enemy>().Where(enemy => enemy.name == name).ToArray();
+	}
+
+	[Fact]
+	public void AShyEnemyFadesOutAsAShipComesNear()
+	{
+		using (GameRun run = StartLevel("<enemy id=\"Shy\"/>")) {
+			Enemy shy = Find("Shy")[0];
+			Renderer renderer = shy.GetComponent<AbstractShape>().renderer;
+			Vector2 ship = EntityManager.Instance.PlayerShips[0].transform.position;
+			Vector2 away = new Vector2(ship.x > 0 ? -1 : 1, 0);
+			// Hidden within 3 of the nearest ship, fully seen from 10, half seen halfway.
+			foreach (float distance in new[] { 2f, 6.5f, 12f }) {
+				shy.transform.position = ship + away * distance;
+				run.Do("frames 1");
+				float nearest = EntityManager.Instance.PlayerShips.Min(s => Vector2.Distance(s.transform.position, shy.transform.position));
+				Assert.Equal(Mathf.Clamp01((nearest - 3) / 7), renderer.material.color.a, 2);
+			}
+		}
+	}
+
+	[Fact]
+	public void ZigZaggersWaitTheirExtraStartTimeBeforeTheFirstJump()
+	{
+		// Time shift offsets 0 and 1 pick extra start waits of 0 and 1 s from the kind's range.
+		using (GameRun run = StartLevel("<enemy id=\"ZigZagger\" count=\"2\"><timeShiftOffset start=\"0\" step=\"1\"/></enemy>")) {
+			Enemy[] zigZaggers = Find("ZigZagger").OrderBy(zigZagger => zigZagger.TimeShiftOffset).ToArray();
+			Vector3[] start = zigZaggers.Select(zigZagger => zigZagger.transform.position).ToArray();
+			float[] firstJump = new float[2];
+			for (int frame = 0; frame < 300 && firstJump.Contains(0); frame++) {
+				run.Do("frames 1");
+				for (int i = 0; i < 2; i++) {
+					if (firstJump[i] == 0 && zigZaggers[i].transform.position != start[i]) {
+						firstJump[i] = Time.time;
+					}
+				}
+			}
+			Assert.DoesNotContain(0, firstJump);
+			// The second about a second later (entity time, which the fixed steps take from the frame's).
+			Assert.InRange(firstJump[1] - firstJump[0], 0.9f, 1.5f);
+		}
 	}
 }
