@@ -28,10 +28,15 @@ public class BehaviourGhostlike : BehaviourBase {
 	}
 
 	/// <summary>
-	/// Stops the loop, which otherwise continues after the object goes back to the pool.
+	/// Stops the loop, which otherwise continues after the object goes back to the pool, and ends an
+	/// intangible phase with it.
 	/// </summary>
 	protected virtual void OnDisable() {
 		this.StopAllCoroutines();
+		this.ingameEntity.Ghostlike = false;
+		if (this.particleSystemTrail != null) {
+			this.particleSystemTrail.startColor = this.particleSystemDefaultColor;
+		}
 	}
 
 	private IEnumerator StateMachineUpdate() {

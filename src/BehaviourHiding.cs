@@ -26,8 +26,12 @@ public class BehaviourHiding : BehaviourBase {
 		this.Start();
 	}
 
+	/// <summary>
+	/// A stop while hidden or fading shows the enemy again.
+	/// </summary>
 	protected virtual void OnDisable() {
 		this.StopAllCoroutines();
+		this.SetAlphaTo(1.0f);
 	}
 
 	private IEnumerator StateMachineUpdate() {

@@ -40,8 +40,9 @@ public class MovementHomingAcceleration : Movement
 
 	private void OnPoolReactivate()
 	{
-		// Restarts the ramp so a reused enemy accelerates from rest again.
+		// Restarts the ramp and drops the built-up movement so a reused enemy accelerates from rest again.
 		warmUpCountdown.Reset();
+		movement = default(Vector2);
 	}
 
 	private void FixedUpdate()

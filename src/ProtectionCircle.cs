@@ -51,6 +51,7 @@ public class ProtectionCircle : MonoBehaviour {
 	int highestMarkerCount;
 
 	Countdown vanishCountdown;
+	List<PlaygroundParticlesC> attractedParticles = new List<PlaygroundParticlesC>();
 
 	float radius;
 	float transparency;
@@ -96,6 +97,15 @@ public class ProtectionCircle : MonoBehaviour {
 	void OnDisable() {
 		if (parentShape != null) {
 			parentShape.EventRefreshedColorAlpha -= OnParentShapeRefreshedColorAlpha;
+		}
+	}
+
+	void OnDestroy() {
+		// Particles whose coroutine was stopped (by Vanish or by this end) would stay in the scene.
+		foreach (PlaygroundParticlesC particles in attractedParticles) {
+			if (particles != null) {
+				Destroy(particles.gameObject);
+			}
 		}
 	}
 
@@ -213,6 +223,7 @@ public class ProtectionCircle : MonoBehaviour {
 
 	IEnumerator AttractParticles(ProtectionCircleMarker marker, RageSpline shapeRageSpline) {
 		PlaygroundParticlesC particles = UnityHelper.InstantiateGameObject(particlesFromDeadEnemyPrefab);
+		attractedParticles.Add(particles);
 	
 		// Particle count is length times a random per-length density, e.g. a length of 2 with
 		// density 10 gives 20 emit positions.

@@ -61,6 +61,7 @@ public class ReactionExplosionWarningFlashing : Reaction
         if (explosionCountdown.Update())
         {
             explosion.Execute();
+            enabled = false;
         }
         else
         {

@@ -129,17 +129,19 @@ public class SpecializedLaser : BehaviourBase
 
   protected virtual void OnPoolReactivate()
   {
-    // Pooled instances re-run Start to spawn a fresh beam and restart the cycle.
+    // Pooled instances re-run Start to spawn a fresh beam and restart the cycle; the old beam goes.
+    Destroy(laserBeamObject);
     Start();
   }
 
   protected virtual void OnDisable()
   {
-    // Stopping the coroutine mid-cycle can leave the beam scaled or its shape collidable; only the
-    // loading particles and renderers are reset here.
+    // Stopping the coroutine mid-cycle can leave the beam scaled; the loading particles, renderers
+    // and collision are reset here.
     StopAllCoroutines();
     particleSystemLoading.Stop();
     SetLaserVisibility(false);
+    laserBeamShape.IgnoreShape = true;
   }
 
   private void FixedUpdate()

@@ -80,7 +80,7 @@ public class SpecializedShooter : BehaviourBase
 
       // Update muzzle
       float muzzlePercent = Ease.ChangeFloat(muzzleEase,
-        Mathf.Lerp(muzzlePercentFrom, muzzlePercentTo, countdown.Percent), 0, 1, 1);
+        countdown.Percent, muzzlePercentFrom, muzzlePercentTo - muzzlePercentFrom, 1);
       SetMuzzlePercent(muzzlePercent);
     }
 

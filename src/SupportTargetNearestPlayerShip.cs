@@ -87,7 +87,14 @@ public class SupportTargetNearestPlayerShip : SupportTarget
 
     public override Transform TargetTransform
     {
-        get { return targetShip.transform; }
+        get
+        {
+            if (!EnsureAcceptableTarget())
+            {
+                return null;
+            }
+            return targetShip.transform;
+        }
     }
 
     bool EnsureAcceptableTarget()

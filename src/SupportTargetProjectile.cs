@@ -23,6 +23,7 @@ public class SupportTargetProjectile : SupportTarget
 
     public void SetTarget(Vector2 targetPosition, Player targetPlayer)
     {
+        this.targetTransform = null;
         this.targetPosition = targetPosition;
         this.targetPlayer = targetPlayer;
     }
