@@ -176,11 +176,12 @@ public class BehaviourNetBreaker : BehaviourBase
 				if (UseTrailRenderers)
 				{
 					// After the reactions, the next pooled trail is reset to this entity's origin,
-					// hidden until its turn.
+					// hidden for one trail lifetime while the detached one fades.
 					TrailRenderer obj = trailRenderers[currentTrailRendererIndex];
 					obj.enabled = false;
 					obj.transform.parent = base.transform;
 					obj.transform.localPosition = Vector3.zero;
+					trailRendererCountdown.Reset();
 				}
 			}
 		}

@@ -51,9 +51,11 @@ public class BehaviourTeleporter : BehaviourBase
 
 	private void OnEnable()
 	{
-		// Restarting after a disable reruns Start because OnDisable stopped the coroutine.
+		// Restarting after a disable reruns Start because OnDisable stopped the coroutine; a stop
+		// while shrunk and ghostlike is undone first.
 		if (started)
 		{
+			supportShrinkingGrowing.SetFullSize();
 			Start();
 		}
 	}

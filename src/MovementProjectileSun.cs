@@ -105,9 +105,8 @@ public class MovementProjectileSun : Movement
 
     public void LateUpdate()
     {
-        // Added per frame rather than scaled by time, so orbit speed depends on frame rate; the
-        // value is used as degrees.
-        angle += rotationSpeedRad;
+        // The speed is in radians per second; the angle is kept in degrees.
+        angle += rotationSpeedRad * Mathf.Rad2Deg * Time.deltaTime;
         var direction = UnityHelper.CreateVector2AngleDeg(angle);
 
         if (sun == null)

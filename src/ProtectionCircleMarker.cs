@@ -121,7 +121,8 @@ public class ProtectionCircleMarker : MonoBehaviour {
 		}
 		
 		while (!vanishCountdown.Update()) {
-			shape.RefreshColors(1 - vanishCountdown.Percent);
+			transparency = 1.0f - vanishCountdown.Percent;
+			RefreshTransparency();
 			yield return null;
 		}
 		Destroy(gameObject);
