@@ -155,9 +155,10 @@ public class EntitySpawnerAppearingParticleSystem : MonoBehaviour
 
         // repel particles at the end
         Transform targetTransform = rageSpline.transform;
-        // Offset is stored so that following the spline keeps the particles where they are at
-        // this moment.
+        // Offset is stored so that following the spline later keeps the particles where they were
+        // at this moment.
         Vector3 targetOffset = -targetTransform.position;
+        yield return new WaitForSeconds(repellingTime);
         countdown.Reset(repellingTime);
         while (!countdown.Update())
         {
