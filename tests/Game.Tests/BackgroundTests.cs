@@ -33,4 +33,47 @@ public class BackgroundTests
 			Assert.NotEqual(built, mesh.vertices);
 		}
 	}
+
+	/// <summary>The centres of the gradient squares (four corners each, around the centre).</summary>
+	static Vector2[] SquareCentres()
+	{
+		Vector3[] corners = BackgroundMesh().vertices;
+		return Enumerable.Range(0, corners.Length / 4).Select(i => (Vector2)(corners[i * 4] + corners[i * 4 + 2]) / 2).ToArray();
+	}
+
+	[Fact]
+	public void GradientSquaresArePushedAwayFromEachCatchAndAFadedPushDoesNotAddToTheNext()
+	{
+		Backgrounds.Kind = "GradientSquares";
+		try {
+			using (var run = new GameRun("Menu").StartGame(Build.Data("Campaign.xml").text, 1)) {
+				ICatchableEntity first = EntityManager.Instance.CatchableEntities.First();
+				Vector2 from = first.transform.position;
+				ICatchableEntity[] order = EntityManager.Instance.CatchableEntities.OrderBy(e => Vector2.Distance(e.transform.position, from)).ToArray();
+				int pushed = 0;
+				foreach (ICatchableEntity enemy in order) {
+					// The earlier push (at most 2 s) has faded.
+					run.Do("wait 2.5");
+					Vector2 at = enemy.transform.position;
+					Vector2[] before = SquareCentres();
+					GameRun.Catch(enemy);
+					run.Do("frames 1");
+					Vector2[] after = SquareCentres();
+					for (int i = 0; i < before.Length; i++) {
+						Vector2 push = after[i] - before[i];
+						if (push.magnitude < 0.01f) {
+							continue;
+						}
+						pushed++;
+						// Straight away from the catch, at most the strongest push (1.5 at the catch point).
+						Vector2 away = (before[i] - at).normalized;
+						Assert.True(push.magnitude <= 1.5f && Mathf.Abs(away.x * push.y - away.y * push.x) < 0.01f, "square " + i + " pushed by " + push + " from " + at);
+					}
+				}
+				Assert.True(pushed > 10, "pushed: " + pushed);
+			}
+		} finally {
+			Backgrounds.Kind = null;
+		}
+	}
 }
