@@ -79,7 +79,7 @@ public class BackgroundHills : Background
 			}
 
 			offsetPosition = shatterOffsetPosition * offsetPercent;
-			offsetRotation = Quaternion.Slerp(shatterOffsetRotation, Quaternion.identity, offsetPercent);
+			offsetRotation = Quaternion.Slerp(Quaternion.identity, shatterOffsetRotation, offsetPercent);
 
 			return true;
 		}
@@ -202,10 +202,9 @@ public class BackgroundHills : Background
 		public bool Update()
 		{
 			float diff = defaultPosition.z - currentPosition.z;
-			// The step is proportional to the remaining gap, so Z eases back to its default. With
-			// a negative multiplier the step is negative, which MoveTowards treats as moving away
-			// from the target.
-			currentPosition.z = Mathf.MoveTowards(currentPosition.z, defaultPosition.z, Mathf.Abs(diff) * parent.explosionPullBackVelocityMultiplier * Time.deltaTime);
+			// The step is proportional to the remaining gap, so Z eases back to its default. The
+			// multiplier's size alone counts, as a negative step would move away from the target.
+			currentPosition.z = Mathf.MoveTowards(currentPosition.z, defaultPosition.z, Mathf.Abs(diff * parent.explosionPullBackVelocityMultiplier) * Time.deltaTime);
 			// Always reports a change, so the mesh is rebuilt every frame while any vertices
 			// exist.
 			return true;
