@@ -150,8 +150,11 @@ public class DrawRagesplineTest : MonoBehaviour
 			}
 		}
 
-		// prepare the texture for rendering with the minimum size possible
-		var screenSpaceRect = new Rect(min.x, min.y, max.x - min.x, max.y - min.y);
+		// prepare the texture for rendering with the minimum size possible; stamps are centered on the spline's local origin,
+		// so the texture reaches as far to each side of it as the farthest stamp
+		float extentX = Mathf.Max(-min.x, max.x);
+		float extentY = Mathf.Max(-min.y, max.y);
+		var screenSpaceRect = new Rect(-extentX, -extentY, extentX * 2f, extentY * 2f);
 		// Padding is added on both sides before rounding up: a 300 wide span with 10 padding gives
 		// 320, which becomes 512.
 		int textureWidth = Mathf.NextPowerOfTwo((int)(screenSpaceRect.width + (extraPixelSpace * 2f)));
