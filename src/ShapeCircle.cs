@@ -19,9 +19,9 @@ public class ShapeCircle : AbstractShape {
 		pointResolution = Mathf.Max(pointResolution, 1);
 		// Point count doubles per resolution step: resolution 1 gives 4 points, 2 gives 8.
 		int pointCount = (int)Mathf.Pow(2.0f, 1.0f + pointResolution);
-		// Handle length shrinks with resolution; the default 0.55 suits the 4-point circle, where
-		// about 0.552 gives a near-exact arc.
-		float controlPointsDistance = (controlPointHandleDistance / pointResolution) * scale;
+		// Handle length halves as the point count doubles; the default 0.55 suits the 4-point circle,
+		// where about 0.552 gives a near-exact arc.
+		float controlPointsDistance = (controlPointHandleDistance * 4 / pointCount) * scale;
 		RefreshPointCount((int)pointCount);
 		
 		float startAngleRad = 0;
