@@ -9,8 +9,8 @@ public class ColorValuePairList {
     public ColorValuePairList() { }
 
     /// <summary>
-    /// Stops are read in array order as ascending values. An exact match returns that stop, and a
-    /// value below the first stop returns the first colour.
+    /// Stops are read in array order as ascending values. An exact match returns that stop, a
+    /// value below the first stop returns the first colour and one above the last stop the last.
     /// </summary>
     public Color GetColor(float value) {
         var resultColor = colors[0].Color;
@@ -30,6 +30,8 @@ public class ColorValuePairList {
                 var percent = MathUtil.Map(value, previousItem.Value, nextItem.Value, 0, 1);
                 resultColor = Color.Lerp(previousItem.Color, nextItem.Color, percent);
                 break;
+            } else {
+                resultColor = item.Color;
             }
         }
         return resultColor;
