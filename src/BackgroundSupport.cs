@@ -146,10 +146,12 @@ public class BackgroundSupport : SingletonMonoBehaviour<BackgroundSupport>
     public void ShowDefaultDisplay(Texture texture, Material sourceMaterial = null)
     {
         // A new material copy is made only when the source material changes, so a repeat call with
-        // the same one reuses the copy.
+        // the same one reuses the copy; the copy it replaces is destroyed.
         if (currentSourceMaterial != sourceMaterial)
         {
             currentSourceMaterial = sourceMaterial;
+            if (currentMaterial != null)
+                Destroy(currentMaterial);
 
             //Drop the material in favor of the default.
             if (sourceMaterial == null)
