@@ -91,11 +91,8 @@ public class GlowCopyParentShape : MonoBehaviour {
 	}
 	
 	protected void OnDisable() {
-		// Unsubscribing must hit the same parent that was subscribed to; this assumes the parent
-		// has not changed since OnEnable.
-		parentShape = transform.parent.GetComponent<AbstractShape>();
-		parentRageSpline = parentShape.GetComponent<RageSpline>();
-
+		// Unsubscribing must hit the same parent that was subscribed to, so the one OnEnable
+		// fetched is kept even if the object has been reparented since.
 		parentShape.EventRefreshed -= OnParentShapeRefreshed;
 		parentShape.EventRefreshedColor -= OnParentShapeRefreshedColor;
 		parentShape.EventRefreshedColorAlpha -= OnParentShapeRefreshedColorAlpha;
