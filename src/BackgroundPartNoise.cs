@@ -253,6 +253,9 @@ public class BackgroundPartNoise : MonoBehaviour
     IEnumerator<YieldInstruction> CreateSwapColors()
     {
         swapTextureStatus = SwapTextureStatus.Preparing;
+        // The build keeps the gradient of its start, as a refresh meanwhile rewrites the shared one.
+        Gradient gradient = new Gradient();
+        gradient.SetKeys(currentNoiseGradient.colorKeys, currentNoiseGradient.alphaKeys);
         // Waits a frame before starting, so the setup cost does not land on the refresh frame.
         yield return null;
 
@@ -273,16 +276,16 @@ public class BackgroundPartNoise : MonoBehaviour
             {
                 float xt = (float)x / (float)maxSize;
                 float noiseValue = (float)noise.GetValue(xt + offset.x, yt + offset.y, 0) * noiseMultiplicator / 2f + 0.5f;
-                swapColors[index] = currentNoiseGradient.Evaluate(noiseValue);
+                swapColors[index] = gradient.Evaluate(noiseValue);
                 index++;
             }
 
             createdRows++;
-            // A group of rows is only uploaded once it is full. If the height is not a multiple of
-            // the step, the final rows are never written.
-            if(createdRows >= createPixelRowsPerSwapColorsStep)
+            // A group of rows is uploaded once it is full, and the final rows when the height is not
+            // a multiple of the step.
+            if(createdRows >= createPixelRowsPerSwapColorsStep || y == height - 1)
             {
-                swapTexture.SetPixels(0, y - createPixelRowsPerSwapColorsStep + 1, width, createPixelRowsPerSwapColorsStep, swapColors);
+                swapTexture.SetPixels(0, y - createdRows + 1, width, createdRows, swapColors);
                 swapTexture.Apply();
 
                 createdRows = 0;
