@@ -126,6 +126,7 @@ public class PlayerVanishingNetShape : MonoBehaviour
 			// Percent 0 keeps the starting alpha and percent 1 makes the net fully transparent.
 			color.a *= 1f - percent;
 			base.renderer.material.color = color;
+			this.materialCreated = true;
 		}
 		this.rageSpline.RefreshMesh(true, true, false);
 	}
