@@ -122,6 +122,7 @@ public class BackgroundNoiseExperiments : Background
         FastBillow fastBillow = new FastBillow();
         fastBillow.Seed = UnityEngine.Random.Range(0, int.MaxValue);
         fastBillow.Frequency = frequency;
+        fastBillow.Persistence = persistence;
         fastBillow.Lacunarity = lacunarity;
         fastBillow.OctaveCount = octaves;
 
