@@ -91,8 +91,11 @@ public class GlowCopyParentShape : MonoBehaviour {
 	}
 	
 	protected void OnDisable() {
-		// Unsubscribing must hit the same parent that was subscribed to, so the one OnEnable
-		// fetched is kept even if the object has been reparented since.
+		// Unsubscribing must hit the same parent that was subscribed to; this assumes the parent
+		// has not changed since OnEnable.
+		parentShape = transform.parent.GetComponent<AbstractShape>();
+		parentRageSpline = parentShape.GetComponent<RageSpline>();
+
 		parentShape.EventRefreshed -= OnParentShapeRefreshed;
 		parentShape.EventRefreshedColor -= OnParentShapeRefreshedColor;
 		parentShape.EventRefreshedColorAlpha -= OnParentShapeRefreshedColorAlpha;
