@@ -125,7 +125,9 @@ public class SplinePath
             return splineIndex + (distance / distanceBetween) * moveDirection;
 
         // Walks segment by segment until the circle cuts one; an open path stops at its ends,
-        // while a loop with a circle that cuts no segment never returns.
+        // while a loop whose segments the circle never cuts leaves the index unchanged once it is
+        // back at the start segment.
+        int startIndex = lastIndex;
         while (true)
         {
             lastIndex += moveDirection;
@@ -176,6 +178,9 @@ public class SplinePath
                 else
                     return Loop(lastIndex + 1 - relationCut);
             }
+
+            if (lastIndex == startIndex)
+                return splineIndex;
         }
     }
 
