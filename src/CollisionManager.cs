@@ -778,8 +778,12 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 					IngameEntityPoint.NetData data = point.PartOfNets[net];
 
 					// Collapsing the point onto its previous neighbour pulls entity points inside
-					// the uncovered triangle into the net before the point leaves it.
-					ProcessNetPointMovementRelation(point, data.NextNetPoint, data.PreviousNetPoint.LastProcessedWorldPosition, true, net);
+					// the uncovered triangle into the net before the point leaves it; an endpoint
+					// spans no triangle.
+					if (!data.IsEndpoint)
+					{
+						ProcessNetPointMovementRelation(point, data.NextNetPoint, data.PreviousNetPoint.LastProcessedWorldPosition, true, net);
+					}
 
 					if (net.Created)
 					{
