@@ -90,8 +90,9 @@ public class PlayerControlTouchDirect : PlayerControlBase {
 		Vector2 touchDelta = touchPositions[1] - touchPositions[0];
 		float touchDistance = touchDelta.magnitude;
 
-		// Targets are recomputed only when this holds. Otherwise the previous targets stay.
-		if (touchDistance > player.MaxShipDistance || shipClosedDistance != 0) {
+		// Targets are recomputed only when the fingers are apart, as only then they give a direction.
+		// Otherwise the previous targets stay.
+		if (touchDistance > 0) {
 			// центр/опора
 			Vector2 touchCenter = (touchPositions[0] + touchPositions[1]) / 2;
 			// единичный вектор, направленный от одного пальца к другому

@@ -257,6 +257,10 @@ public class DeviceAndBoothTests
 			Assert.Equal(upper, player.PlayerShips[1].transform.position);
 			run.Do("touch 2 1000 540\nwait 1");
 			Assert.True(player.PlayerShips[1].transform.position.x > upper.x + 3);
+
+			// Both fingers on one point give no direction: the ships keep their targets, then follow again.
+			run.Do("touch 2 460 180\nwait 0.5\ntouch 2 820 540\nwait 1");
+			Assert.True(Vector3.Distance(upper, player.PlayerShips[1].transform.position) < 0.01f);
 		}
 	}
 
