@@ -71,9 +71,8 @@ public class EnemySpawnerPlannedXML : MonoBehaviour
 		// With no resolver, external entities and DTDs in the level data are not fetched.
 		xmlDocument.XmlResolver = null;
 		xmlDocument.LoadXml(this.gameSettings.TargetLevelData);
-		// Only the first child is read. If the text opens with an XML declaration or a comment,
-		// that node is taken as the root instead.
-		XmlNode xmlDocumentNode = xmlDocument.FirstChild;
+		// Only the root element is read; a leading XML declaration or comment is passed over.
+		XmlNode xmlDocumentNode = xmlDocument.DocumentElement;
 
 		XmlNodeList levelNodeList = xmlDocumentNode.ChildNodes;
 		string localizationKeyBase = GeneralHelper.GetAttributeString(xmlDocumentNode, "keyBase", string.Empty);

@@ -164,4 +164,12 @@ public class LevelTests
 			Assert.DoesNotContain("Extra Lives", run.Screen);
 		}
 	}
+
+	[Fact]
+	public void ACampaignOpeningWithAnXmlDeclarationAndACommentLoadsItsLevels()
+	{
+		using (GameRun run = new GameRun("Menu").StartGame("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<!-- The tests' campaign -->\n" + Campaign, 1)) {
+			Assert.Equal("Beta", LevelManager.Instance.CurrentLevelData.Title);
+		}
+	}
 }
