@@ -60,6 +60,9 @@ public class SplineTraverserRandom : SplineTraverser, IAreaEntity
 
         if (followerIndex <= 0)
         {
+			// The head's own index grows the path too once it is clamped at the end.
+			if (currentStartPosition == splinePath.PointCount - 1)
+				RemoveAndAddPoints();
 			return currentStartPosition;
         }
 
@@ -95,7 +98,10 @@ public class SplineTraverserRandom : SplineTraverser, IAreaEntity
             var nextSplineIndex = splinePath.MoveSplineIndex(splineIndex, pointDistance, 1);
             if (nextSplineIndex == splinePath.PointCount - 1)
             {
+                // Removed points shift the head, and this index with it.
+                var startPosition = currentStartPosition;
                 RemoveAndAddPoints(); // Make more points if we arrive at the end of the path and retry
+                splineIndex += currentStartPosition - startPosition;
                 nextSplineIndex = splinePath.MoveSplineIndex(splineIndex, pointDistance, 1);
             }
             splineIndex = nextSplineIndex;

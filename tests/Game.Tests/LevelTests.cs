@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// The Game scene: a level played from the menu's Play with the mouse, then the level loop's rules on a short
@@ -170,6 +172,23 @@ public class LevelTests
 	{
 		using (GameRun run = new GameRun("Menu").StartGame("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<!-- The tests' campaign -->\n" + Campaign, 1)) {
 			Assert.Equal("Beta", LevelManager.Instance.CurrentLevelData.Title);
+		}
+	}
+
+	[Fact]
+	public void ASnakesRearSegmentLeftAloneKeepsFollowingItsPath()
+	{
+		using (GameRun run = new GameRun("Menu").StartGame("<campaign><sector title=\"S\" scoreId=\"100\"><level title=\"L\" scoreId=\"1\" bestRatingScore=\"500\"><enemy id=\"Snake\"/></level></sector></campaign>", 0)) {
+			// The rear segment sits at the path's own index (0); the others lie ahead of it.
+			FieldInfo index = typeof(MovementFollowSpline).GetField("index", BindingFlags.Instance | BindingFlags.NonPublic);
+			MovementFollowSpline[] segments = Object.FindObjectsOfType<MovementFollowSpline>();
+			MovementFollowSpline rear = segments.Single(segment => (int)index.GetValue(segment) == 0);
+			GameRun.Catch(segments.Where(segment => segment != rear).Select(segment => segment.GetComponent<Enemy>()).ToArray());
+			for (int second = 0; second < 18; second++) {
+				Vector3 position = rear.transform.position;
+				run.Do("wait 1");
+				Assert.True(Vector3.Distance(position, rear.transform.position) > 1);
+			}
 		}
 	}
 }
