@@ -114,9 +114,9 @@ public class PointInputManager : SingletonMonoBehaviour<PointInputManager>
             }
 
             // Rebuilt after all events so next frame compares against this one; fingers that just
-            // ended are included.
+            // ended are left out, as their Ended was raised already.
             touchFingerIdsLastFrame.Clear();
-            touchFingerIdsLastFrame.AddRange(Touches.Select(touch => touch.fingerId));
+            touchFingerIdsLastFrame.AddRange(Touches.Where(touch => touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled).Select(touch => touch.fingerId));
         }
     }
 

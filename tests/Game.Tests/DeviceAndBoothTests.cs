@@ -217,9 +217,13 @@ public class DeviceAndBoothTests
 			Touch(run, "[Switch Orientation]");
 			Assert.Equal(ScreenOrientation.LandscapeLeft, Screen.orientation);
 
-			// The menu's invisible player follows a moving finger.
+			// The menu's invisible player follows a moving finger; its lift ends it once.
+			int ended = 0;
+			PointInputManager.Instance.EventTouchEnded += fingerId => ended++;
 			run.Do("touch 1 900 500\ntouch 1 1000 540\nuntouch 1");
 			Assert.True(Vector2.Distance(new Vector2(10, 5), EntityManager.Instance.Players[0].transform.position) < 0.01f);
+			run.Do("frames 1");
+			Assert.Equal(1, ended);
 
 			Touch(run, "[Bestiary]");
 			Assert.Contains("] Bestiary\n", run.Screen);
