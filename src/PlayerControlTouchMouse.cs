@@ -61,7 +61,7 @@ public class PlayerControlTouchMouse : PlayerControlMouse {
 
 		if(shipDistanceChangeRegions != null) {
 			foreach(ShapePolygon sp in shipDistanceChangeRegions) {
-				GameObject.Destroy(sp);
+				GameObject.Destroy(sp.gameObject);
 			}
 		}
 	}
