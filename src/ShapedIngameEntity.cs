@@ -75,6 +75,8 @@ public class ShapedIngameEntity : MonoBehaviour, IAreaEntity, ICollidableIngameE
     {
         AreaBorder = areaBorder;
         FullAssignedArea = fullArea;
+        // The setter skips an unchanged area, but the border may have changed.
+        UpdateUseableArea ();
     }
 
     public float AreaBorder
