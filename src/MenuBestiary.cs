@@ -70,9 +70,8 @@ public class MenuBestiary : Menu {
 		XmlDocument xmlFile = new XmlDocument();
 		xmlFile.LoadXml(bestiaryDataFile.text);
 
-		// Only the first child is read as the root, so the data must not start with a declaration
-		// or comment node.
-		XmlNode rootNode = xmlFile.FirstChild;
+		// The root element is read; a leading declaration or comment node is passed over.
+		XmlNode rootNode = xmlFile.DocumentElement;
 		XmlNodeList roomNodeList = rootNode.ChildNodes;
 		foreach (XmlNode roomNode in roomNodeList) {
 			// Nodes other than room elements, such as comments or whitespace, are skipped.
