@@ -162,8 +162,11 @@ public class BoothStatistics : MonoBehaviour
 		{
 			text += string.Format(", {0} points", score);
 		}
-		// Every written level line adds to the total, finished or not.
+		// Every written level line adds to the total, finished or not, once: the level's counts
+		// start again from zero.
 		this.totalPlayTime += this.levelTime;
+		this.levelTime = 0f;
+		this.levelDeaths = 0;
 		this.lines.Add(text);
 	}
 

@@ -46,7 +46,7 @@ public class MenuBoothMode : Menu {
 		persistentPlayerData = PersistentSingletonMonoBehaviour<PersistentPlayerData>.Instance;
 		
 		buttons = new List<GuiButton>();
-		// Runs only while buttons are shown; reset on entering attract mode.
+		// Runs only while buttons are shown; reset on entering attract mode and on input.
 		countdownToAttractMode = new Countdown(backToAttractModeDelay);
 	}
 	
@@ -85,6 +85,9 @@ public class MenuBoothMode : Menu {
 				AttractMode = false;
 			}
 		} else {
+			if (pointInputManager.LockedMouseDelta.sqrMagnitude > 0 || Input.anyKeyDown) {
+				countdownToAttractMode.Reset();
+			}
 			if (countdownToAttractMode.Update()) {
 				AttractMode = true;
 			}

@@ -103,7 +103,10 @@ public class DeviceAndBoothTests
 				run.Do("mouse 600 300\nwait 0.5");
 				Assert.Contains("[Select Level]", run.Screen);
 				Assert.True(overlay.enabled);
-				run.Do("wait 15");
+				// Input while they show starts the 15 s again.
+				run.Do("wait 10\nmouse 650 300\nwait 10");
+				Assert.Contains("[Play]", run.Screen);
+				run.Do("wait 5.5");
 				Assert.DoesNotContain("[Play]", run.Screen);
 				run.Do("key A\nwait 0.5");
 				Assert.Contains("[Play]", run.Screen);
