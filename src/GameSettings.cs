@@ -41,6 +41,8 @@ public class GameSettings : PersistentSingletonMonoBehaviour<GameSettings> {
 	public string CampaignName { get; private set; }
 	public string MenuAfterGame { get; set; }
 	public int? EndLevelIndex { get; private set; }
+	/// <summary>The first level of the showcase last initialized, where its restart all begins.</summary>
+	public int ShowcaseStartLevelIndex { get; private set; }
 	public float? PlayTime { get; set; }
 
 	string targetLevelData;
@@ -82,6 +84,7 @@ public class GameSettings : PersistentSingletonMonoBehaviour<GameSettings> {
 		TargetLevelData = levelData;
 		TargetLevelIndex = levelIndex;
 		EndLevelIndex = showcaseEndLevelIndex;
+		ShowcaseStartLevelIndex = levelIndex;
 		PlayerExtraLifes = playerExtraLifesDefault;
 		PlayTime = null;
 		this.showIntroductionHelp = showIntroductionHelp;

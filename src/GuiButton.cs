@@ -93,8 +93,7 @@ public class GuiButton : MonoBehaviour
 
     private void OnDestroy ()
     {
-        // The language handler is removed only when a localization key was set, but nothing shown
-        // here subscribes it.
+        // The language handler is subscribed by Initialize, which sets the localization key.
         if (localizationKey != null) {
             languageManager.OnChangeLanguage -= OnChangeLanguage;
             localizationKey = null;
@@ -122,6 +121,7 @@ public class GuiButton : MonoBehaviour
     {
         initialized = true;
         this.localizationKey = localizationKey;
+        languageManager.OnChangeLanguage += OnChangeLanguage;
         // Text must be set before RefreshRect so the rect matches the displayed text.
         RefreshLocalizedText ();
         this.positionRelativeWidthX = positionRelativeWidthX;
@@ -295,6 +295,23 @@ public class GuiButton : MonoBehaviour
                 return;
             }
             positionRelative = value;
+            RefreshRect ();
+        }
+    }
+
+    public Vector2 RelativeAnchor
+    {
+        get
+        {
+            return relativeAnchor;
+        }
+        set
+        {
+            if (relativeAnchor == value)
+            {
+                return;
+            }
+            relativeAnchor = value;
             RefreshRect ();
         }
     }

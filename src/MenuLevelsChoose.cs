@@ -222,7 +222,7 @@ public class MenuLevelsChoose : Menu
 		// changes, do not stack duplicate stars.
 		ClearStars();
 
-		// Only level buttons are destroyed here; sector buttons are only removed from the list.
+		// Level and sector buttons are destroyed before the rebuild.
 		if (levelEntryButtonsBySector.Count > 0)
 		{
 			foreach (var levelEntryButtons in levelEntryButtonsBySector)
@@ -235,6 +235,10 @@ public class MenuLevelsChoose : Menu
 			levelEntryButtonsBySector.Clear();
 		}
 
+		foreach (GuiButton button in sectorButtons)
+		{
+			Destroy(button.gameObject);
+		}
 		sectorButtons.Clear();
 		levelEntryButtons.Clear();
 		sectorTitles.Clear();

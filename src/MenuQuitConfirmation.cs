@@ -34,10 +34,10 @@ public class MenuQuitConfirmation : Menu {
 
 	private void OnGUI() {
 		UnityHelper.SetFont(visualSettings.FontTitle, fontSizeTitle);
-		ShowTextLocalized("MenuQuitConfirmation.Title", new Vector2(Screen.width / 2f, titlePositionY * screenManager.UIScaling), UnityHelper.AnchorUpperCenter, textColor);
+		ShowTextLocalized("MenuQuitConfirmation.Title", new Vector2(Screen.width / 2f, titlePositionY * screenManager.UIScaling), UnityHelper.AnchorCenter, textColor);
 
 		UnityHelper.SetFont(visualSettings.FontDefault, fontSizeText);
-		ShowTextLocalized("MenuQuitConfirmation.Message", new Vector2(Screen.width / 2f, messagePositionY * screenManager.UIScaling), UnityHelper.AnchorCenter, textColor);
+		ShowTextLocalized("MenuQuitConfirmation.Message", new Vector2(Screen.width / 2f, messagePositionY * screenManager.UIScaling), UnityHelper.AnchorUpperCenter, textColor);
 	}
 
 	/// <summary>

@@ -228,6 +228,7 @@ public class MenuSectorOver : Menu {
 		leaving = false;
 
 		sectorHighScoringSoundCountdown.Reset();
+		sectorPlacingSoundPlayed = false;
 		// Starts loading placings immediately. After that, Update retries whenever the retry
 		// countdown fires.
 		RetryFailedPlacingLoading();
@@ -253,6 +254,16 @@ public class MenuSectorOver : Menu {
 
 	private void ResetManuallyPositionedButtons() {
 
+		// As in Awake, for how this visit's game ended: after a cleared sector the restart buttons
+		// stack above "back to menu" on the left, otherwise they are centered at the bottom.
+		var buttonPosition = SectorFinished ? buttonBackToMenu.PositionRelative - new Vector2(0f, buttonsOffsetY) : new Vector2(0f, 1f - buttonsOffsetFromBorder);
+		foreach (var button in new[] { buttonRestartSector, buttonRestartLevel }) {
+
+			button.PositionRelativeWidthX = SectorFinished ? 0f : 0.5f;
+			button.RelativeAnchor = SectorFinished ? UnityHelper.AnchorLowerLeft : UnityHelper.AnchorLowerCenter;
+			button.PositionRelative = buttonPosition;
+			buttonPosition.y -= buttonsOffsetY;
+		}
 	}
 
 	private void Update() {
@@ -302,6 +313,7 @@ public class MenuSectorOver : Menu {
 
 		if (resetButtonPosition) {
 
+			ResetManuallyPositionedButtons();
 			resetButtonPosition = false;
 		}
 	}

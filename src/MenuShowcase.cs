@@ -114,11 +114,14 @@ public class MenuShowcase : Menu
     private void Start()
     {
         float posY = menuButtonsStartY;
-        // Every entry gets a button here regardless of IsEffectivelyVisible; that property is only
-        // read by HasOptions.
+        // Only entries visible in this build get a button.
         for (int i = 0; i < entriesData.Length; i++)
         {
             var entryData = entriesData[i];
+            if (!entryData.IsEffectivelyVisible)
+            {
+                continue;
+            }
             var pos = new Vector2(0, posY);
             // Buttons stack downward by a fixed step, so with start 0.1 and step 0.1 the third
             // entry sits at 0.3.

@@ -146,8 +146,8 @@ public class MenuShowcaseOver : Menu
     }
     private void OnRestartAll(GuiButton button)
     {
-        // Restarts from index 0, not from the run's original start index.
-        ingameMenuManager.SwitchToGameLevels(0);
+        // Restarts from the showcase's start index.
+        ingameMenuManager.SwitchToGameLevels(gameSettings.ShowcaseStartLevelIndex);
     }
     #endregion
 }

@@ -72,6 +72,8 @@ public class LevelTests
 			}
 			run.Do("key Escape\nwait 0.2");
 			Assert.Contains("] Quit?", run.Screen);
+			// The title stands above the message, as in the pause menu.
+			Assert.True(run.TextRect("Quit?").yMax <= run.TextRect("Do you really want to end the game?").yMin);
 			run.Do("click \"[No]\"\nwait 0.2");
 			Assert.DoesNotContain("] Quit?", run.Screen);
 			run.Do("key Escape\nwait 0.2\nclick \"[Yes]\"\nwait 0.2");

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -63,6 +64,11 @@ public class MenuJobsTests
 			Assert.Contains("[Restart All]", run.Screen);
 
 			run.Do("click \"[Restart Level]\"\nwait 1");
+			Assert.True(GameSettings.Instance.IsShowcaseMode);
+			Assert.Equal("Chasers", LevelManager.Instance.CurrentLevelData.Title);
+
+			// Restart All goes back to the entry's first level.
+			run.Do("key Escape\nwait 0.3\nclick \"[Yes]\"\nwait 3\nclick \"[Restart All]\"\nwait 1");
 			Assert.True(GameSettings.Instance.IsShowcaseMode);
 			Assert.Equal("Chasers", LevelManager.Instance.CurrentLevelData.Title);
 
@@ -279,5 +285,20 @@ public class MenuJobsTests
 	{
 		Vector2 centre = run.TextRect(text).center;
 		run.CursorTo(Camera.main.ScreenToWorldPoint(new Vector3(centre.x, Screen.height - centre.y))).Do("down 0\nup 0\nframes 1");
+	}
+
+	[Fact]
+	public void TheShowcaseListsNoEntrySetInvisible()
+	{
+		using (GameRun run = new GameRun("Menu")) {
+			// The second entry set invisible, as the inspector would.
+			object showcase = typeof(MainMenuManager).GetField("menuShowcase", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(MainMenuManager.Instance);
+			System.Array entries = (System.Array)typeof(MenuShowcase).GetField("entriesData", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(showcase);
+			Build.Set(entries.GetValue(1), "visible", false);
+			run.Do("wait 0.5");
+			run.MouseAt(run.TextRect("[Showcase]").center).Do("down 0\nup 0\nwait 0.5");
+			Assert.Contains("[First Sector]", run.Screen);
+			Assert.DoesNotContain("[Second Sector]", run.Screen);
+		}
 	}
 }
