@@ -49,6 +49,7 @@ public class HealthBar : MonoBehaviour
         // Ends any interpolation in progress, so a re-enabled bar shows the current health at
         // once.
         this.interpolationCountdown.TimeLeft = 0.0f;
+        this.UpdateDisplay();
         this.RefreshVisibility();
 
         this.settings.EventInfoLevelChanged += this.RefreshVisibility;

@@ -25,7 +25,7 @@ public class IntroductionText : MonoBehaviour {
 
 	/// <summary>
 	/// No guard here: the visible check runs inside the coroutine, and a running show and hide are
-	/// not stopped, so both may write alpha at once.
+	/// not stopped, so both may write alpha at once; a show hidden during its delay does not fade in.
 	/// </summary>
 	public void Show() {
 		StartCoroutine(ShowText());
@@ -47,6 +47,9 @@ public class IntroductionText : MonoBehaviour {
 		renderer.material.color = color;
 
 		yield return new WaitForSeconds(showTimeDelay);
+		if (!visible) {
+			yield break;
+		}
 
 		Countdown countdown = new Countdown(fadeTime);
 

@@ -41,6 +41,10 @@ public class ScoreStar : MonoBehaviour {
 	private bool prefilled;
 
 	private Material starMaterial;
+	// Serialized so that a clone of a pool template, whose star SetStatic may have zeroed, keeps
+	// the template's default scale.
+	[HideInInspector]
+	[SerializeField]
 	private Vector3 starDefaultScale;
 
 	private Countdown appearCountdown;
@@ -58,7 +62,9 @@ public class ScoreStar : MonoBehaviour {
 	void Awake() {
 		starShowing = false;
 		defaultScale = transform.localScale;
-		starDefaultScale = starTransform.localScale;
+		if (starDefaultScale == Vector3.zero) {
+			starDefaultScale = starTransform.localScale;
+		}
 	}
 
 	void Update() {

@@ -104,8 +104,11 @@ public class LevelTests
 			int stars = expected * 5 / 500;
 			Assert.Equal(stars, LevelManager.Instance.NewScoreEntriesLevel[0].Stars);
 			Assert.Equal(stars, PersistentPlayerData.Instance.GetStarCount(1));
+			// The level ended before its introduction help's delay was over: the help stays hidden.
+			run.Do("wait 1.5");
+			Assert.DoesNotContain("Move the mouse to steer.", run.Screen);
 
-			run.Do("wait 3");
+			run.Do("wait 1.5");
 			Assert.Contains("Beta", run.Screen);
 			Assert.Equal(0, PersistentPlayerData.Instance.NormalModeMaxLevel);
 		}
