@@ -74,6 +74,8 @@ public class LevelTests
 			}
 			run.Do("key Escape\nwait 0.2");
 			Assert.Contains("] Quit?", run.Screen);
+			// The title stands above the message, as in the pause menu.
+			Assert.True(run.TextRect("Quit?").yMax <= run.TextRect("Do you really want to end the game?").yMin);
 			run.Do("click \"[No]\"\nwait 0.2");
 			Assert.DoesNotContain("] Quit?", run.Screen);
 			run.Do("key Escape\nwait 0.2\nclick \"[Yes]\"\nwait 0.2");
@@ -104,8 +106,11 @@ public class LevelTests
 			int stars = expected * 5 / 500;
 			Assert.Equal(stars, LevelManager.Instance.NewScoreEntriesLevel[0].Stars);
 			Assert.Equal(stars, PersistentPlayerData.Instance.GetStarCount(1));
+			// The level ended before its introduction help's delay was over: the help stays hidden.
+			run.Do("wait 1.5");
+			Assert.DoesNotContain("Move the mouse to steer.", run.Screen);
 
-			run.Do("wait 3");
+			run.Do("wait 1.5");
 			Assert.Contains("Beta", run.Screen);
 			Assert.Equal(0, PersistentPlayerData.Instance.NormalModeMaxLevel);
 		}
