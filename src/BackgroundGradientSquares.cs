@@ -129,7 +129,7 @@ public class BackgroundGradientSquares : Background {
 		public void AddToMeshCreator(CachedMeshCreator meshCreator) {
 			Vector2 pos = Position;
 			// The offset is scaled by the curve over the remaining time and ignored once the
-			// countdown ends; the next push replaces it.
+			// countdown ends; the next push drops it then.
 			if (offsetStrengthCountdown.TimeLeft > 0) pos += offset * offsetStrengthCurve.Evaluate(offsetStrengthCountdown.Percent);
 
 			var colorFrom = c.ChangeAlpha(c.a * alphaFrom);
@@ -148,7 +148,8 @@ public class BackgroundGradientSquares : Background {
 		}
 
 		public void AddOffset(Vector2 extraOffset, float explosionReadjustTime, AnimationCurve explosionReadjustCurve) {
-			offset = extraOffset;
+			if (!HasOffset) offset = Vector2.zero;
+			offset += extraOffset;
 			offsetStrengthCountdown.Reset(explosionReadjustTime);
 			offsetStrengthCurve = explosionReadjustCurve;
 		}
