@@ -233,18 +233,18 @@ public abstract class AbstractShape : MonoBehaviour
 
 	public void RefreshRadius()
 	{
-		float num = 0f;
+		float maxSqrMagnitude = 0f;
 		for (int i = 0; i < this.rageSpline.GetPointCount(); i++)
 		{
 			// Uses local point positions, so the radius is measured from the pivot and ignores
 			// transform scale.
 			float sqrMagnitude = this.rageSpline.GetPosition(i).sqrMagnitude;
-			if (sqrMagnitude > num)
+			if (sqrMagnitude > maxSqrMagnitude)
 			{
-				num = sqrMagnitude;
+				maxSqrMagnitude = sqrMagnitude;
 			}
 		}
-		this.BoundingRadius = Mathf.Sqrt(num);
+		this.BoundingRadius = Mathf.Sqrt(maxSqrMagnitude);
 	}
 
 	public Vector3 GetPointWorldPosition(int pointIndex)
@@ -262,30 +262,30 @@ public abstract class AbstractShape : MonoBehaviour
 
 	public bool CheckCollision(Vector2 previousWorldPosition, Vector2 currentWorldPosition)
 	{
-		Vector2[] array;
+		Vector2[] worldPoints;
 		if (!AbstractShape.checkCollisionPointArrayCache.ContainsKey(this.rageSpline.GetPointCount()))
 		{
-			array = new Vector2[this.rageSpline.GetPointCount()];
-			AbstractShape.checkCollisionPointArrayCache[this.rageSpline.GetPointCount()] = array;
+			worldPoints = new Vector2[this.rageSpline.GetPointCount()];
+			AbstractShape.checkCollisionPointArrayCache[this.rageSpline.GetPointCount()] = worldPoints;
 		}
 		else
 		{
-			array = AbstractShape.checkCollisionPointArrayCache[this.rageSpline.GetPointCount()];
+			worldPoints = AbstractShape.checkCollisionPointArrayCache[this.rageSpline.GetPointCount()];
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < worldPoints.Length; i++)
 		{
-			array[i] = this.rageSpline.GetPositionWorldSpace(i);
+			worldPoints[i] = this.rageSpline.GetPositionWorldSpace(i);
 		}
 		// The current position is tested first; the swept segment test catches fast movement that
 		// skipped over the shape.
-		if (MathUtil.PolygonContainsOrTouches(array, currentWorldPosition))
+		if (MathUtil.PolygonContainsOrTouches(worldPoints, currentWorldPosition))
 		{
 			return true;
 		}
 		if (previousWorldPosition != currentWorldPosition)
 		{
 			float sqrMagnitude = (previousWorldPosition - currentWorldPosition).sqrMagnitude;
-			if (sqrMagnitude >= CheckCollisionMovementDistanceSq && MathUtil.CheckPolygonLineIntersection(array, previousWorldPosition, currentWorldPosition))
+			if (sqrMagnitude >= CheckCollisionMovementDistanceSq && MathUtil.CheckPolygonLineIntersection(worldPoints, previousWorldPosition, currentWorldPosition))
 			{
 				return true;
 			}

@@ -130,37 +130,37 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	public Vector3 FindPosition(Enemy enemy, int numberOfPositions, SpawnPositionOkay spawnPositionOkay)
 	{
 		numberOfPositions = Mathf.Max(numberOfPositions, 1);
-		int num = 200;
-		IMovingEntity componentByInterface = UnityHelper.GetComponentByInterface<IMovingEntity>(enemy);
-		float boundingRadius = componentByInterface.BoundingRadius;
-		List<Vector2> list = null;
+		int triesLeft = 200;
+		IMovingEntity movingEntity = UnityHelper.GetComponentByInterface<IMovingEntity>(enemy);
+		float boundingRadius = movingEntity.BoundingRadius;
+		List<Vector2> positions = null;
 		if (numberOfPositions > 1)
 		{
-			list = new List<Vector2>();
+			positions = new List<Vector2>();
 		}
 		do
 		{
-			Vector2 vector = GeneralHelper.RandomPosition(componentByInterface.UseableArea, 0f);
-			if (spawnPositionOkay(vector, boundingRadius))
+			Vector2 position = GeneralHelper.RandomPosition(movingEntity.UseableArea, 0f);
+			if (spawnPositionOkay(position, boundingRadius))
 			{
-				if (list == null)
+				if (positions == null)
 				{
-					return vector;
+					return position;
 				}
-				list.Add(vector);
+				positions.Add(position);
 			}
-			num--;
-			if (num < 0)
+			triesLeft--;
+			if (triesLeft < 0)
 			{
 				break;
 			}
 		}
-		while (list == null || list.Count < numberOfPositions);
-		if (list == null || list.Count == 0)
+		while (positions == null || positions.Count < numberOfPositions);
+		if (positions == null || positions.Count == 0)
 		{
-			return GeneralHelper.RandomPosition(componentByInterface.UseableArea, 0f);
+			return GeneralHelper.RandomPosition(movingEntity.UseableArea, 0f);
 		}
-		return ChooseBestPosition(list, enemy);
+		return ChooseBestPosition(positions, enemy);
 	}
 
 	public Vector2 ChooseBestPosition(List<Vector2> positions, Enemy placingEnemy)
@@ -173,24 +173,24 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 		{
 			return positions[0];
 		}
-		Enemy[] array = UnityEngine.Object.FindObjectsOfType<Enemy>().Where((Enemy enemy) => enemy != placingEnemy).ToArray();
+		Enemy[] otherEnemies = UnityEngine.Object.FindObjectsOfType<Enemy>().Where((Enemy enemy) => enemy != placingEnemy).ToArray();
 		Vector2 result = Vector2.zero;
-		float num = float.NegativeInfinity;
+		float bestScore = float.NegativeInfinity;
 		foreach (Vector2 position in positions)
 		{
-			float num2 = 0.01f;
-			Enemy[] array2 = array;
-			foreach (Enemy enemy2 in array2)
+			float score = 0.01f;
+			Enemy[] array2 = otherEnemies;
+			foreach (Enemy otherEnemy in array2)
 			{
-				if (enemy2.name == placingEnemy.name)
+				if (otherEnemy.name == placingEnemy.name)
 				{
-					num2 *= Vector2.Distance(position, enemy2.transform.position);
+					score *= Vector2.Distance(position, otherEnemy.transform.position);
 				}
 			}
-			if (num2 > num)
+			if (score > bestScore)
 			{
 				result = position;
-				num = num2;
+				bestScore = score;
 			}
 		}
 		return result;

@@ -65,7 +65,7 @@ public class EnemySpawnerPlannedSerializedList : MonoBehaviour
 		EnemyData[] enemyDataList = level.enemyDataList;
 		foreach (EnemyData enemyData in enemyDataList)
 		{
-			float num = (enemyData.timeShiftOffsetRandom ? UnityEngine.Random.Range(0f, 1f) : enemyData.timeShiftOffsetFrom);
+			float timeShiftOffset = (enemyData.timeShiftOffsetRandom ? UnityEngine.Random.Range(0f, 1f) : enemyData.timeShiftOffsetFrom);
 			for (int j = 0; j < enemyData.count; j++)
 			{
 				List<EnemyPostCreationAction> postCreationActions = new List<EnemyPostCreationAction>();
@@ -77,16 +77,16 @@ public class EnemySpawnerPlannedSerializedList : MonoBehaviour
 				{
 					postCreationActions.Add(new EnemyPostCreationActionProtectionByNames(enemyData.protectionRemainingEnemiesAllowedNames));
 				}
-				enemyManager.SpawnEnemyNormally(enemyData.enemy, num, Enemy.EnemyMode.Normal, postCreationActions);
+				enemyManager.SpawnEnemyNormally(enemyData.enemy, timeShiftOffset, Enemy.EnemyMode.Normal, postCreationActions);
 				if (enemyData.timeShiftOffsetGroupSize > 0 && (j + 1) % enemyData.timeShiftOffsetGroupSize == 0)
 				{
 					if (enemyData.timeShiftOffsetRandom)
 					{
-						num = UnityEngine.Random.Range(0f, 1f);
+						timeShiftOffset = UnityEngine.Random.Range(0f, 1f);
 					}
 					else
 					{
-						num += enemyData.timeShiftOffsetAdd;
+						timeShiftOffset += enemyData.timeShiftOffsetAdd;
 					}
 				}
 			}

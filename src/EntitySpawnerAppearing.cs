@@ -211,12 +211,12 @@ public class EntitySpawnerAppearing : MonoBehaviour
             // first point has no lines
             if (previousPoint != null)
             {
-                Vector2 mutuallyExclusivePoint1 = previousPoint.WorldPosition;
-                Vector2 mutuallyExclusivePoint2 = point.WorldPosition;
+                Vector2 segmentStart = previousPoint.WorldPosition;
+                Vector2 segmentEnd = point.WorldPosition;
 
-                if (shape.CheckCollision(mutuallyExclusivePoint1, mutuallyExclusivePoint2))
+                if (shape.CheckCollision(segmentStart, segmentEnd))
                 {
-                    return (Vector2)MathUtil.ClosestPointOnLine((Vector3)mutuallyExclusivePoint1, (Vector3)mutuallyExclusivePoint2, shape.transform.position);
+                    return (Vector2)MathUtil.ClosestPointOnLine((Vector3)segmentStart, (Vector3)segmentEnd, shape.transform.position);
                 }
             }
 

@@ -32,8 +32,8 @@ public class GlowSimple : MonoBehaviour {
 	void OnParentShapeRefreshedColor(Color? outlineColor, Color? fillColor, Color? outlineColorGlow) {
 		// Fill takes the glow color only when this spline has a fill; null lets the shape fall
 		// back to its defaults.
-		Color? fillColor2 = rageSpline.GetFill() != RageSpline.Fill.None ? outlineColorGlow : null;
-		myAbstractShape.RefreshColors(outlineColorGlow, fillColor2);
+		Color? glowFillColor = rageSpline.GetFill() != RageSpline.Fill.None ? outlineColorGlow : null;
+		myAbstractShape.RefreshColors(outlineColorGlow, glowFillColor);
 	}
 
 	void OnParentShapeRefreshedColorAlpha(float percent) {

@@ -227,13 +227,13 @@ public class ProtectionCircle : MonoBehaviour {
 	
 		// Particle count is length times a random per-length density, e.g. a length of 2 with
 		// density 10 gives 20 emit positions.
-		float shapeLength = shapeRageSpline.GetLength() * shapeParticlesTotalNumberOfParticlesPerLength.RandomInclusive;
+		float particleCount = shapeRageSpline.GetLength() * shapeParticlesTotalNumberOfParticlesPerLength.RandomInclusive;
 		List<Vector3> positions = new List<Vector3>();
 		Vector3 totalPosition = Vector3.zero;
-		// Positions are sampled evenly along the spline by normalized parameter i / shapeLength in
+		// Positions are sampled evenly along the spline by normalized parameter i / particleCount in
 		// [0, 1).
-		for (int i = 0; i < shapeLength; i++) {
-			Vector3 position = shapeRageSpline.GetPositionWorldSpace(i / shapeLength);
+		for (int i = 0; i < particleCount; i++) {
+			Vector3 position = shapeRageSpline.GetPositionWorldSpace(i / particleCount);
 			position.z += particlesZ;
 			positions.Add(position);
 			totalPosition += position;
