@@ -36,8 +36,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 		DefaultEnemyGroup = new GameObject("Enemies").transform;
 		CurrentEnemyParent = DefaultEnemyGroup;
 		enemyCreatorsByName = new Dictionary<string, EnemyCreator>();
-		EnemyCreator[] array = enemyCreators;
-		foreach (EnemyCreator enemyCreator in array)
+		foreach (EnemyCreator enemyCreator in enemyCreators)
 		{
 			enemyCreatorsByName[enemyCreator.name] = enemyCreator;
 		}
@@ -65,8 +64,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	public List<GameObject> SpawnEnemyNormally(EnemyCreator prefab, float timeShiftOffset, Enemy.EnemyMode mode, IEnumerable<EnemyPostCreationAction> postCreationActions)
 	{
 		persistentPlayerData.EnemyInstantiated(prefab.name);
-		List<GameObject> result = prefab.SpawnEnemy(this, entityManager.ScreenArea, entityManager.Border, timeShiftOffset, mode, entityManager.SpawnPositionOkay, postCreationActions);
-		return result;
+		return prefab.SpawnEnemy(this, entityManager.ScreenArea, entityManager.Border, timeShiftOffset, mode, entityManager.SpawnPositionOkay, postCreationActions);
 	}
 
 	public GameObject InstantiateEnemy(GameObject prefab, Enemy.InitializationData initializationData, bool appear)
@@ -94,8 +92,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	{
 		newEnemyObject.transform.parent = CurrentEnemyParent;
 		UnityHelper.StripCloneFromName(newEnemyObject);
-		Enemy component = newEnemyObject.GetComponent<Enemy>();
-		component.Initialize(initializationData);
+		newEnemyObject.GetComponent<Enemy>().Initialize(initializationData);
 		Vector3 localPosition = newEnemyObject.transform.localPosition;
 		localPosition.z = 0f;
 		newEnemyObject.transform.localPosition = localPosition;
@@ -107,8 +104,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 
 	public void DestroyAllEnemies()
 	{
-		Enemy[] array = UnityEngine.Object.FindObjectsOfType<Enemy>();
-		foreach (Enemy enemy in array)
+		foreach (Enemy enemy in UnityEngine.Object.FindObjectsOfType<Enemy>())
 		{
 			UnityEngine.Object.DestroyImmediate(enemy.gameObject);
 		}
@@ -179,8 +175,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 		foreach (Vector2 position in positions)
 		{
 			float score = 0.01f;
-			Enemy[] array2 = otherEnemies;
-			foreach (Enemy otherEnemy in array2)
+			foreach (Enemy otherEnemy in otherEnemies)
 			{
 				if (otherEnemy.name == placingEnemy.name)
 				{

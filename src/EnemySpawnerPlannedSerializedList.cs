@@ -62,8 +62,7 @@ public class EnemySpawnerPlannedSerializedList : MonoBehaviour
 	{
 		Level level = levels[currentLevelIndex];
 		levelManager.BeginLevel(new LevelManager.LevelData(currentLevelIndex, level.title));
-		EnemyData[] enemyDataList = level.enemyDataList;
-		foreach (EnemyData enemyData in enemyDataList)
+		foreach (EnemyData enemyData in level.enemyDataList)
 		{
 			float timeShiftOffset = (enemyData.timeShiftOffsetRandom ? UnityEngine.Random.Range(0f, 1f) : enemyData.timeShiftOffsetFrom);
 			for (int j = 0; j < enemyData.count; j++)

@@ -30,8 +30,7 @@ public abstract class SoundByPlayerDistanceBase : MonoBehaviour
 			// Distance at the near end gives full volume, at the far end silence; the percent is
 			// inverted so closer is louder.
 			float volumePercent = 1 - distances.Percent( playerDistance );
-			float result = Ease.ChangeFloat( ease, volumePercent, 0f, 1f, 1f );
-			return result;
+			return Ease.ChangeFloat( ease, volumePercent, 0f, 1f, 1f );
 		}
 	}
 	
