@@ -53,7 +53,7 @@ public class CreatorCircle : Creator
 		// An angle fraction of 0 means even spacing: 6 parts give 60° apart.
 		if (deltaAngle == 0f)
 		{
-			deltaAngle = 360f / (float)count;
+			deltaAngle = 360f / count;
 		}
 		for (int i = 0; i < count; i++)
 		{
@@ -69,7 +69,7 @@ public class CreatorCircle : Creator
 				createdPart.transform.parent = base.transform.parent;
 			}
 			// Each part is rotated by its index step from a random start angle.
-			createdPart.transform.rotation = Quaternion.Euler(0f, 0f, angle + deltaAngle * (float)i);
+			createdPart.transform.rotation = Quaternion.Euler(0f, 0f, angle + deltaAngle * i);
 			createdPart.Initialize(this, i);
 			Parts.Add(createdPart);
 		}

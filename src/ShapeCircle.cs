@@ -22,7 +22,7 @@ public class ShapeCircle : AbstractShape {
 		// Handle length halves as the point count doubles; the default 0.55 suits the 4-point circle,
 		// where about 0.552 gives a near-exact arc.
 		float controlPointsDistance = (controlPointHandleDistance * 4 / pointCount) * scale;
-		RefreshPointCount((int)pointCount);
+		RefreshPointCount(pointCount);
 		
 		float startAngleRad = 0;
 		float deltaAngleRad = 2 * Mathf.PI / pointCount;
