@@ -126,7 +126,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	public Vector3 FindPosition(Enemy enemy, int numberOfPositions, SpawnPositionOkay spawnPositionOkay)
 	{
 		numberOfPositions = Mathf.Max(numberOfPositions, 1);
-		int triesLeft = 200;
+		int triesLeft = SpawnWithoutCollisionTries;
 		IMovingEntity movingEntity = UnityHelper.GetComponentByInterface<IMovingEntity>(enemy);
 		float boundingRadius = movingEntity.BoundingRadius;
 		List<Vector2> positions = null;
