@@ -36,8 +36,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 		DefaultEnemyGroup = new GameObject("Enemies").transform;
 		CurrentEnemyParent = DefaultEnemyGroup;
 		enemyCreatorsByName = new Dictionary<string, EnemyCreator>();
-		EnemyCreator[] array = enemyCreators;
-		foreach (EnemyCreator enemyCreator in array)
+		foreach (EnemyCreator enemyCreator in enemyCreators)
 		{
 			enemyCreatorsByName[enemyCreator.name] = enemyCreator;
 		}
@@ -65,8 +64,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	public List<GameObject> SpawnEnemyNormally(EnemyCreator prefab, float timeShiftOffset, Enemy.EnemyMode mode, IEnumerable<EnemyPostCreationAction> postCreationActions)
 	{
 		persistentPlayerData.EnemyInstantiated(prefab.name);
-		List<GameObject> result = prefab.SpawnEnemy(this, entityManager.ScreenArea, entityManager.Border, timeShiftOffset, mode, entityManager.SpawnPositionOkay, postCreationActions);
-		return result;
+		return prefab.SpawnEnemy(this, entityManager.ScreenArea, entityManager.Border, timeShiftOffset, mode, entityManager.SpawnPositionOkay, postCreationActions);
 	}
 
 	public GameObject InstantiateEnemy(GameObject prefab, Enemy.InitializationData initializationData, bool appear)
@@ -94,8 +92,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	{
 		newEnemyObject.transform.parent = CurrentEnemyParent;
 		UnityHelper.StripCloneFromName(newEnemyObject);
-		Enemy component = newEnemyObject.GetComponent<Enemy>();
-		component.Initialize(initializationData);
+		newEnemyObject.GetComponent<Enemy>().Initialize(initializationData);
 		Vector3 localPosition = newEnemyObject.transform.localPosition;
 		localPosition.z = 0f;
 		newEnemyObject.transform.localPosition = localPosition;
@@ -107,8 +104,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 
 	public void DestroyAllEnemies()
 	{
-		Enemy[] array = UnityEngine.Object.FindObjectsOfType<Enemy>();
-		foreach (Enemy enemy in array)
+		foreach (Enemy enemy in UnityEngine.Object.FindObjectsOfType<Enemy>())
 		{
 			UnityEngine.Object.DestroyImmediate(enemy.gameObject);
 		}
@@ -130,37 +126,37 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 	public Vector3 FindPosition(Enemy enemy, int numberOfPositions, SpawnPositionOkay spawnPositionOkay)
 	{
 		numberOfPositions = Mathf.Max(numberOfPositions, 1);
-		int num = 200;
-		IMovingEntity componentByInterface = UnityHelper.GetComponentByInterface<IMovingEntity>(enemy);
-		float boundingRadius = componentByInterface.BoundingRadius;
-		List<Vector2> list = null;
+		int triesLeft = SpawnWithoutCollisionTries;
+		IMovingEntity movingEntity = UnityHelper.GetComponentByInterface<IMovingEntity>(enemy);
+		float boundingRadius = movingEntity.BoundingRadius;
+		List<Vector2> positions = null;
 		if (numberOfPositions > 1)
 		{
-			list = new List<Vector2>();
+			positions = new List<Vector2>();
 		}
 		do
 		{
-			Vector2 vector = GeneralHelper.RandomPosition(componentByInterface.UseableArea, 0f);
-			if (spawnPositionOkay(vector, boundingRadius))
+			Vector2 position = GeneralHelper.RandomPosition(movingEntity.UseableArea, 0f);
+			if (spawnPositionOkay(position, boundingRadius))
 			{
-				if (list == null)
+				if (positions == null)
 				{
-					return vector;
+					return position;
 				}
-				list.Add(vector);
+				positions.Add(position);
 			}
-			num--;
-			if (num < 0)
+			triesLeft--;
+			if (triesLeft < 0)
 			{
 				break;
 			}
 		}
-		while (list == null || list.Count < numberOfPositions);
-		if (list == null || list.Count == 0)
+		while (positions == null || positions.Count < numberOfPositions);
+		if (positions == null || positions.Count == 0)
 		{
-			return GeneralHelper.RandomPosition(componentByInterface.UseableArea, 0f);
+			return GeneralHelper.RandomPosition(movingEntity.UseableArea, 0f);
 		}
-		return ChooseBestPosition(list, enemy);
+		return ChooseBestPosition(positions, enemy);
 	}
 
 	public Vector2 ChooseBestPosition(List<Vector2> positions, Enemy placingEnemy)
@@ -173,24 +169,23 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager>
 		{
 			return positions[0];
 		}
-		Enemy[] array = UnityEngine.Object.FindObjectsOfType<Enemy>().Where((Enemy enemy) => enemy != placingEnemy).ToArray();
+		Enemy[] otherEnemies = UnityEngine.Object.FindObjectsOfType<Enemy>().Where((Enemy enemy) => enemy != placingEnemy).ToArray();
 		Vector2 result = Vector2.zero;
-		float num = float.NegativeInfinity;
+		float bestScore = float.NegativeInfinity;
 		foreach (Vector2 position in positions)
 		{
-			float num2 = 0.01f;
-			Enemy[] array2 = array;
-			foreach (Enemy enemy2 in array2)
+			float score = 0.01f;
+			foreach (Enemy otherEnemy in otherEnemies)
 			{
-				if (enemy2.name == placingEnemy.name)
+				if (otherEnemy.name == placingEnemy.name)
 				{
-					num2 *= Vector2.Distance(position, enemy2.transform.position);
+					score *= Vector2.Distance(position, otherEnemy.transform.position);
 				}
 			}
-			if (num2 > num)
+			if (score > bestScore)
 			{
 				result = position;
-				num = num2;
+				bestScore = score;
 			}
 		}
 		return result;
