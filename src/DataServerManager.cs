@@ -48,14 +48,14 @@ public class DataServerManager : SingletonMonoBehaviour<DataServerManager>
 
 	public void SendRequest(string action, StatusCallback callback, params string[] fields)
 	{
-		string text = "http://server.example/projects/catcher/server.php?a=" + action;
-		WWW www = new WWW(text, CreateForm(fields));
-		StartCoroutine(WaitForRequest(www, text, callback));
+		string url = "http://server.example/projects/catcher/server.php?a=" + action;
+		WWW www = new WWW(url, CreateForm(fields));
+		StartCoroutine(WaitForRequest(www, url, callback));
 	}
 
 	private WWWForm CreateForm(params string[] fields)
 	{
-		WWWForm wWWForm = new WWWForm();
+		WWWForm form = new WWWForm();
 		if (useAdvancedSecurity)
 		{
 			string text = "apiKey=" + apiKey;
@@ -63,17 +63,17 @@ public class DataServerManager : SingletonMonoBehaviour<DataServerManager>
 			{
 				text += string.Format("&{0}={1}", fields[i], Uri.EscapeDataString(fields[i + 1]));
 			}
-			wWWForm.AddField("s", Encrypt(text));
+			form.AddField("s", Encrypt(text));
 		}
 		else
 		{
-			wWWForm.AddField("apiKey", apiKey);
+			form.AddField("apiKey", apiKey);
 			for (int j = 0; j < fields.Length; j += 2)
 			{
-				wWWForm.AddField(fields[j], fields[j + 1]);
+				form.AddField(fields[j], fields[j + 1]);
 			}
 		}
-		return wWWForm;
+		return form;
 	}
 
 	private IEnumerator WaitForRequest(WWW www, string url, StatusCallback callback)
@@ -122,21 +122,21 @@ public class DataServerManager : SingletonMonoBehaviour<DataServerManager>
 
 	public string Decrypt(string encryptedString)
 	{
-		using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(encryptedString)))
+		using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(encryptedString)))
 		{
-			using (CryptoStream stream2 = new CryptoStream(stream, desProvider.CreateDecryptor(), CryptoStreamMode.Read))
+			using (CryptoStream cryptoStream = new CryptoStream(memoryStream, desProvider.CreateDecryptor(), CryptoStreamMode.Read))
 			{
-				using (StreamReader streamReader = new StreamReader(stream2, Encoding.ASCII))
+				using (StreamReader streamReader = new StreamReader(cryptoStream, Encoding.ASCII))
 				{
 					string text = streamReader.ReadToEnd();
 					if (desProvider.Padding == PaddingMode.Zeros && text.EndsWith("\0"))
 					{
-						int num = text.Length - 1;
-						while (num >= 0 && text[num] == '\0')
+						int lastIndex = text.Length - 1;
+						while (lastIndex >= 0 && text[lastIndex] == '\0')
 						{
-							num--;
+							lastIndex--;
 						}
-						text = text.Substring(0, num + 1);
+						text = text.Substring(0, lastIndex + 1);
 					}
 					return text;
 				}
@@ -160,25 +160,24 @@ public class DataServerManager : SingletonMonoBehaviour<DataServerManager>
 
 	public string GenerateCode(int levelId, string username, int score, string uniqueEnforcer)
 	{
-		int num = salt.Length / 5;
+		int partLength = salt.Length / 5;
 		string text = string.Empty;
-		int num2 = 0;
-		text += salt.Substring(num2++ * num, num);
+		int part = 0;
+		text += salt.Substring(part++ * partLength, partLength);
 		text += levelId;
-		text += salt.Substring(num2++ * num, num);
+		text += salt.Substring(part++ * partLength, partLength);
 		text += username;
-		text += salt.Substring(num2++ * num, num);
+		text += salt.Substring(part++ * partLength, partLength);
 		text += score;
-		text += salt.Substring(num2++ * num, num);
+		text += salt.Substring(part++ * partLength, partLength);
 		text += uniqueEnforcer;
-		text += salt.Substring(num2 * num, num);
-		byte[] array = sha256.ComputeHash(Encoding.UTF8.GetBytes(text));
-		string text2 = string.Empty;
-		byte[] array2 = array;
-		foreach (byte b in array2)
+		text += salt.Substring(part * partLength, partLength);
+		byte[] hash = sha256.ComputeHash(Encoding.UTF8.GetBytes(text));
+		string code = string.Empty;
+		foreach (byte b in hash)
 		{
-			text2 += $"{b:x2}";
+			code += $"{b:x2}";
 		}
-		return text2;
+		return code;
 	}
 }
