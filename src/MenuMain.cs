@@ -170,7 +170,7 @@ public class MenuMain : Menu {
 		textFieldRect.width = feedbackTextFieldsWidth * screenManager.UIScaling;
 		textFieldRect.height = feedbackTextFieldMailHeight * screenManager.UIScaling;
 		textFieldRect.x = Screen.width / 2f + feedbackTextFieldPositionOffsetX * screenManager.UIScaling;
-		textFieldRect.y = (float) feedbackTextFieldPositionY * screenManager.UIScaling;
+		textFieldRect.y = feedbackTextFieldPositionY * screenManager.UIScaling;
 
 		UnityHelper.SetFont(visualSettings.FontTitle, fontSizeFeedbackTitle);
 		ShowTextLocalized("MenuMain.FeedbackTitle", new Vector2(textFieldRect.center.x, textFieldRect.yMin - feedbackTitleOffsetY * screenManager.UIScaling), UnityHelper.AnchorLowerCenter, textColor);
