@@ -363,7 +363,7 @@ public class MenuSectorOver : Menu {
 		UnityHelper.ShowText(message, new Vector2(Screen.width / 2f, messagePositionY * screenManager.UIScaling), UnityHelper.AnchorCenter, color, TextAlignment.Center);
 
 		var levelScoresX = Screen.width / 2f + levelScoresPositionOffsetX * screenManager.UIScaling;
-		var iconOffsetY = 0f;
+		var iconWidth = 0f;
 		var offset = new Vector2(levelScoresPaddingBetweenX * screenManager.UIScaling, 0f);
 		for (var i = 0; i < levelManager.NewScoreEntriesLevel.Count; i++) {
 
@@ -374,11 +374,10 @@ public class MenuSectorOver : Menu {
 			UnityHelper.ShowText(levelTitle, position - offset / 2f, UnityHelper.AnchorUpperRight, color, TextAlignment.Left);
 
 			// Determine size of star icons:
-			if (iconOffsetY == 0) {
+			if (iconWidth == 0) {
 				if (entry.Stars.HasValue) {
-					var iconX1 = constants.StarsPerLevel * guiManager.SmallStarOffsetX;
-					var iconX2 = Camera.main.WorldToScreenPoint(new Vector3(iconX1, 0)).x - Camera.main.WorldToScreenPoint(Vector3.zero).x;
-					iconOffsetY = iconX2;
+					var iconWidthWorld = constants.StarsPerLevel * guiManager.SmallStarOffsetX;
+					iconWidth = Camera.main.WorldToScreenPoint(new Vector3(iconWidthWorld, 0)).x - Camera.main.WorldToScreenPoint(Vector3.zero).x;
 				}
 			}
 		}
@@ -402,7 +401,7 @@ public class MenuSectorOver : Menu {
 
 			// When there is a star column, the score text moves right past the padding and the
 			// icon width.
-			if (iconOffsetY > 0) {
+			if (iconWidth > 0) {
 				position.x += offset.x;
 				if (!hasStars) {
 					// Add little star icons:
@@ -437,7 +436,7 @@ public class MenuSectorOver : Menu {
 						}
 					}
 				}
-				position.x += iconOffsetY;
+				position.x += iconWidth;
 			}
 
 			if (scoreString.Length > 0)
@@ -610,8 +609,8 @@ public class MenuSectorOver : Menu {
 		StopCoroutine(scoreSubmissionCoroutine);
 		submissionStatus = SubmissionStatus.Cancelled;
 		leaving = false;
-		foreach (var button1 in buttonsLeaveScreen) {
-			button1.Activated = true;
+		foreach (var leaveButton in buttonsLeaveScreen) {
+			leaveButton.Activated = true;
 		}
 	}
 
