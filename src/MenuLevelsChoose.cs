@@ -439,10 +439,10 @@ public class MenuLevelsChoose : Menu
 
 		Vector2 scorePositionOffset = new Vector2(Screen.width / 2.0f + (sectorEntriesOffsetX * screenManager.UIScaling), (scoresTitleY + scoresSubtitleOffsetY + scoreEntriesStartOffsetY) * screenManager.UIScaling);
 
-		var scoreEntry = GetScoreCache(scoreTargetIndex);
-		if (scoreEntry.Loaded)
+		var scoreCache = GetScoreCache(scoreTargetIndex);
+		if (scoreCache.Loaded)
 		{
-			var scoreEntries = scoreEntry.ScoreEntries;
+			var scoreEntries = scoreCache.ScoreEntries;
 			float maxWidthPlacing = 0;
 			float maxWidthUsername = 0;
 			float maxWidthScore = 0;
@@ -494,7 +494,7 @@ public class MenuLevelsChoose : Menu
 				lastPlacing = score.Placing;
 			}
 		}
-		else if (scoreEntry.Error)
+		else if (scoreCache.Error)
 		{
 			ShowTextLocalized("MenuLevelsChoose.ScoresError", scorePositionOffset, UnityHelper.AnchorUpperCenter, textColor);
 		}
@@ -503,7 +503,7 @@ public class MenuLevelsChoose : Menu
 			ShowTextLocalized("MenuLevelsChoose.ScoresLoading", scorePositionOffset, UnityHelper.AnchorUpperCenter, textColor);
 		}
 
-		if (scoreEntry.Loaded && (persistentPlayerData.PlayerNameTrimmed.Length > 0))
+		if (scoreCache.Loaded && (persistentPlayerData.PlayerNameTrimmed.Length > 0))
 		{
 			var color = textColor;
 			string placementText = string.Empty;
@@ -741,10 +741,10 @@ public class MenuLevelsChoose : Menu
 
 	void UpdatePlayerPlacement() 
 	{
-		var scoreEntry = GetScoreCache(scoreTargetIndex);
-		if (scoreEntry.Loaded && (persistentPlayerData.PlayerNameTrimmed.Length > 0))
+		var scoreCache = GetScoreCache(scoreTargetIndex);
+		if (scoreCache.Loaded && (persistentPlayerData.PlayerNameTrimmed.Length > 0))
 		{
-			scorePlayerPlacement = GetPlayerPlacement(persistentPlayerData.PlayerNameTrimmed, scoreEntry.ScoreEntries);
+			scorePlayerPlacement = GetPlayerPlacement(persistentPlayerData.PlayerNameTrimmed, scoreCache.ScoreEntries);
 		}
 	}
 
