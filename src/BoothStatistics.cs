@@ -188,20 +188,20 @@ public class BoothStatistics : MonoBehaviour
 		this.lines.Add(string.Format("- Total play time: {0} seconds", Mathf.CeilToInt(this.totalPlayTime)));
 		if (this.totalIdleTimeIngame > 1f)
 		{
-			string value = string.Format("- Total play time discarded as idle: {0} seconds", Mathf.CeilToInt(this.totalIdleTimeIngame));
+			string idleLine = string.Format("- Total play time discarded as idle: {0} seconds", Mathf.CeilToInt(this.totalIdleTimeIngame));
 			if (this.idleTimeSpentBeforeSwitchingBack > 0f)
 			{
-				value += string.Format(" (not counting the time before switching back)", new object[0]);
+				idleLine += string.Format(" (not counting the time before switching back)", new object[0]);
 			}
-			this.lines.Add(value);
+			this.lines.Add(idleLine);
 		}
 		this.lines.Add("\n\n");
 		// Opens in append mode, so every session adds to the same file in the working directory.
 		using (StreamWriter streamWriter = new StreamWriter("booth statistics.txt", true))
 		{
-			foreach (string value2 in this.lines)
+			foreach (string line in this.lines)
 			{
-				streamWriter.WriteLine(value2);
+				streamWriter.WriteLine(line);
 			}
 		}
 		this.statisticsWritten = true;

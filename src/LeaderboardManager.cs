@@ -157,9 +157,9 @@ public class LeaderboardManager : SingletonMonoBehaviour<LeaderboardManager> {
 		if (scoreEntries.Count == 0) {
 			return 1;
 		}
-		foreach(var score2 in scoreEntries) {
-			if (score >= score2.Score) {
-				return score2.Placing;
+		foreach(var entry in scoreEntries) {
+			if (score >= entry.Score) {
+				return entry.Placing;
 			}
 		}
 		return scoreEntries.Count + 1;

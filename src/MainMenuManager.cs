@@ -63,9 +63,9 @@ public class MainMenuManager : SingletonMonoBehaviour<MainMenuManager>
 
         // A menu requested before the game ran is consumed once and cleared so that later loads
         // start normally.
-        GameSettings pData = PersistentSingletonMonoBehaviour<GameSettings>.Instance;
-        string targetMenu = pData.MenuAfterGame;
-        pData.MenuAfterGame = null;
+        GameSettings gameSettings = PersistentSingletonMonoBehaviour<GameSettings>.Instance;
+        string targetMenu = gameSettings.MenuAfterGame;
+        gameSettings.MenuAfterGame = null;
         if (targetMenu == null) {
             // Booth builds open booth configuration first; other builds open startingMenu.
             SwitchToMenu(PersistentSingletonMonoBehaviour<BuildInfo>.Instance.BoothBuild ? menuBoothModeConfig : startingMenu);

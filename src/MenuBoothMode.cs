@@ -62,10 +62,10 @@ public class MenuBoothMode : Menu {
 	}
 
 	void Start() {
-		int yTall = 1;
-		buttons.Add(AddButton("MenuBoothMode.Play", 0.5f, new Vector2(0, menuButtonsStartY + menuButtonsOffsetY*yTall), UnityHelper.AnchorUpperCenter, fontSizeButtons, OnPlay));
-		yTall++;
-		buttons.Add(AddButton("MenuBoothMode.LevelSelect", 0.5f, new Vector2(0, menuButtonsStartY + menuButtonsOffsetY*yTall), UnityHelper.AnchorUpperCenter, fontSizeButtons, OnLevelSelect));
+		int index = 1;
+		buttons.Add(AddButton("MenuBoothMode.Play", 0.5f, new Vector2(0, menuButtonsStartY + menuButtonsOffsetY*index), UnityHelper.AnchorUpperCenter, fontSizeButtons, OnPlay));
+		index++;
+		buttons.Add(AddButton("MenuBoothMode.LevelSelect", 0.5f, new Vector2(0, menuButtonsStartY + menuButtonsOffsetY*index), UnityHelper.AnchorUpperCenter, fontSizeButtons, OnLevelSelect));
 
 		// Setting false then true forces the setter to run both ways, so the newly added buttons
 		// are hidden and the overlay state is set even if attract was already true.

@@ -51,11 +51,11 @@ public class MenuBoothModeConfig : Menu
       // Index starts at 1, so the first button sits one offset below menuButtonsStartY: .4 + .1 *
       // 1 = .5 of the UI scale.
       AddButton("MenuBoothModeConfig.WithInternet", .5f, new Vector2(0, menuButtonsStartY + menuButtonsOffsetY * index),
-          UnityHelper.AnchorUpperCenter, fontSizeButtons, a => { StartBoothMode(true); });
+          UnityHelper.AnchorUpperCenter, fontSizeButtons, button => { StartBoothMode(true); });
       index++;
 
       AddButton("MenuBoothModeConfig.WithoutInternet", .5f, new Vector2(0, menuButtonsStartY + menuButtonsOffsetY * index),
-          UnityHelper.AnchorUpperCenter, fontSizeButtons, a => { StartBoothMode(false); });
+          UnityHelper.AnchorUpperCenter, fontSizeButtons, button => { StartBoothMode(false); });
     }
 
     void OnGUI()

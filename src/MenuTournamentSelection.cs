@@ -110,11 +110,11 @@ public class MenuTournamentSelection : Menu
         {
             string countText = Get("MenuTournamentSelection.ParticipantCount", tournament.EntriesCount);
             // Index is zero-based, so the first tournament shows as #1.
-            string text = string.Format("#{0} {1} ({2}), {3}", tournament.Index + 1, tournament.Title ,tournament.Date.ToShortDateString(), countText);
-            UnityHelper.ShowText(text, new Vector2(Screen.width / 2.0f, infoLine1Y),
+            string infoLine1 = string.Format("#{0} {1} ({2}), {3}", tournament.Index + 1, tournament.Title ,tournament.Date.ToShortDateString(), countText);
+            UnityHelper.ShowText(infoLine1, new Vector2(Screen.width / 2.0f, infoLine1Y),
                                  UnityHelper.AnchorUpperCenter, color, TextAlignment.Left, false, false);
-            string text2 = string.Format("{0} ({1})", tournament.LevelName, tournament.PlayTimeString);
-            UnityHelper.ShowText(text2, new Vector2(Screen.width / 2.0f, infoLine2Y),
+            string infoLine2 = string.Format("{0} ({1})", tournament.LevelName, tournament.PlayTimeString);
+            UnityHelper.ShowText(infoLine2, new Vector2(Screen.width / 2.0f, infoLine2Y),
                                  UnityHelper.AnchorUpperCenter, color, TextAlignment.Left, false, false);
         }
     }

@@ -18,11 +18,11 @@ public class ScoreStarPool : PersistentSingletonMonoBehaviour<ScoreStarPool> {
 			int stateInt = (int)state;
 			// Templates are prepared once with SetStatic so later clones skip the mesh rebuild and
 			// shape removal.
-			ScoreStar newState = scoreStar.InstantiateGameObject();
-			newState.SetStatic(state);
-			newState.gameObject.SetActive(false);
-			newState.transform.parent = transform;
-			cloneInstanceByState[stateInt] = newState;
+			ScoreStar template = scoreStar.InstantiateGameObject();
+			template.SetStatic(state);
+			template.gameObject.SetActive(false);
+			template.transform.parent = transform;
+			cloneInstanceByState[stateInt] = template;
 			poolByState[stateInt] = new Queue<ScoreStar>();
 		}
 	}
