@@ -77,7 +77,7 @@ public class GuiButton : MonoBehaviour
         RefreshRect ();
         // The touch handler is subscribed per enable and removed in OnDisable so disabled buttons
         // ignore touches.
-        pointInputManager.EventTouchBegan += EventTouchBegan;
+        pointInputManager.EventTouchBegan += OnTouchBegan;
 
         screenManager.EventScreenSizeChanged += OnScreenSizeChanged;
     }
@@ -85,7 +85,7 @@ public class GuiButton : MonoBehaviour
     private void OnDisable ()
     {
         screenManager.EventScreenSizeChanged -= OnScreenSizeChanged;
-        pointInputManager.EventTouchBegan -= EventTouchBegan;
+        pointInputManager.EventTouchBegan -= OnTouchBegan;
         // Clearing InArea tells the gui manager the mouse left, so a disabled button cannot stay
         // hovered.
         InArea = false;
@@ -171,7 +171,7 @@ public class GuiButton : MonoBehaviour
         }
     }
 
-    private void EventTouchBegan (int fingerId, Touch touch)
+    private void OnTouchBegan (int fingerId, Touch touch)
     {
         if (!Activated || !Draw) {
             return;
