@@ -133,15 +133,15 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 	/// <param name="outPointsWithMovementLeft">A list of points that are subject to more movement.</param>
 	private void Process(List<IngameEntityPoint> pointsToProcess, List<IngameEntityPoint> outPointsWithMovementLeft)
 	{
-		foreach (IngameEntityPoint fw in pointsToProcess)
+		foreach (IngameEntityPoint point in pointsToProcess)
 		{
-			Vector2 p = fw.WorldPosition;
+			Vector2 p = point.WorldPosition;
 
 			// With maxStepSize 0.5 and a movement of (3,4), length 5, this pass only reaches
 			// +(0.3,0.4) and the point is queued again.
 			if (maxStepSizeSq > 0f)
 			{
-				Vector2 pwsd = p - fw.LastProcessedWorldPosition;
+				Vector2 pwsd = p - point.LastProcessedWorldPosition;
 
 				float pwsdMagSq = pwsd.sqrMagnitude;
 
@@ -151,14 +151,14 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 					float pwsdMag = Mathf.Sqrt (pwsdMagSq);
 					Vector2 pwsdNorm = pwsd / pwsdMag;
 
-					p = fw.LastProcessedWorldPosition + pwsdNorm * maxStepSize;
-					outPointsWithMovementLeft.Add(fw);
+					p = point.LastProcessedWorldPosition + pwsdNorm * maxStepSize;
+					outPointsWithMovementLeft.Add(point);
 				}
 			}
 
 			// Unmoved points skip every net check but still get their processed position stored
 			// below.
-			if (fw.LastProcessedWorldPosition != p)
+			if (point.LastProcessedWorldPosition != p)
 			{
 				foreach (PlayerNet net in nets)
 				{
@@ -167,15 +167,15 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 						continue;
 					}
 
-					if (fw.PartOfNets.ContainsKey (net))
+					if (point.PartOfNets.ContainsKey (net))
 					{
 						// If the point is part of a net then the point cannot move without updating the net.
 						// However, take into account that the net point positions in the net has to be updated!
-						ProcessNetPointMovement (net, fw, p);
+						ProcessNetPointMovement (net, point, p);
 					}
 					else
 					{
-						ProcessPointMovement (fw, p, net);
+						ProcessPointMovement (point, p, net);
 					}
 				}
 			}
@@ -183,7 +183,7 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 			// This must come after the net checks, which treat the old processed position as the
 			// start of the movement. It also replaces any intersection position set during
 			// processing.
-			fw.LastProcessedWorldPosition = p;
+			point.LastProcessedWorldPosition = p;
 		}
 	}
 
@@ -206,9 +206,9 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 		{
 			// In both calls the triangle spans the neighbour, the old position and the new
 			// position. The flag only changes the order in which new points are inserted.
-			bool continue0 = ProcessNetPointMovementRelation (data.PreviousNetPoint, point, currentPosition, false, net);
+			bool continueProcessing = ProcessNetPointMovementRelation (data.PreviousNetPoint, point, currentPosition, false, net);
 
-			if (!continue0)
+			if (!continueProcessing)
 			{
 				return;
 			}
@@ -216,9 +216,9 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 
 		if (data.NextNetPoint != null)
 		{
-			bool continue0 = ProcessNetPointMovementRelation (point, data.NextNetPoint, currentPosition, true, net);
+			bool continueProcessing = ProcessNetPointMovementRelation (point, data.NextNetPoint, currentPosition, true, net);
 
-			if (!continue0)
+			if (!continueProcessing)
 			{
 				return;
 			}
@@ -677,27 +677,27 @@ public class CollisionManager : SingletonMonoBehaviour<CollisionManager>
 			Vector2 p1WP = p1.WorldPosition;
 			Vector2 p2WP = p2.WorldPosition;
 
-			IngameEntityPoint netp1 = net.FirstPoint;
-			IngameEntityPoint netp2 = netp1.PartOfNets[net].NextNetPoint;
+			IngameEntityPoint netPoint1 = net.FirstPoint;
+			IngameEntityPoint netPoint2 = netPoint1.PartOfNets[net].NextNetPoint;
 
 			// Stand at line segment i, check for every segment j > i if they intersect.
-			while (netp2 != null)
+			while (netPoint2 != null)
 			{
 				// The first crossing kills the net, and no further edges are tested.
-				Vector2? intersection = MathUtil.GetLineSegLineSegIntersection(p1WP, p2WP, netp1.LastProcessedWorldPosition, netp2.LastProcessedWorldPosition);
+				Vector2? intersection = MathUtil.GetLineSegLineSegIntersection(p1WP, p2WP, netPoint1.LastProcessedWorldPosition, netPoint2.LastProcessedWorldPosition);
 
 				// If the lines intersect kill the net and set gameover.
 				if (intersection != null)
 				{
-					IIngameEntity[] entities = CreateOffendingEntityArray(p1, p2, netp1, netp2);
+					IIngameEntity[] entities = CreateOffendingEntityArray(p1, p2, netPoint1, netPoint2);
 
 					net.Kill(PlayerNet.DestroyedNetReason.TouchedDamagingPoint, (Vector2)intersection, entities);
 
 					return;
 				}
 
-				netp1 = netp2;
-				netp2 = netp1.PartOfNets[net].NextNetPoint;
+				netPoint1 = netPoint2;
+				netPoint2 = netPoint1.PartOfNets[net].NextNetPoint;
 			}
 		}
 	}
