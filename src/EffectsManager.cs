@@ -55,10 +55,10 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
 		settings = PersistentSingletonMonoBehaviour<Settings>.Instance;
 		levelManager.EventPlayerCaughtEnemies += OnPlayerCaughtEnemies;
 		Player[] array = UnityHelper.FindObjectsOfType<Player>();
-		foreach (Player obj in array)
+		foreach (Player player in array)
 		{
-			obj.EventTakesDamage += OnPlayerTakesDamage;
-			obj.EventDied += OnPlayerDied;
+			player.EventTakesDamage += OnPlayerTakesDamage;
+			player.EventDied += OnPlayerDied;
 		}
 		mainCameraTransform = Camera.main.transform;
 	}
@@ -73,15 +73,15 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
 
 	private void OnPlayerCaughtEnemies(Player player, int scoringUniqueEntitiesCount, int comboBefore, List<ICatchableEntity> caughtEntities)
 	{
-		int num = Mathf.Max(0, scoringUniqueEntitiesCount - 1);
-		SetScreenShake(screenShakeCaughtEnemiesDuration, screenShakeCaughtEnemiesPower + (float)num * screenShakeCaughtEnemiesExtraPowerPerEnemy);
+		int extraEnemies = Mathf.Max(0, scoringUniqueEntitiesCount - 1);
+		SetScreenShake(screenShakeCaughtEnemiesDuration, screenShakeCaughtEnemiesPower + (float)extraEnemies * screenShakeCaughtEnemiesExtraPowerPerEnemy);
 	}
 
 	private void OnPlayerTakesDamage(Player player, float damage)
 	{
-		float num = screenShakePlayerDamageDuration + damage * screenShakePlayerDamageDurationPerDamage / player.DamageMultiplier;
-		float num2 = screenShakePlayerDamagePower + damage * screenShakePlayerDamagePowerPerDamage / player.DamageMultiplier;
-		SetScreenShake(Mathf.Min(num, screenShakePlayerDamageDurationMax), Mathf.Min(num2, screenShakePlayerDamagePowerMax));
+		float duration = screenShakePlayerDamageDuration + damage * screenShakePlayerDamageDurationPerDamage / player.DamageMultiplier;
+		float power = screenShakePlayerDamagePower + damage * screenShakePlayerDamagePowerPerDamage / player.DamageMultiplier;
+		SetScreenShake(Mathf.Min(duration, screenShakePlayerDamageDurationMax), Mathf.Min(power, screenShakePlayerDamagePowerMax));
 	}
 
 	private void OnPlayerDied(Player player)
