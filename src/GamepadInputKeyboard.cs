@@ -55,31 +55,31 @@ public class GamepadInputKeyboard : GamepadInput
 		private string axisTrigger;
 
 		/// <summary>
-		/// Must run before any lookup, otherwise buttonToIndex and axisToIndex are null.
+		/// Must run before any lookup, otherwise buttonToKey and axisToName are null.
 		/// </summary>
 		public void Initialize()
 		{
-			buttonToIndex = new Dictionary<Button, KeyCode>();
-			axisToIndex = new Dictionary<Axis, string>();
+			buttonToKey = new Dictionary<Button, KeyCode>();
+			axisToName = new Dictionary<Axis, string>();
 
-			buttonToIndex[Button.A] = buttonA;
-			buttonToIndex[Button.B] = buttonB;
-			buttonToIndex[Button.X] = buttonX;
-			buttonToIndex[Button.Y] = buttonY;
-			buttonToIndex[Button.Start] = buttonStart;
-			buttonToIndex[Button.Back] = buttonBack;
-			buttonToIndex[Button.LeftBack] = buttonLeftBack;
-			buttonToIndex[Button.RightBack] = buttonRightBack;
+			buttonToKey[Button.A] = buttonA;
+			buttonToKey[Button.B] = buttonB;
+			buttonToKey[Button.X] = buttonX;
+			buttonToKey[Button.Y] = buttonY;
+			buttonToKey[Button.Start] = buttonStart;
+			buttonToKey[Button.Back] = buttonBack;
+			buttonToKey[Button.LeftBack] = buttonLeftBack;
+			buttonToKey[Button.RightBack] = buttonRightBack;
 
-			axisToIndex[Axis.PrimaryX] = axisPrimaryX;
-			axisToIndex[Axis.PrimaryY] = axisPrimaryY;
-			axisToIndex[Axis.SecondaryX] = axisSecondaryX;
-			axisToIndex[Axis.SecondaryY] = axisSecondaryY;
-			axisToIndex[Axis.Trigger] = axisTrigger;
+			axisToName[Axis.PrimaryX] = axisPrimaryX;
+			axisToName[Axis.PrimaryY] = axisPrimaryY;
+			axisToName[Axis.SecondaryX] = axisSecondaryX;
+			axisToName[Axis.SecondaryY] = axisSecondaryY;
+			axisToName[Axis.Trigger] = axisTrigger;
 		}
 
-		public Dictionary<Button, KeyCode> buttonToIndex { get; private set; }
-		public Dictionary<Axis, string> axisToIndex { get; private set; }
+		public Dictionary<Button, KeyCode> buttonToKey { get; private set; }
+		public Dictionary<Axis, string> axisToName { get; private set; }
 	}
 
 	[SerializeField]
@@ -105,37 +105,37 @@ public class GamepadInputKeyboard : GamepadInput
 	/// </summary>
 	public override bool GetButton(int gamepadIndex, Button button)
 	{
-		return Input.GetKey(keyboardAssignmentGamepads[gamepadIndex - 1].buttonToIndex[button]);
+		return Input.GetKey(keyboardAssignmentGamepads[gamepadIndex - 1].buttonToKey[button]);
 	}
 
 	public override bool GetButtonDown(int gamepadIndex, Button button)
 	{
-		return Input.GetKeyDown(keyboardAssignmentGamepads[gamepadIndex - 1].buttonToIndex[button]);
+		return Input.GetKeyDown(keyboardAssignmentGamepads[gamepadIndex - 1].buttonToKey[button]);
 	}
 
 	public override bool GetButtonUp(int gamepadIndex, Button button)
 	{
-		return Input.GetKeyUp(keyboardAssignmentGamepads[gamepadIndex - 1].buttonToIndex[button]);
+		return Input.GetKeyUp(keyboardAssignmentGamepads[gamepadIndex - 1].buttonToKey[button]);
 	}
 
 	public override bool GetButton(Button button)
 	{
-		return Input.GetKey(keyboardAssignmentNoSpecificGamepad.buttonToIndex[button]);
+		return Input.GetKey(keyboardAssignmentNoSpecificGamepad.buttonToKey[button]);
 	}
 
 	public override bool GetButtonDown(Button button)
 	{
-		return Input.GetKeyDown(keyboardAssignmentNoSpecificGamepad.buttonToIndex[button]);
+		return Input.GetKeyDown(keyboardAssignmentNoSpecificGamepad.buttonToKey[button]);
 	}
 
 	public override bool GetButtonUp(Button button)
 	{
-		return Input.GetKeyUp(keyboardAssignmentNoSpecificGamepad.buttonToIndex[button]);
+		return Input.GetKeyUp(keyboardAssignmentNoSpecificGamepad.buttonToKey[button]);
 	}
 
 	public override float GetAxis(int gamepadIndex, Axis axis)
 	{
-		string axisName = keyboardAssignmentGamepads[gamepadIndex - 1].axisToIndex[axis];
+		string axisName = keyboardAssignmentGamepads[gamepadIndex - 1].axisToName[axis];
 		// An empty axis name means the axis is unassigned, so it reads as 0 rather than asking
 		// Input for an axis with no name.
 		if (axisName.Length == 0) {
