@@ -256,11 +256,11 @@ public class Player : MonoBehaviour
         // Backdrop controls are left out here; MakeBackdrop swaps this list for the backdrop-only
         // set.
         availablePlayerControls = allPlayerControls.Where((control) => (!control.Backdrop && control.Useable)).ToArray();
-        foreach (PlayerControlBase value in allPlayerControls)
+        foreach (PlayerControlBase control in allPlayerControls)
         {
             // Only the default controller starts enabled; HasActiveControl stays false until some
             // control reports activation.
-            value.enabled = value == defaultController;
+            control.enabled = control == defaultController;
         }
         HasActiveControl = false;
 
@@ -443,9 +443,9 @@ public class Player : MonoBehaviour
 
     private void SetNewControl(PlayerControlBase newControl)
     {
-        foreach (PlayerControlBase value in allPlayerControls)
+        foreach (PlayerControlBase control in allPlayerControls)
         {
-            value.enabled = value == newControl;
+            control.enabled = control == newControl;
         }
         HasActiveControl = newControl != null;
     }
@@ -702,9 +702,9 @@ public class Player : MonoBehaviour
         }
         // The net is destroyed, not hidden, so Net then compares equal to null for later checks.
         Destroy(Net.gameObject);
-        foreach (PlayerControlBase value in allPlayerControls)
+        foreach (PlayerControlBase control in allPlayerControls)
         {
-            value.enabled = false;
+            control.enabled = false;
         }
         // After this only backdrop controls can activate through CheckDeactivatedControls.
         availablePlayerControls = allPlayerControls.Where((control) => (control.Backdrop && control.Useable)).ToArray();

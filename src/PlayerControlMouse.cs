@@ -216,14 +216,14 @@ public class PlayerControlMouse : PlayerControlBaseDirectional {
 				// Successive wheel ticks build on the pending target, not on the current distance.
 				float mouseWheelScrollTargetValue = mouseWheelScrollTarget ?? player.TargetShipDistance;
 
-				float sensitivity = player.MaxShipDistance / settings.MouseWheelSensitivity;
+				float stepSize = player.MaxShipDistance / settings.MouseWheelSensitivity;
 				// Snaps to steps of MaxShipDistance / MouseWheelSensitivity. For example, with max
 				// 10 and sensitivity 5 the step is 2; a target of 4.6 rounds to step 2, and one
 				// tick gives 6.
-				float step = Mathf.Round(mouseWheelScrollTargetValue / sensitivity);
+				float step = Mathf.Round(mouseWheelScrollTargetValue / stepSize);
 				step += scroll;
 
-				mouseWheelScrollTarget = Mathf.Clamp(step * sensitivity, 0, player.MaxShipDistance);
+				mouseWheelScrollTarget = Mathf.Clamp(step * stepSize, 0, player.MaxShipDistance);
 			}
 		}
 

@@ -96,14 +96,14 @@ public class PlayerControlTouchDirect : PlayerControlBase {
 			// центр/опора
 			Vector2 touchCenter = (touchPositions[0] + touchPositions[1]) / 2;
 			// единичный вектор, направленный от одного пальца к другому
-			Vector2 directionNromal = touchDelta / touchDistance;
+			Vector2 directionNormal = touchDelta / touchDistance;
 			// расстояние между кораблями равно расстоянию между пальцами
 			float distance = ClampShipDistance(touchDistance - shipClosedDistance);
 			// кораблы выходят от опоры, на отрезке равном половине дистанции
 			float distanceHalf = distance / 2;
 			
-			targetPositions[0] = touchCenter - directionNromal * distanceHalf; // left finger (top-left is min)
-			targetPositions[1] = touchCenter + directionNromal * distanceHalf; // right finger (bottom-right is max)
+			targetPositions[0] = touchCenter - directionNormal * distanceHalf; // left finger (top-left is min)
+			targetPositions[1] = touchCenter + directionNormal * distanceHalf; // right finger (bottom-right is max)
 		}
 
 		// move ships towards their targets

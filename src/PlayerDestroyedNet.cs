@@ -117,10 +117,10 @@ public class PlayerDestroyedNet : MonoBehaviour {
 	}
 
 	private void CreateVanishingShape(RageSpline shapeRageSpline) {
-		PlayerVanishingNetShape nsb = UnityHelper.InstantiateGameObject<PlayerVanishingNetShape>(this.vanishingNetShapePrefab, transform.position);
-		nsb.transform.parent = transform;
-		nsb.Initialize(Vector3.zero, shapeRageSpline);
-		vanishingNetShapes.Add(nsb);
+		PlayerVanishingNetShape vanishingNetShape = UnityHelper.InstantiateGameObject<PlayerVanishingNetShape>(this.vanishingNetShapePrefab, transform.position);
+		vanishingNetShape.transform.parent = transform;
+		vanishingNetShape.Initialize(Vector3.zero, shapeRageSpline);
+		vanishingNetShapes.Add(vanishingNetShape);
 	}
 
 	protected void Update() {

@@ -228,7 +228,7 @@ public class PlayerNet : AbstractShape {
 			netPositions[i] = points[i].LastProcessedWorldPosition;
 		}
 
-		List<ICatchableEntity> CaughtEntities = entityManager.CatchableEntities.Where(entity => IsEntityCaught(netPositions, entity)).ToList();
+		List<ICatchableEntity> caughtEntities = entityManager.CatchableEntities.Where(entity => IsEntityCaught(netPositions, entity)).ToList();
 		if(position != null) {
 			// For endpoint closing, both spline ends are moved onto the intersection, so the
 			// closing net copies a closed loop.
@@ -236,13 +236,13 @@ public class PlayerNet : AbstractShape {
 			rageSpline.SetPointWorldSpace(rageSpline.GetPointCount() - 1, position.Value);
 		}
 
-		PlayerClosingNet nextClosingNet = CreatePlayerClosingNet(CaughtEntities);
+		PlayerClosingNet nextClosingNet = CreatePlayerClosingNet(caughtEntities);
 
 		Reset(true);
 
-		if(CaughtEntities.Count > 0) {
+		if(caughtEntities.Count > 0) {
 			if(EventEntitiesCaught != null) {
-				EventEntitiesCaught(Player, CaughtEntities);
+				EventEntitiesCaught(Player, caughtEntities);
 				// The flag is set only for catches made by ships closing, not by endpoint
 				// intersection, and only when a subscriber exists. Nothing here clears it.
 				if(position == null) {

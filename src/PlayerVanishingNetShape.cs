@@ -100,11 +100,11 @@ public class PlayerVanishingNetShape : MonoBehaviour
 		this.originalPointPositionsFromCenter = new Vector2[pointCount];
 		for (int i = 0; i < originalNetSpline.GetPointCount(); i++)
 		{
-			Vector2 vector = originalNetSpline.GetPositionWorldSpace(i);
+			Vector2 pointPosition = originalNetSpline.GetPositionWorldSpace(i);
 			// Offsets from center are stored so UpdateShape can scale every point around the same
 			// center.
-			this.originalPointPositionsFromCenter[i] = vector - center;
-			this.rageSpline.SetPoint(i, vector, originalNetSpline.transform.TransformDirection(originalNetSpline.GetInControlPositionPointSpace(i)), originalNetSpline.transform.TransformDirection(originalNetSpline.GetOutControlPositionPointSpace(i)), originalNetSpline.GetOutlineWidthMultiplier(i), originalNetSpline.GetNatural(i));
+			this.originalPointPositionsFromCenter[i] = pointPosition - center;
+			this.rageSpline.SetPoint(i, pointPosition, originalNetSpline.transform.TransformDirection(originalNetSpline.GetInControlPositionPointSpace(i)), originalNetSpline.transform.TransformDirection(originalNetSpline.GetOutControlPositionPointSpace(i)), originalNetSpline.GetOutlineWidthMultiplier(i), originalNetSpline.GetNatural(i));
 		}
 		this.rageSpline.RefreshMesh();
 	}
