@@ -54,8 +54,7 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
 		levelManager = SingletonMonoBehaviour<LevelManager>.Instance;
 		settings = PersistentSingletonMonoBehaviour<Settings>.Instance;
 		levelManager.EventPlayerCaughtEnemies += OnPlayerCaughtEnemies;
-		Player[] array = UnityHelper.FindObjectsOfType<Player>();
-		foreach (Player player in array)
+		foreach (Player player in UnityHelper.FindObjectsOfType<Player>())
 		{
 			player.EventTakesDamage += OnPlayerTakesDamage;
 			player.EventDied += OnPlayerDied;
@@ -74,7 +73,7 @@ public class EffectsManager : SingletonMonoBehaviour<EffectsManager>
 	private void OnPlayerCaughtEnemies(Player player, int scoringUniqueEntitiesCount, int comboBefore, List<ICatchableEntity> caughtEntities)
 	{
 		int extraEnemies = Mathf.Max(0, scoringUniqueEntitiesCount - 1);
-		SetScreenShake(screenShakeCaughtEnemiesDuration, screenShakeCaughtEnemiesPower + (float)extraEnemies * screenShakeCaughtEnemiesExtraPowerPerEnemy);
+		SetScreenShake(screenShakeCaughtEnemiesDuration, screenShakeCaughtEnemiesPower + extraEnemies * screenShakeCaughtEnemiesExtraPowerPerEnemy);
 	}
 
 	private void OnPlayerTakesDamage(Player player, float damage)

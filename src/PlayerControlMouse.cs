@@ -202,7 +202,7 @@ public class PlayerControlMouse : PlayerControlBaseDirectional {
 	protected virtual void Update() {
 		if (Screen.lockCursor) {
 			// With a locked cursor, deltas accumulate instead of reading an absolute position.
-			mousePositionIngame += pointInputManager.LockedMouseDelta * (float)settings.MouseSensitivityWhenLocked;
+			mousePositionIngame += pointInputManager.LockedMouseDelta * settings.MouseSensitivityWhenLocked;
 		} else {
 			mousePositionIngame = mainCamera.ScreenToWorldPoint(Input.mousePosition);
 		}

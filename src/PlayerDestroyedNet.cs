@@ -87,7 +87,7 @@ public class PlayerDestroyedNet : MonoBehaviour {
 			}
 		}
 
-		Settings settings = Settings.Instance as Settings;
+		Settings settings = Settings.Instance;
 		if(this.destroyedNetInformationPrefab != null && settings.InfoLevelShowHelpers) {
 			this.destroyedNetInformation = UnityHelper.InstantiateGameObject<DestroyedNetInformation>(this.destroyedNetInformationPrefab, breakPosition);
 			this.destroyedNetInformation.transform.parent = transform;
