@@ -87,7 +87,7 @@ public class PlayerDestroyedNet : MonoBehaviour {
 			}
 		}
 
-		Settings settings = Settings.Instance as Settings;
+		Settings settings = Settings.Instance;
 		if(this.destroyedNetInformationPrefab != null && settings.InfoLevelShowHelpers) {
 			this.destroyedNetInformation = UnityHelper.InstantiateGameObject<DestroyedNetInformation>(this.destroyedNetInformationPrefab, breakPosition);
 			this.destroyedNetInformation.transform.parent = transform;
@@ -117,10 +117,10 @@ public class PlayerDestroyedNet : MonoBehaviour {
 	}
 
 	private void CreateVanishingShape(RageSpline shapeRageSpline) {
-		PlayerVanishingNetShape nsb = UnityHelper.InstantiateGameObject<PlayerVanishingNetShape>(this.vanishingNetShapePrefab, transform.position);
-		nsb.transform.parent = transform;
-		nsb.Initialize(Vector3.zero, shapeRageSpline);
-		vanishingNetShapes.Add(nsb);
+		PlayerVanishingNetShape vanishingNetShape = UnityHelper.InstantiateGameObject<PlayerVanishingNetShape>(this.vanishingNetShapePrefab, transform.position);
+		vanishingNetShape.transform.parent = transform;
+		vanishingNetShape.Initialize(Vector3.zero, shapeRageSpline);
+		vanishingNetShapes.Add(vanishingNetShape);
 	}
 
 	protected void Update() {
