@@ -28,11 +28,11 @@ public class BehaviourMatchPlayerLengthExecutorShapePolygon : BehaviourMatchPlay
 	{
 		// Half goes up, half down: length 4 moves the upper run by +2 and the lower run by -2 on
 		// y.
-		float num = length / 2f;
+		float halfLength = length / 2f;
 		for (int i = 0; i < changePointsCount; i++)
 		{
-			shape.Point[startIndexPositive + i] = new Vector3(basePoints[startIndexPositive + i].x, basePoints[startIndexPositive + i].y + num);
-			shape.Point[startIndexNegative + i] = new Vector3(basePoints[startIndexNegative + i].x, basePoints[startIndexNegative + i].y - num);
+			shape.Point[startIndexPositive + i] = new Vector3(basePoints[startIndexPositive + i].x, basePoints[startIndexPositive + i].y + halfLength);
+			shape.Point[startIndexNegative + i] = new Vector3(basePoints[startIndexNegative + i].x, basePoints[startIndexNegative + i].y - halfLength);
 		}
 		shape.Refresh();
 	}

@@ -18,15 +18,15 @@ public class BehaviourMatchPlayerOrientation : BehaviourBase
 		{
 			// Angle of the line between the two ships; +90 makes the entity face perpendicular to
 			// it.
-			float num = UnityHelper.GetAngleDeg(player.PlayerShips[0].transform.position - player.PlayerShips[1].transform.position);
-			num += 90f;
+			float targetAngle = UnityHelper.GetAngleDeg(player.PlayerShips[0].transform.position - player.PlayerShips[1].transform.position);
+			targetAngle += 90f;
 			// Facing either way along that perpendicular is accepted, so pick the side within 90°
 			// to avoid a half turn.
-			if (Mathf.Abs(Mathf.DeltaAngle(ingameEntity.RotationDeg, num)) > 90f)
+			if (Mathf.Abs(Mathf.DeltaAngle(ingameEntity.RotationDeg, targetAngle)) > 90f)
 			{
-				num += 180f;
+				targetAngle += 180f;
 			}
-			ingameEntity.RotateTowardsDeg(num, rotationSpeedDeg * Time.deltaTime);
+			ingameEntity.RotateTowardsDeg(targetAngle, rotationSpeedDeg * Time.deltaTime);
 		}
 	}
 }

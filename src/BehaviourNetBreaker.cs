@@ -177,10 +177,10 @@ public class BehaviourNetBreaker : BehaviourBase
 				{
 					// After the reactions, the next pooled trail is reset to this entity's origin,
 					// hidden for one trail lifetime while the detached one fades.
-					TrailRenderer obj = trailRenderers[currentTrailRendererIndex];
-					obj.enabled = false;
-					obj.transform.parent = base.transform;
-					obj.transform.localPosition = Vector3.zero;
+					TrailRenderer nextTrailRenderer = trailRenderers[currentTrailRendererIndex];
+					nextTrailRenderer.enabled = false;
+					nextTrailRenderer.transform.parent = base.transform;
+					nextTrailRenderer.transform.localPosition = Vector3.zero;
 					trailRendererCountdown.Reset();
 				}
 			}
@@ -225,14 +225,14 @@ public class BehaviourNetBreaker : BehaviourBase
 	private void UpdateBehaviourState()
 	{
 		BehaviourBase[] array = enableBehavioursWhileBreaking;
-		foreach (BehaviourBase behaviourBase in array)
+		foreach (BehaviourBase behaviour in array)
 		{
-			behaviourBase.enabled = BreakingActive;
+			behaviour.enabled = BreakingActive;
 		}
 		array = disableBehavioursWhileBreaking;
-		foreach (BehaviourBase behaviourBase2 in array)
+		foreach (BehaviourBase behaviour in array)
 		{
-			behaviourBase2.enabled = !BreakingActive;
+			behaviour.enabled = !BreakingActive;
 		}
 	}
 }

@@ -50,20 +50,20 @@ public abstract class BehaviourProtectionByRemainingEnemyBase : BehaviourBase
 
 	private void RefreshStilNeededEnemyCount(ICatchableEntity removedEntity)
 	{
-		int num = CalculateEnemyDelta();
-		ProtectedFromCatchCounter = num;
+		int stillNeededEnemyCount = CalculateEnemyDelta();
+		ProtectedFromCatchCounter = stillNeededEnemyCount;
 		// No ring for a count that is already 0: without a marker to remove it would never vanish.
-		if (protectionCircle == null && num > 0)
+		if (protectionCircle == null && stillNeededEnemyCount > 0)
 		{
 			protectionCircle = UnityHelper.InstantiateGameObject<ProtectionCircle>(SingletonMonoBehaviour<VisualSettings>.Instance.ProtectionCirclePrefab);
-			protectionCircle.Initialize(base.transform, protectionCircleRadius, num);
+			protectionCircle.Initialize(base.transform, protectionCircleRadius, stillNeededEnemyCount);
 		}
 		else if (protectionCircle != null)
 		{
-			protectionCircle.SetMarkerCount(num, removedEntity);
+			protectionCircle.SetMarkerCount(stillNeededEnemyCount, removedEntity);
 		}
 		// Destroying this component triggers OnDestroy, which unsubscribes both events.
-		if (num == 0)
+		if (stillNeededEnemyCount == 0)
 		{
 			UnityEngine.Object.Destroy(this);
 		}

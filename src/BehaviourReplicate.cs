@@ -45,11 +45,11 @@ public class BehaviourReplicate : BehaviourBase
 
 	private void OnReplicated(GameObject original)
 	{
-		BehaviourReplicate component = original.GetComponent<BehaviourReplicate>();
-		replicationDelay = component.replicationDelay;
+		BehaviourReplicate originalReplicate = original.GetComponent<BehaviourReplicate>();
+		replicationDelay = originalReplicate.replicationDelay;
 		// Each generation decrements the limit; replication stops when it reaches 1, and the
 		// default -1 never does.
-		maxGenerationCount = component.maxGenerationCount - 1;
+		maxGenerationCount = originalReplicate.maxGenerationCount - 1;
 		countdown = new Countdown(replicationDelay.Random);
 	}
 
@@ -73,21 +73,21 @@ public class BehaviourReplicate : BehaviourBase
 
 	private void Replicate()
 	{
-		GameObject gameObject = poolManager.InstantiateOrGetEnemy(CopySource, CreateInitializationDataCopy());
-		Enemy component = gameObject.GetComponent<Enemy>();
-		if (component != null && component.CanCurrentlyBeCaught)
+		GameObject copy = poolManager.InstantiateOrGetEnemy(CopySource, CreateInitializationDataCopy());
+		Enemy copyEnemy = copy.GetComponent<Enemy>();
+		if (copyEnemy != null && copyEnemy.CanCurrentlyBeCaught)
 		{
 			// Points split with the rounded-up half kept: 5 points leave 3 here and give 2 to the
 			// copy.
-			int num = Mathf.CeilToInt((float)Points / 2f);
-			gameObject.GetComponent<Enemy>().Points = Points - num;
-			Points = num;
+			int keptPoints = Mathf.CeilToInt((float)Points / 2f);
+			copy.GetComponent<Enemy>().Points = Points - keptPoints;
+			Points = keptPoints;
 		}
-		gameObject.transform.parent = base.transform.parent;
-		UnityHelper.CopyPositionAndRotatationFrom(gameObject.transform, base.transform);
-		gameObject.SendMessage("OnReplicatedBy", this, SendMessageOptions.DontRequireReceiver);
+		copy.transform.parent = base.transform.parent;
+		UnityHelper.CopyPositionAndRotatationFrom(copy.transform, base.transform);
+		copy.SendMessage("OnReplicatedBy", this, SendMessageOptions.DontRequireReceiver);
 		// Sent without DontRequireReceiver, so the copy must handle OnReplicated.
-		gameObject.SendMessage("OnReplicated", CopySource);
+		copy.SendMessage("OnReplicated", CopySource);
 		Movement[] array = newDirectionForMovements;
 		foreach (Movement movement in array)
 		{

@@ -80,26 +80,26 @@ public class BehaviourTeleporter : BehaviourBase
 		{
 			yield return null;
 		}
-		Countdown c = new Countdown(0f);
+		Countdown countdown = new Countdown(0f);
 		while (true)
 		{
 			BehaviourBase[] array = disableBehavioursWhileTeleporting;
-			foreach (BehaviourBase item in array)
+			foreach (BehaviourBase behaviour in array)
 			{
-				item.enabled = true;
+				behaviour.enabled = true;
 			}
 			UnityHelper.PlayParticleSystem(particleSystemTrail);
-			c.Reset(stayingTime + beginningWaitingTimeModifier);
+			countdown.Reset(stayingTime + beginningWaitingTimeModifier);
 			// The start offset applies to the first stay only.
 			beginningWaitingTimeModifier = 0f;
-			while (!c.Update())
+			while (!countdown.Update())
 			{
 				yield return null;
 			}
 			BehaviourBase[] array2 = disableBehavioursWhileTeleporting;
-			foreach (BehaviourBase item2 in array2)
+			foreach (BehaviourBase behaviour in array2)
 			{
-				item2.enabled = false;
+				behaviour.enabled = false;
 			}
 			UnityHelper.StopParticleSystem(particleSystemTrail);
 			if (SoundsEnabled)
@@ -114,8 +114,8 @@ public class BehaviourTeleporter : BehaviourBase
 			// Ghostlike only while fully shrunk and hidden, then cleared after moving.
 			ingameEntity.Ghostlike = true;
 			UnityHelper.PlayParticleSystem(particleSystemVanish);
-			c.Reset(hiddenTime);
-			while (!c.Update())
+			countdown.Reset(hiddenTime);
+			while (!countdown.Update())
 			{
 				yield return null;
 			}
