@@ -7,18 +7,18 @@ public class MovementFollowSplineTwoPoint : MovementFollowSpline
 		Vector2 position = RegisteredSplineTraverser.GetPosition(index);
 		// Uses this follower's slot and the next one: placed at their midpoint, facing from the
 		// first to the second.
-		Vector2 position2 = RegisteredSplineTraverser.GetPosition(index + 1);
-		Vector2 vector = (position + position2) / 2f;
-		float num = UnityHelper.GetAngleDeg(position2 - position);
+		Vector2 nextPosition = RegisteredSplineTraverser.GetPosition(index + 1);
+		Vector2 center = (position + nextPosition) / 2f;
+		float angle = UnityHelper.GetAngleDeg(nextPosition - position);
 		if (ingameEntity == null)
 		{
-			base.transform.position = new Vector3(vector.x, vector.y, base.transform.position.z);
-			base.transform.rotation = Quaternion.Euler(0f, 0f, num);
+			base.transform.position = new Vector3(center.x, center.y, base.transform.position.z);
+			base.transform.rotation = Quaternion.Euler(0f, 0f, angle);
 		}
 		else
 		{
-			ingameEntity.MoveTo(vector);
-			ingameEntity.RotationDeg = num;
+			ingameEntity.MoveTo(center);
+			ingameEntity.RotationDeg = angle;
 		}
 	}
 }

@@ -56,12 +56,12 @@ public class MovementHomingAcceleration : Movement
 			movement.Set(0f, 0f);
 		}
 		speedRandomizer.Update();
-		Vector2 normalized = (target.Target - (Vector2)base.transform.position).normalized;
+		Vector2 direction = (target.Target - (Vector2)base.transform.position).normalized;
 		// Pull grows with distance: 100 units at 5E-06 adds 0.0005 to the base multiplier.
-		Vector2 b = normalized * (directionMultiplicator + (target.Target - (Vector2)base.transform.position).magnitude * distanceMultiplicator);
+		Vector2 pull = direction * (directionMultiplicator + (target.Target - (Vector2)base.transform.position).magnitude * distanceMultiplicator);
 		// Percent ramps the push during warm-up; with accumulateMovement it is velocity-like and
 		// builds up.
-		movement += b * DeltaTime * warmUpCountdown.Percent * speedRandomizer.CurrentValue;
+		movement += pull * DeltaTime * warmUpCountdown.Percent * speedRandomizer.CurrentValue;
 		// Speed is clamped to maxSpeed before applying; a blocked step may zero it.
 		bool flag = ingameEntity.Move(Vector3.ClampMagnitude(movement, maxSpeed) * DeltaTime);
 		if (!flag && resetCurrentSpeedOnCollision)

@@ -64,17 +64,17 @@ public class MovementHomingAngle : Movement
 
 	private void FixedUpdate()
 	{
-		Vector2 normalized = (target.Target - (Vector2)base.transform.position).normalized;
+		Vector2 direction = (target.Target - (Vector2)base.transform.position).normalized;
 		if (turn)
 		{
 			if (ImmediateTurn)
 			{
-				ingameEntity.RotationDeg = UnityHelper.GetAngleDeg(normalized);
+				ingameEntity.RotationDeg = UnityHelper.GetAngleDeg(direction);
 			}
 			else
 			{
 				// Turn rate 360/fullTurnTime degrees per second: 4 s gives 90°/s.
-				ingameEntity.RotateTowardsDeg(UnityHelper.GetAngleDeg(normalized), 360f / fullTurnTime * DeltaTime);
+				ingameEntity.RotateTowardsDeg(UnityHelper.GetAngleDeg(direction), 360f / fullTurnTime * DeltaTime);
 			}
 		}
 		if (move)

@@ -34,7 +34,7 @@ public class MovementHomingLock : Movement
 		{
 			// Over timeUntilLock the position eases from the start point to the target, then
 			// follows it exactly.
-			Vector2 vector = target.Target;
+			Vector2 position = target.Target;
 			if (lockCountdown != null)
 			{
 				if (lockCountdown.Update(DeltaTime))
@@ -49,10 +49,10 @@ public class MovementHomingLock : Movement
 				else
 				{
 					float t = Ease.ChangeFloat(easeToLock, lockCountdown.Percent);
-					vector = Vector2.Lerp(fromPosition, vector, t);
+					position = Vector2.Lerp(fromPosition, position, t);
 				}
 			}
-			ingameEntity.MoveTo(vector);
+			ingameEntity.MoveTo(position);
 		}
 	}
 

@@ -110,7 +110,7 @@ public class SplinePath
 
         // The start position stays fixed; every later segment is tested against a circle of radius
         // distance around it, so the result is a straight-line distance, not an arc length.
-        var because = GetSplinePositionBySplineIndex(splineIndex);
+        var startPosition = GetSplinePositionBySplineIndex(splineIndex);
 
         int lastIndex = (int)splineIndex;
 
@@ -120,8 +120,8 @@ public class SplinePath
         float distanceBetween = Vector2.Distance(last, next);
 
         // If the point we want is in the same line, skip to the exact point *calculation edit
-        if ((moveDirection > 0 && distance <= Vector2.Distance(because, next))
-            || (moveDirection < 0 && distance <= Vector2.Distance(because, last)))
+        if ((moveDirection > 0 && distance <= Vector2.Distance(startPosition, next))
+            || (moveDirection < 0 && distance <= Vector2.Distance(startPosition, last)))
             return splineIndex + (distance / distanceBetween) * moveDirection;
 
         // Walks segment by segment until the circle cuts one; an open path stops at its ends,
@@ -145,7 +145,7 @@ public class SplinePath
             last = splinePoints[lastIndex];
             next = splinePoints[Loop(lastIndex + 1)];
 
-            List<Vector2> found = MathUtil.CircleIntersections(because, distance, last, next, true);
+            List<Vector2> found = MathUtil.CircleIntersections(startPosition, distance, last, next, true);
 
             if (found != null)
             {

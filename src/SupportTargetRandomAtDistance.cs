@@ -67,8 +67,8 @@ public class SupportTargetRandomAtDistance : SupportTarget
         // 2. After triesBeforeGivingUp misses in total, any random point in the area is taken.
         int tries = triesBeforeHalfing;
         int giveUpTries = triesBeforeGivingUp;
-        float smallerItem = Mathf.Min(ingameEntity.UseableArea.width, ingameEntity.UseableArea.height);
-        float distance = distanceBySmallerAreaSize.Random * smallerItem;
+        float smallerAreaSize = Mathf.Min(ingameEntity.UseableArea.width, ingameEntity.UseableArea.height);
+        float distance = distanceBySmallerAreaSize.Random * smallerAreaSize;
 
         while (targetPosition == null)
         {
