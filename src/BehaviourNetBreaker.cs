@@ -168,8 +168,7 @@ public class BehaviourNetBreaker : BehaviourBase
 					trailRenderers[currentTrailRendererIndex].transform.parent = null;
 					currentTrailRendererIndex = (currentTrailRendererIndex + 1) % trailRenderers.Length;
 				}
-				Reaction[] array = reactionsHitWall;
-				foreach (Reaction reaction in array)
+				foreach (Reaction reaction in reactionsHitWall)
 				{
 					reaction.Execute();
 				}
@@ -224,13 +223,11 @@ public class BehaviourNetBreaker : BehaviourBase
 
 	private void UpdateBehaviourState()
 	{
-		BehaviourBase[] array = enableBehavioursWhileBreaking;
-		foreach (BehaviourBase behaviour in array)
+		foreach (BehaviourBase behaviour in enableBehavioursWhileBreaking)
 		{
 			behaviour.enabled = BreakingActive;
 		}
-		array = disableBehavioursWhileBreaking;
-		foreach (BehaviourBase behaviour in array)
+		foreach (BehaviourBase behaviour in disableBehavioursWhileBreaking)
 		{
 			behaviour.enabled = !BreakingActive;
 		}

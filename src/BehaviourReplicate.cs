@@ -79,7 +79,7 @@ public class BehaviourReplicate : BehaviourBase
 		{
 			// Points split with the rounded-up half kept: 5 points leave 3 here and give 2 to the
 			// copy.
-			int keptPoints = Mathf.CeilToInt((float)Points / 2f);
+			int keptPoints = Mathf.CeilToInt(Points / 2f);
 			copy.GetComponent<Enemy>().Points = Points - keptPoints;
 			Points = keptPoints;
 		}
@@ -88,8 +88,7 @@ public class BehaviourReplicate : BehaviourBase
 		copy.SendMessage("OnReplicatedBy", this, SendMessageOptions.DontRequireReceiver);
 		// Sent without DontRequireReceiver, so the copy must handle OnReplicated.
 		copy.SendMessage("OnReplicated", CopySource);
-		Movement[] array = newDirectionForMovements;
-		foreach (Movement movement in array)
+		foreach (Movement movement in newDirectionForMovements)
 		{
 			movement.PickNewDirection();
 		}

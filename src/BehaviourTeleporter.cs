@@ -83,8 +83,7 @@ public class BehaviourTeleporter : BehaviourBase
 		Countdown countdown = new Countdown(0f);
 		while (true)
 		{
-			BehaviourBase[] array = disableBehavioursWhileTeleporting;
-			foreach (BehaviourBase behaviour in array)
+			foreach (BehaviourBase behaviour in disableBehavioursWhileTeleporting)
 			{
 				behaviour.enabled = true;
 			}
@@ -96,8 +95,7 @@ public class BehaviourTeleporter : BehaviourBase
 			{
 				yield return null;
 			}
-			BehaviourBase[] array2 = disableBehavioursWhileTeleporting;
-			foreach (BehaviourBase behaviour in array2)
+			foreach (BehaviourBase behaviour in disableBehavioursWhileTeleporting)
 			{
 				behaviour.enabled = false;
 			}

@@ -63,8 +63,7 @@ public class MovementHomingAcceleration : Movement
 		// builds up.
 		movement += pull * DeltaTime * warmUpCountdown.Percent * speedRandomizer.CurrentValue;
 		// Speed is clamped to maxSpeed before applying; a blocked step may zero it.
-		bool flag = ingameEntity.Move(Vector3.ClampMagnitude(movement, maxSpeed) * DeltaTime);
-		if (!flag && resetCurrentSpeedOnCollision)
+		if (!ingameEntity.Move(Vector3.ClampMagnitude(movement, maxSpeed) * DeltaTime) && resetCurrentSpeedOnCollision)
 		{
 			movement.Set(0f, 0f);
 		}
