@@ -14,7 +14,7 @@ public class BehaviourMatchPlayerOrientation : BehaviourBase
 
 	private void FixedUpdate()
 	{
-		if (!(player == null) && !player.ShipsClosed)
+		if (player != null && !player.ShipsClosed)
 		{
 			// Angle of the line between the two ships; +90 makes the entity face perpendicular to
 			// it.

@@ -58,10 +58,9 @@ public class BehaviourNetBreaker : BehaviourBase
 			{
 				value = null;
 			}
-			Vector2? direction = _direction;
 			// Only a real change reapplies behaviour states and resets speed to startSpeed;
 			// setting the same value again keeps the built-up speed.
-			if ((direction.GetValueOrDefault() != value.GetValueOrDefault() || direction.HasValue != value.HasValue) && (direction.HasValue != value.HasValue || (direction.HasValue && value.HasValue && direction != value)))
+			if (_direction != value)
 			{
 				_direction = value;
 				UpdateBehaviourState();
@@ -201,7 +200,7 @@ public class BehaviourNetBreaker : BehaviourBase
 				{
 					PlayerNet current = enumerator.Current;
 					// A net needs more than two points to be aimed at; the first such net wins.
-					if (!(current == null) && current.PointCount > 2)
+					if (current != null && current.PointCount > 2)
 					{
 						// Aims at the point after the net's first point, captured once; the
 						// direction is not updated during the dash.

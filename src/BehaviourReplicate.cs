@@ -34,7 +34,7 @@ public class BehaviourReplicate : BehaviourBase
 	/// <summary>
 	/// With no prefab set, the enemy copies its own GameObject.
 	/// </summary>
-	private GameObject CopySource => (!(prefabToReplicate != null)) ? base.gameObject : prefabToReplicate;
+	private GameObject CopySource => (prefabToReplicate == null) ? base.gameObject : prefabToReplicate;
 
 	protected override void Awake()
 	{

@@ -69,7 +69,7 @@ public class BehaviourTeleporter : BehaviourBase
 	{
 		StopAllCoroutines();
 		// Cancels the next stay exactly, so the vanish sequence begins on the next step.
-		beginningWaitingTimeModifier = 0f - stayingTime;
+		beginningWaitingTimeModifier = -stayingTime;
 		StartCoroutine(StateMachineUpdate());
 	}
 

@@ -18,7 +18,7 @@ public class MovementFollowSpline : BehaviourBase
 		set
 		{
 			// Switching traversers frees the old follower slot before claiming a new index.
-			if (!(_registeredSplineTraverser == value))
+			if (_registeredSplineTraverser != value)
 			{
 				if (_registeredSplineTraverser != null)
 				{
