@@ -198,13 +198,13 @@ public class BehaviourNetBreaker : BehaviourBase
 			{
 				while (enumerator.MoveNext())
 				{
-					PlayerNet current = enumerator.Current;
+					PlayerNet playerNet = enumerator.Current;
 					// A net needs more than two points to be aimed at; the first such net wins.
-					if (current != null && current.PointCount > 2)
+					if (playerNet != null && playerNet.PointCount > 2)
 					{
 						// Aims at the point after the net's first point, captured once; the
 						// direction is not updated during the dash.
-						Direction = (current.FirstPoint.PartOfNets[current].NextNetPoint.WorldPosition - (Vector2)base.transform.position).normalized;
+						Direction = (playerNet.FirstPoint.PartOfNets[playerNet].NextNetPoint.WorldPosition - (Vector2)base.transform.position).normalized;
 						if (SoundsEnabled)
 						{
 							sfxManager.PlayEnemyNetbreakerReaction(base.transform.position.x);
