@@ -58,10 +58,9 @@ public class BehaviourNetBreaker : BehaviourBase
 			{
 				value = null;
 			}
-			Vector2? direction = _direction;
 			// Only a real change reapplies behaviour states and resets speed to startSpeed;
 			// setting the same value again keeps the built-up speed.
-			if ((direction.GetValueOrDefault() != value.GetValueOrDefault() || direction.HasValue != value.HasValue) && (direction.HasValue != value.HasValue || (direction.HasValue && value.HasValue && direction != value)))
+			if (_direction != value)
 			{
 				_direction = value;
 				UpdateBehaviourState();
@@ -168,8 +167,7 @@ public class BehaviourNetBreaker : BehaviourBase
 					trailRenderers[currentTrailRendererIndex].transform.parent = null;
 					currentTrailRendererIndex = (currentTrailRendererIndex + 1) % trailRenderers.Length;
 				}
-				Reaction[] array = reactionsHitWall;
-				foreach (Reaction reaction in array)
+				foreach (Reaction reaction in reactionsHitWall)
 				{
 					reaction.Execute();
 				}
@@ -177,10 +175,10 @@ public class BehaviourNetBreaker : BehaviourBase
 				{
 					// After the reactions, the next pooled trail is reset to this entity's origin,
 					// hidden for one trail lifetime while the detached one fades.
-					TrailRenderer obj = trailRenderers[currentTrailRendererIndex];
-					obj.enabled = false;
-					obj.transform.parent = base.transform;
-					obj.transform.localPosition = Vector3.zero;
+					TrailRenderer nextTrailRenderer = trailRenderers[currentTrailRendererIndex];
+					nextTrailRenderer.enabled = false;
+					nextTrailRenderer.transform.parent = base.transform;
+					nextTrailRenderer.transform.localPosition = Vector3.zero;
 					trailRendererCountdown.Reset();
 				}
 			}
@@ -200,13 +198,13 @@ public class BehaviourNetBreaker : BehaviourBase
 			{
 				while (enumerator.MoveNext())
 				{
-					PlayerNet current = enumerator.Current;
+					PlayerNet playerNet = enumerator.Current;
 					// A net needs more than two points to be aimed at; the first such net wins.
-					if (!(current == null) && current.PointCount > 2)
+					if (playerNet != null && playerNet.PointCount > 2)
 					{
 						// Aims at the point after the net's first point, captured once; the
 						// direction is not updated during the dash.
-						Direction = (current.FirstPoint.PartOfNets[current].NextNetPoint.WorldPosition - (Vector2)base.transform.position).normalized;
+						Direction = (playerNet.FirstPoint.PartOfNets[playerNet].NextNetPoint.WorldPosition - (Vector2)base.transform.position).normalized;
 						if (SoundsEnabled)
 						{
 							sfxManager.PlayEnemyNetbreakerReaction(base.transform.position.x);
@@ -224,15 +222,13 @@ public class BehaviourNetBreaker : BehaviourBase
 
 	private void UpdateBehaviourState()
 	{
-		BehaviourBase[] array = enableBehavioursWhileBreaking;
-		foreach (BehaviourBase behaviourBase in array)
+		foreach (BehaviourBase behaviour in enableBehavioursWhileBreaking)
 		{
-			behaviourBase.enabled = BreakingActive;
+			behaviour.enabled = BreakingActive;
 		}
-		array = disableBehavioursWhileBreaking;
-		foreach (BehaviourBase behaviourBase2 in array)
+		foreach (BehaviourBase behaviour in disableBehavioursWhileBreaking)
 		{
-			behaviourBase2.enabled = !BreakingActive;
+			behaviour.enabled = !BreakingActive;
 		}
 	}
 }
