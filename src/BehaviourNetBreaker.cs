@@ -193,29 +193,20 @@ public class BehaviourNetBreaker : BehaviourBase
 		}
 		if (!BreakingActive)
 		{
-			IEnumerator<PlayerNet> enumerator = ((IEnumerable<PlayerNet>)entityManager.PlayerNets).GetEnumerator();
-			try
+			foreach (PlayerNet playerNet in entityManager.PlayerNets)
 			{
-				while (enumerator.MoveNext())
+				// A net needs more than two points to be aimed at; the first such net wins.
+				if (playerNet != null && playerNet.PointCount > 2)
 				{
-					PlayerNet playerNet = enumerator.Current;
-					// A net needs more than two points to be aimed at; the first such net wins.
-					if (playerNet != null && playerNet.PointCount > 2)
+					// Aims at the point after the net's first point, captured once; the
+					// direction is not updated during the dash.
+					Direction = (playerNet.FirstPoint.PartOfNets[playerNet].NextNetPoint.WorldPosition - (Vector2)base.transform.position).normalized;
+					if (SoundsEnabled)
 					{
-						// Aims at the point after the net's first point, captured once; the
-						// direction is not updated during the dash.
-						Direction = (playerNet.FirstPoint.PartOfNets[playerNet].NextNetPoint.WorldPosition - (Vector2)base.transform.position).normalized;
-						if (SoundsEnabled)
-						{
-							sfxManager.PlayEnemyNetbreakerReaction(base.transform.position.x);
-						}
-						break;
+						sfxManager.PlayEnemyNetbreakerReaction(base.transform.position.x);
 					}
+					break;
 				}
-			}
-			finally
-			{
-				enumerator?.Dispose();
 			}
 		}
 	}
