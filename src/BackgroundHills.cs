@@ -181,7 +181,7 @@ public class BackgroundHills : Background
 		private Vector3 currentPosition;
 		/// <summary>
 		/// Only Z ever moves at runtime; X and Y stay at the seeded values, so the triangulation
-		/// built from IVertexPosition stays valid for the whole layout.
+		/// built from Position stays valid for the whole layout.
 		/// </summary>
 		private BackgroundHills parent;
 
@@ -216,7 +216,7 @@ public class BackgroundHills : Background
 		}
 
 		#region IVertex Members
-		public double[] IVertexPosition
+		public double[] Position
 		{
 			get
 			{

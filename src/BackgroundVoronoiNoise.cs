@@ -199,7 +199,7 @@ public class BackgroundVoronoiNoise : Background {
 
         private double[] defaultVertexPositionArray = new double[2];
 
-        public double[] IVertexPosition {
+        public double[] Position {
             get {
                 return defaultVertexPositionArray;
             }
@@ -233,25 +233,25 @@ public class BackgroundVoronoiNoise : Background {
         private Vector2 GetCircumcenter() {
             var vertices = this.Vertices;
             var m = new double[,] {
-                { vertices[0].IVertexPosition[0], vertices[0].IVertexPosition[1], 1 },
-                { vertices[1].IVertexPosition[0], vertices[1].IVertexPosition[1], 1 },
-                { vertices[2].IVertexPosition[0], vertices[2].IVertexPosition[1], 1 }
+                { vertices[0].Position[0], vertices[0].Position[1], 1 },
+                { vertices[1].Position[0], vertices[1].Position[1], 1 },
+                { vertices[2].Position[0], vertices[2].Position[1], 1 }
             };
 
             var d = Det(m);
 
             m = new double[,] {
-                { LengthSquared(vertices[0].IVertexPosition), vertices[0].IVertexPosition[1], 1 },
-                { LengthSquared(vertices[1].IVertexPosition), vertices[1].IVertexPosition[1], 1 },
-                { LengthSquared(vertices[2].IVertexPosition), vertices[2].IVertexPosition[1], 1 }
+                { LengthSquared(vertices[0].Position), vertices[0].Position[1], 1 },
+                { LengthSquared(vertices[1].Position), vertices[1].Position[1], 1 },
+                { LengthSquared(vertices[2].Position), vertices[2].Position[1], 1 }
             };
 
             var dx = -Det(m);
 
             m = new double[,] {
-                { LengthSquared(vertices[0].IVertexPosition), vertices[0].IVertexPosition[0], 1 },
-                { LengthSquared(vertices[1].IVertexPosition), vertices[1].IVertexPosition[0], 1 },
-                { LengthSquared(vertices[2].IVertexPosition), vertices[2].IVertexPosition[0], 1 }
+                { LengthSquared(vertices[0].Position), vertices[0].Position[0], 1 },
+                { LengthSquared(vertices[1].Position), vertices[1].Position[0], 1 },
+                { LengthSquared(vertices[2].Position), vertices[2].Position[0], 1 }
             };
 
             var dy = Det(m);
@@ -263,8 +263,8 @@ public class BackgroundVoronoiNoise : Background {
 
         private Vector2 GetCentroid() {
             return new Vector2(
-                (float)Vertices.Select(v => v.IVertexPosition[0]).Average(),
-                (float)Vertices.Select(v => v.IVertexPosition[1]).Average()
+                (float)Vertices.Select(v => v.Position[0]).Average(),
+                (float)Vertices.Select(v => v.Position[1]).Average()
             );
         }
 

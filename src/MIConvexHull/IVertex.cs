@@ -10,6 +10,6 @@ namespace MIConvexHull
         /// <summary>
         /// Gets the position of the vertex.
         /// </summary>
-        double[] IVertexPosition { get; }
+        double[] Position { get; }
     }
 }

@@ -17,8 +17,8 @@ namespace MIConvexHull
             var sorted = new List<TVertex>(data);
             sorted.Sort((a, b) =>
             {
-                int byX = a.IVertexPosition[0].CompareTo(b.IVertexPosition[0]);
-                return byX != 0 ? byX : a.IVertexPosition[1].CompareTo(b.IVertexPosition[1]);
+                int byX = a.Position[0].CompareTo(b.Position[0]);
+                return byX != 0 ? byX : a.Position[1].CompareTo(b.Position[1]);
             });
 
             var hull = new List<TVertex>();
@@ -48,7 +48,7 @@ namespace MIConvexHull
 
         private static double Cross(IVertex o, IVertex a, IVertex b)
         {
-            double[] po = o.IVertexPosition, pa = a.IVertexPosition, pb = b.IVertexPosition;
+            double[] po = o.Position, pa = a.Position, pb = b.Position;
             return (pa[0] - po[0]) * (pb[1] - po[1]) - (pa[1] - po[1]) * (pb[0] - po[0]);
         }
     }

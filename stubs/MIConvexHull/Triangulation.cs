@@ -67,7 +67,7 @@ namespace MIConvexHull
             double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
             for (int i = 0; i < count; i++)
             {
-                double[] position = data[i].IVertexPosition;
+                double[] position = data[i].Position;
                 xs[i] = position[0];
                 ys[i] = position[1];
                 minX = Math.Min(minX, xs[i]);
