@@ -280,7 +280,7 @@ public class BackgroundBoxGrid : Background {
 		// row and column as margin.
 		int boxCountX = Mathf.CeilToInt(width / boxSize), boxCountY = Mathf.CeilToInt(height / boxSize);
 		// Offsets centre the grid on the origin, e.g. 4 boxes of size 1 start at -1.5.
-		float currentX = -(((float)boxCountX) / 2f * boxSize) + boxSize / 2, currentY = -(((float)boxCountY) / 2f * boxSize) + boxSize / 2;
+		float currentX = -(boxCountX / 2f * boxSize) + boxSize / 2, currentY = -(boxCountY / 2f * boxSize) + boxSize / 2;
 
 		Vector3 position = new Vector3();
 		for (int x = 0; x <= boxCountX; x++) {

@@ -78,9 +78,9 @@ public class BackgroundGradientSquaresNoise : Background {
 		for (int x = 0; x <= rasterCountX; x++) {
 			// Both axes are divided by the larger count so the noise is sampled without
 			// stretching; the longer axis spans 0 to 1.
-			float percentX = (float)x / (float)maxCount;
+			float percentX = (float)x / maxCount;
 			for (int y = 0; y <= rasterCountY; y++) {
-				float percentY = (float)y / (float)maxCount;
+				float percentY = (float)y / maxCount;
 				position.x = currentX + x * rasterDistance;
 				// Y is flipped, so raster row 0 is placed at the top.
 				position.y = -(currentY + y * rasterDistance);

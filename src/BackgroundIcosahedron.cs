@@ -261,7 +261,7 @@ public class BackgroundIcosahedron : Background
                 {
                     center += Vertices[i].CurrentPosition;
                 }
-                center /= (float)Vertices.Length;
+                center /= Vertices.Length;
                 return center;
             }
         }

@@ -201,10 +201,10 @@ public class BackgroundNoiseExperiments : Background
 
         for (int x = 0; x < width; x++)
         {
-            float xt = (float)x / (float)maxSize;
+            float xt = (float)x / maxSize;
             for (int y = 0; y < height; y++)
             {
-                float yt = (float)y / (float)maxSize;
+                float yt = (float)y / maxSize;
 
                 // Rows are written top-down, so y = 0 ends up in the bottom row of the image as
                 // SetPixels expects; for a height of 100, y = 0 goes to row 99.

@@ -58,10 +58,10 @@ public class BackgroundNoiseExperimentsV2 : Background
 
         for (int x = 0; x < width; x++)
         {
-            float xt = (float)x / (float)maxSize;
+            float xt = (float)x / maxSize;
             for (int y = 0; y < height; y++)
             {
-                float yt = (float)y / (float)maxSize;
+                float yt = (float)y / maxSize;
 
                 // The y axis is flipped so the first row of noise lands in the top row of the
                 // image.

@@ -234,10 +234,10 @@ public class BackgroundPartNoise : MonoBehaviour
 
         for (int x = 0; x < width; x++)
         {
-            float xt = (float)x / (float)maxSize;
+            float xt = (float)x / maxSize;
             for (int y = 0; y < height; y++)
             {
-                float yt = (float)y / (float)maxSize;
+                float yt = (float)y / maxSize;
 
                 int index = x + (height - y - 1) * width;
                 float noiseValue = (float)noise.GetValue(xt + offset.x, yt + offset.y, 0) * noiseMultiplicator / 2f + 0.5f;
@@ -271,10 +271,10 @@ public class BackgroundPartNoise : MonoBehaviour
         // into rows y - step + 1 to y.
         for(int y = 0; y < height; ++y)
         {
-            float yt = (float)y / (float)maxSize;
+            float yt = (float)y / maxSize;
             for(int x = 0; x < width; ++x)
             {
-                float xt = (float)x / (float)maxSize;
+                float xt = (float)x / maxSize;
                 float noiseValue = (float)noise.GetValue(xt + offset.x, yt + offset.y, 0) * noiseMultiplicator / 2f + 0.5f;
                 swapColors[index] = gradient.Evaluate(noiseValue);
                 index++;

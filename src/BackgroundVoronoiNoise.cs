@@ -60,12 +60,12 @@ public class BackgroundVoronoiNoise : Background {
     }
 
     protected override void Awake () {
-        backgroundPartNoise = (BackgroundPartNoise)GetComponent<BackgroundPartNoise>();
+        backgroundPartNoise = GetComponent<BackgroundPartNoise>();
         base.Awake ();
     }
 
     protected override void RefreshInternal () {
-        backgroundPartNoise = (BackgroundPartNoise)GetComponent<BackgroundPartNoise>();
+        backgroundPartNoise = GetComponent<BackgroundPartNoise>();
 
         colorGenerator.Randomize(backgroundPartNoise.NeedsNextBaseColor);
         if (backgroundPartNoise.TextureReadyOrWillBeCreatedInstantly || !backgroundPartNoise.BaseColorIsBaked) {

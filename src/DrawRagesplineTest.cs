@@ -126,7 +126,7 @@ public class DrawRagesplineTest : MonoBehaviour
 		for (int i = 0; i < stampCount; i++)
 		{
 			var basePosition = spline.GetPosition(i * stepWidth);
-			var screenPosition = (Vector3)(basePosition * screenScale);
+			var screenPosition = basePosition * screenScale;
 
 			// flip Y because window coordinates and screen coordinates are inverted
 			screenPosition.y *= -1f;
