@@ -12,9 +12,9 @@ namespace LibNoiseUnity
         [SerializeField]
         private NoiseQuality noiseQuality = NoiseQuality.Standard;
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
         [SerializeField]
-        private double lacunarity = (double)2;
+        private double lacunarity = 2;
         [SerializeField]
         private int octaveCount = 6;
 
@@ -37,7 +37,7 @@ namespace LibNoiseUnity
     public class LNGeneratorSpheres : LNModule
     {
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
 
         public override IModule CreateModule()
         {
@@ -57,9 +57,9 @@ namespace LibNoiseUnity
         [SerializeField]
         bool distanceEnabled = false;
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
         [SerializeField]
-        private double displacement = (double)1;
+        private double displacement = 1;
 
         public override IModule CreateModule()
         {

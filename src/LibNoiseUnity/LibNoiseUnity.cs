@@ -58,7 +58,7 @@ namespace LibNoiseUnity
     public class LNModifierExponent : LNModuleWithSource
     {
         [SerializeField]
-        double exponent = (double)2;
+        double exponent = 2;
 
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -88,7 +88,7 @@ namespace LibNoiseUnity
     public class LNModifierScale : LNModuleWithSource
     {
         [SerializeField]
-        double scale = (double)1;
+        double scale = 1;
 
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -100,9 +100,9 @@ namespace LibNoiseUnity
     public class LNModifierScaleBias : LNModuleWithSource
     {
         [SerializeField]
-        double bias = (double)0;
+        double bias = 0;
         [SerializeField]
-        double scale = (double)1;
+        double scale = 1;
 
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -121,9 +121,9 @@ namespace LibNoiseUnity
     public class LNModifierClamp : LNModuleWithSource
     {
         [SerializeField]
-        private double lowerBound = (double)-1;
+        private double lowerBound = -1;
         [SerializeField]
-        private double upperBound = (double)1;
+        private double upperBound = 1;
 
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -185,11 +185,11 @@ namespace LibNoiseUnity
         [SerializeField]
         private LNModule controlModule;
         [SerializeField]
-        private double edgeFalloff = (double)0;
+        private double edgeFalloff = 0;
         [SerializeField]
-        private double lowerBound = (double)-1;
+        private double lowerBound = -1;
         [SerializeField]
-        private double upperBound = (double)1;
+        private double upperBound = 1;
         
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -233,9 +233,9 @@ namespace LibNoiseUnity
         [SerializeField]
         protected LNModule sourceModule;
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
         [SerializeField]
-        private double power = (double)1;
+        private double power = 1;
         [SerializeField]
         private int roughness = 3;
 
@@ -337,9 +337,9 @@ namespace LibNoiseUnity
         [SerializeField]
         protected LNModule sourceModule;
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
         [SerializeField]
-        private double power = (double)1;
+        private double power = 1;
         [SerializeField]
         private int roughness = 3;
 
