@@ -9,8 +9,7 @@ namespace LibNoiseUnity
     {
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new AbsoluteOutput(sourceModule.CreateModule());
-            return result;
+            return new AbsoluteOutput(sourceModule.CreateModule());
         }
     }
 
@@ -62,8 +61,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new ExponentialOutput(sourceModule.CreateModule(), exponent);
-            return result;
+            return new ExponentialOutput(sourceModule.CreateModule(), exponent);
         }
     }
 
@@ -71,8 +69,7 @@ namespace LibNoiseUnity
     {
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new InvertInput(sourceModule.CreateModule());
-            return result;
+            return new InvertInput(sourceModule.CreateModule());
         }
     }
 
@@ -80,8 +77,7 @@ namespace LibNoiseUnity
     {
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new InvertOutput(sourceModule.CreateModule());
-            return result;
+            return new InvertOutput(sourceModule.CreateModule());
         }
     }
 
@@ -92,8 +88,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new ScaleOutput(sourceModule.CreateModule(), scale);
-            return result;
+            return new ScaleOutput(sourceModule.CreateModule(), scale);
         }
     }
 
@@ -169,8 +164,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new Blend(sourceModule.CreateModule(), sourceModule2.CreateModule(), weightModule.CreateModule());
-            return result;
+            return new Blend(sourceModule.CreateModule(), sourceModule2.CreateModule(), weightModule.CreateModule());
         }
     }
 
@@ -215,12 +209,11 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new DisplaceInput(
+            return new DisplaceInput(
                 sourceModule.CreateModule(),
                 xDisplaceModule.CreateModule(),
                 yDisplaceModule.CreateModule(),
                 zDisplaceModule.CreateModule());
-            return result;
         }
     }
 
@@ -285,8 +278,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new RotateInput(sourceModule.CreateModule(), xAngle, yAngle, zAngle);
-            return result;
+            return new RotateInput(sourceModule.CreateModule(), xAngle, yAngle, zAngle);
         }
     }
 
@@ -304,8 +296,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new ScaleInput(sourceModule.CreateModule(), x, y, z);
-            return result;
+            return new ScaleInput(sourceModule.CreateModule(), x, y, z);
         }
     }
 
@@ -323,8 +314,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new TranslateInput(sourceModule.CreateModule(), x, y, z);
-            return result;
+            return new TranslateInput(sourceModule.CreateModule(), x, y, z);
         }
     }
 
