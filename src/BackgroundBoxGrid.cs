@@ -288,10 +288,10 @@ public class BackgroundBoxGrid : Background {
 				position.x = currentX + x * boxSize;
 				position.y = currentY + y * boxSize;
 
-				float height2 = boxHeight.Random;
+				float randomHeight = boxHeight.Random;
 				Color color = boxColor.Evaluate(Random.value);
 
-				var box = new Box(position, boxSize, height2, color, this);
+				var box = new Box(position, boxSize, randomHeight, color, this);
 				boxes.Add(box);
 
 				// Outside play mode boxes are shown at their final height with no intro animation.
@@ -300,7 +300,7 @@ public class BackgroundBoxGrid : Background {
 
 					if (useZeroColor) box.Color = zeroColor;
 
-					box.InterpolateTo(height2, color, box.DistanceFromCenter * delayPerDistanceFromCenter);
+					box.InterpolateTo(randomHeight, color, box.DistanceFromCenter * delayPerDistanceFromCenter);
 
 					interpolating = true;
 				}

@@ -584,7 +584,7 @@ public class BackgroundHills : Background
 			}
 		}
 
-		ITriangulation<Vertex, DefaultTriangulationCell<Vertex>> convexHull = Triangulation.CreateDelaunay<Vertex>(vertices, null);
+		ITriangulation<Vertex, DefaultTriangulationCell<Vertex>> triangulation = Triangulation.CreateDelaunay<Vertex>(vertices, null);
 
 		// The list is reused so later refreshes do not allocate a new one, but the old Cell
 		// objects are dropped.
@@ -597,9 +597,9 @@ public class BackgroundHills : Background
 			cells.Clear();
 		}
 
-		foreach (DefaultTriangulationCell<Vertex> cellCell in convexHull.Cells)
+		foreach (DefaultTriangulationCell<Vertex> triangulationCell in triangulation.Cells)
 		{
-			cells.Add(new Cell(cellCell, this));
+			cells.Add(new Cell(triangulationCell, this));
 		}
 
 		if (cachedMeshCreator == null)

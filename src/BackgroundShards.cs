@@ -136,7 +136,7 @@ public class BackgroundShards : Background
     /**
 	 * Add an abstract noise component to a triangle by specifying its position and setting random numbers as noise.
 	 */
-    private void AddNoiseTriangle(Vector2 position, float baseAngle, float value, float value2)
+    private void AddNoiseTriangle(Vector2 position, float baseAngle, float value, float triangleOffsetValue)
     {
         Vector3 normal = Vector3.back;
 

@@ -102,9 +102,9 @@ public class BackgroundSupport : SingletonMonoBehaviour<BackgroundSupport>
 
         // A power of 0 or 1 keeps full resolution; 3 divides each side by 4, for example 1920x1080
         // becomes 480x270.
-        int widthDivisor = (int)Mathf.Pow(2, Mathf.Max(0, resolutionDivisorPower - 1));
-        width /= widthDivisor;
-        height /= widthDivisor;
+        int resolutionDivisor = (int)Mathf.Pow(2, Mathf.Max(0, resolutionDivisorPower - 1));
+        width /= resolutionDivisor;
+        height /= resolutionDivisor;
 
         if (texture == null)
         {
@@ -121,15 +121,15 @@ public class BackgroundSupport : SingletonMonoBehaviour<BackgroundSupport>
 	 */
     public void GetScreenWorldSize(out float width, out float height, float overflow = 0.0f)
     {
-        bool toOrthographic = backgroundCamera.orthographic;
+        bool wasOrthographic = backgroundCamera.orthographic;
         // The camera is switched to orthographic only for this measurement, then put back, so a
         // perspective camera is measured as if it were orthographic.
         backgroundCamera.orthographic = true;
-        Vector3 topLeftBound = backgroundCamera.ScreenToWorldPoint(Vector3.zero);
-        backgroundCamera.orthographic = toOrthographic;
+        Vector3 bottomLeftBound = backgroundCamera.ScreenToWorldPoint(Vector3.zero);
+        backgroundCamera.orthographic = wasOrthographic;
 
         // Overflow is added once to the full size, so half of it reaches past each edge.
-        width = -topLeftBound.x * 2 + overflow;
+        width = -bottomLeftBound.x * 2 + overflow;
         height = backgroundCamera.orthographicSize * 2 + overflow;
     }
     /**

@@ -118,8 +118,8 @@ public class BackgroundVoronoiNoise : Background {
 
         // Every input point gets a list, even one that ends up in no triangle.
         var cellCenters = new Dictionary<Vertex, List<Vector2>>();
-        foreach (var vertex2 in vertices) {
-            cellCenters[vertex2] = new List<Vector2>();
+        foreach (var gridVertex in vertices) {
+            cellCenters[gridVertex] = new List<Vector2>();
         }
 
         // A triangle's circumcentre is a Voronoi corner shared by its three points.
