@@ -280,7 +280,7 @@ public class BackgroundBoxGrid : Background {
 		// row and column as margin.
 		int boxCountX = Mathf.CeilToInt(width / boxSize), boxCountY = Mathf.CeilToInt(height / boxSize);
 		// Offsets centre the grid on the origin, e.g. 4 boxes of size 1 start at -1.5.
-		float currentX = -(((float)boxCountX) / 2f * boxSize) + boxSize / 2, currentY = -(((float)boxCountY) / 2f * boxSize) + boxSize / 2;
+		float currentX = -(boxCountX / 2f * boxSize) + boxSize / 2, currentY = -(boxCountY / 2f * boxSize) + boxSize / 2;
 
 		Vector3 position = new Vector3();
 		for (int x = 0; x <= boxCountX; x++) {
@@ -288,10 +288,10 @@ public class BackgroundBoxGrid : Background {
 				position.x = currentX + x * boxSize;
 				position.y = currentY + y * boxSize;
 
-				float height2 = boxHeight.Random;
+				float randomHeight = boxHeight.Random;
 				Color color = boxColor.Evaluate(Random.value);
 
-				var box = new Box(position, boxSize, height2, color, this);
+				var box = new Box(position, boxSize, randomHeight, color, this);
 				boxes.Add(box);
 
 				// Outside play mode boxes are shown at their final height with no intro animation.
@@ -300,7 +300,7 @@ public class BackgroundBoxGrid : Background {
 
 					if (useZeroColor) box.Color = zeroColor;
 
-					box.InterpolateTo(height2, color, box.DistanceFromCenter * delayPerDistanceFromCenter);
+					box.InterpolateTo(randomHeight, color, box.DistanceFromCenter * delayPerDistanceFromCenter);
 
 					interpolating = true;
 				}

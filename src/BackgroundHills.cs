@@ -181,7 +181,7 @@ public class BackgroundHills : Background
 		private Vector3 currentPosition;
 		/// <summary>
 		/// Only Z ever moves at runtime; X and Y stay at the seeded values, so the triangulation
-		/// built from IVertexPosition stays valid for the whole layout.
+		/// built from Position stays valid for the whole layout.
 		/// </summary>
 		private BackgroundHills parent;
 
@@ -216,7 +216,7 @@ public class BackgroundHills : Background
 		}
 
 		#region IVertex Members
-		public double[] IVertexPosition
+		public double[] Position
 		{
 			get
 			{
@@ -584,7 +584,7 @@ public class BackgroundHills : Background
 			}
 		}
 
-		ITriangulation<Vertex, DefaultTriangulationCell<Vertex>> convexHull = Triangulation.CreateDelaunay<Vertex>(vertices, null);
+		ITriangulation<Vertex, DefaultTriangulationCell<Vertex>> triangulation = Triangulation.CreateDelaunay<Vertex>(vertices, null);
 
 		// The list is reused so later refreshes do not allocate a new one, but the old Cell
 		// objects are dropped.
@@ -597,9 +597,9 @@ public class BackgroundHills : Background
 			cells.Clear();
 		}
 
-		foreach (DefaultTriangulationCell<Vertex> cellCell in convexHull.Cells)
+		foreach (DefaultTriangulationCell<Vertex> triangulationCell in triangulation.Cells)
 		{
-			cells.Add(new Cell(cellCell, this));
+			cells.Add(new Cell(triangulationCell, this));
 		}
 
 		if (cachedMeshCreator == null)

@@ -9,8 +9,7 @@ namespace LibNoiseUnity
     {
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new AbsoluteOutput(sourceModule.CreateModule());
-            return result;
+            return new AbsoluteOutput(sourceModule.CreateModule());
         }
     }
 
@@ -58,12 +57,11 @@ namespace LibNoiseUnity
     public class LNModifierExponent : LNModuleWithSource
     {
         [SerializeField]
-        double exponent = (double)2;
+        double exponent = 2;
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new ExponentialOutput(sourceModule.CreateModule(), exponent);
-            return result;
+            return new ExponentialOutput(sourceModule.CreateModule(), exponent);
         }
     }
 
@@ -71,8 +69,7 @@ namespace LibNoiseUnity
     {
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new InvertInput(sourceModule.CreateModule());
-            return result;
+            return new InvertInput(sourceModule.CreateModule());
         }
     }
 
@@ -80,29 +77,27 @@ namespace LibNoiseUnity
     {
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new InvertOutput(sourceModule.CreateModule());
-            return result;
+            return new InvertOutput(sourceModule.CreateModule());
         }
     }
 
     public class LNModifierScale : LNModuleWithSource
     {
         [SerializeField]
-        double scale = (double)1;
+        double scale = 1;
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new ScaleOutput(sourceModule.CreateModule(), scale);
-            return result;
+            return new ScaleOutput(sourceModule.CreateModule(), scale);
         }
     }
 
     public class LNModifierScaleBias : LNModuleWithSource
     {
         [SerializeField]
-        double bias = (double)0;
+        double bias = 0;
         [SerializeField]
-        double scale = (double)1;
+        double scale = 1;
 
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -121,9 +116,9 @@ namespace LibNoiseUnity
     public class LNModifierClamp : LNModuleWithSource
     {
         [SerializeField]
-        private double lowerBound = (double)-1;
+        private double lowerBound = -1;
         [SerializeField]
-        private double upperBound = (double)1;
+        private double upperBound = 1;
 
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -169,8 +164,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new Blend(sourceModule.CreateModule(), sourceModule2.CreateModule(), weightModule.CreateModule());
-            return result;
+            return new Blend(sourceModule.CreateModule(), sourceModule2.CreateModule(), weightModule.CreateModule());
         }
     }
 
@@ -185,11 +179,11 @@ namespace LibNoiseUnity
         [SerializeField]
         private LNModule controlModule;
         [SerializeField]
-        private double edgeFalloff = (double)0;
+        private double edgeFalloff = 0;
         [SerializeField]
-        private double lowerBound = (double)-1;
+        private double lowerBound = -1;
         [SerializeField]
-        private double upperBound = (double)1;
+        private double upperBound = 1;
         
         protected override IModule CreateModuleNotDeactivated()
         {
@@ -215,12 +209,11 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new DisplaceInput(
+            return new DisplaceInput(
                 sourceModule.CreateModule(),
                 xDisplaceModule.CreateModule(),
                 yDisplaceModule.CreateModule(),
                 zDisplaceModule.CreateModule());
-            return result;
         }
     }
 
@@ -233,9 +226,9 @@ namespace LibNoiseUnity
         [SerializeField]
         protected LNModule sourceModule;
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
         [SerializeField]
-        private double power = (double)1;
+        private double power = 1;
         [SerializeField]
         private int roughness = 3;
 
@@ -285,8 +278,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new RotateInput(sourceModule.CreateModule(), xAngle, yAngle, zAngle);
-            return result;
+            return new RotateInput(sourceModule.CreateModule(), xAngle, yAngle, zAngle);
         }
     }
 
@@ -304,8 +296,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new ScaleInput(sourceModule.CreateModule(), x, y, z);
-            return result;
+            return new ScaleInput(sourceModule.CreateModule(), x, y, z);
         }
     }
 
@@ -323,8 +314,7 @@ namespace LibNoiseUnity
 
         protected override IModule CreateModuleNotDeactivated()
         {
-            var result = new TranslateInput(sourceModule.CreateModule(), x, y, z);
-            return result;
+            return new TranslateInput(sourceModule.CreateModule(), x, y, z);
         }
     }
 
@@ -337,9 +327,9 @@ namespace LibNoiseUnity
         [SerializeField]
         protected LNModule sourceModule;
         [SerializeField]
-        private double frequency = (double)1;
+        private double frequency = 1;
         [SerializeField]
-        private double power = (double)1;
+        private double power = 1;
         [SerializeField]
         private int roughness = 3;
 
