@@ -80,7 +80,7 @@ public class BehaviourReplicate : BehaviourBase
 			// Points split with the rounded-up half kept: 5 points leave 3 here and give 2 to the
 			// copy.
 			int keptPoints = Mathf.CeilToInt(Points / 2f);
-			copy.GetComponent<Enemy>().Points = Points - keptPoints;
+			copyEnemy.Points = Points - keptPoints;
 			Points = keptPoints;
 		}
 		copy.transform.parent = base.transform.parent;
